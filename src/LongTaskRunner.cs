@@ -1,0 +1,36 @@
+using NetWrixLib;
+
+/// <summary>
+/// Runs report generation for a progress window. The bar is optional; when given, it is completed
+/// once and then released. Cancel only sets the writer's flag.
+/// </summary>
+sealed class LongTaskRunner : ILongTask
+{
+    private ProgressBarF pb = null;
+    private ChangeReportWriter Scan = null;
+
+    public LongTaskRunner(ProgressBarF pb, ChangeReportWriter Scan)
+    {
+        this.Scan = Scan;
+        if (pb == null) return;
+        this.pb = pb;
+    }
+
+    #region ILongTask Members
+
+    public void RunTask()
+    {
+        Scan.Generate();
+        if (pb != null)
+        {
+            pb.Complete();
+            pb = null;
+        }
+    }
+
+    public void CancelTask()
+    {
+        this.Scan.SetCancelled(true);
+    }
+    #endregion
+}
