@@ -82,19 +82,6 @@ internal static class AppConfig
 		return result;
 	}
 }
-internal sealed class ChangeDetailsComparer : IComparer
-{
-	public int Compare (object obj, object obj2)
-	{
-		// Both arguments must be LANLANIAChangeDetails or the cast throws. A null display name on the
-		// first throws, while a null second one sorts before any string. The comparison is
-		// culture-sensitive.
-		int num = ((LANLANIA.LANLANIAChangeDetails)obj).strPropNameDisplay.CompareTo (((LANLANIA.LANLANIAChangeDetails)obj2).strPropNameDisplay);
-		int result = num;
-		return result;
-	}
-}
-
 internal sealed class ChangeTracker
 {
 	internal Dictionary<string, int> ResultsByName = new Dictionary<string, int> ();

@@ -109,14 +109,14 @@ namespace LANLANIA
 				{
 					suc = false;
 					strLastError = ex.Message + (ex.InnerException == null ? "" : ex.InnerException.Message);
-					EllaVanLib.CEventLog.GetInstance().LogEvent("WRN", string.Format(Properties.Resources.STR_WRN_FAIL_NOTIF_ADMIN, toaddr, strLastError));
+					NetWrixLib.CEventLog.GetInstance().LogEvent("WRN", string.Format(Properties.Resources.STR_WRN_FAIL_NOTIF_ADMIN, toaddr, strLastError));
 					Trace.TraceInformation(string.Format(Properties.Resources.STR_WRN_FAIL_NOTIF_ADMIN, toaddr, strLastError), "WRN");
 				}
 				catch (Exception ex)
 				{
 					suc = false;
 					strLastError = ex.Message + (ex.InnerException == null ? "" : ex.InnerException.Message);
-					EllaVanLib.CEventLog.GetInstance().LogEvent("WRN", string.Format(Properties.Resources.STR_WRN_FAIL_NOTIF_ADMIN, toaddr, strLastError));
+					NetWrixLib.CEventLog.GetInstance().LogEvent("WRN", string.Format(Properties.Resources.STR_WRN_FAIL_NOTIF_ADMIN, toaddr, strLastError));
 					Trace.TraceInformation(string.Format(Properties.Resources.STR_WRN_FAIL_NOTIF_ADMIN, toaddr, strLastError), "WRN");
 				}
 			}

@@ -2,7 +2,7 @@ using System;
 using System.Text;
 using System.IO;                    // StreamWriter
 using System.Diagnostics;           // Trace
-using EllaVanLib;
+using NetWrixLib;
 using System.Collections;           // HashTable
 
 namespace LANLANIA
@@ -25,7 +25,7 @@ namespace LANLANIA
         {
             CEventLog.GetInstance().LogEvent("INFO", Properties.Resources.STR_INFO_STARTING);
 
-            string msg = Properties.Resources.STR_REPORT_HEADER;
+            string msg = string.Format(Properties.Resources.STR_REPORT_HEADER, "en", Program.productname);
             msg += Properties.Resources.STR_REPORT_STYLES_HEADER;
             msg += string.Format(Properties.Resources.STR_ERR_FINISHED, Properties.Resources.STR_EVAL_FINISHED);
             msg += "<br><br>";

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 using System.Text;
-using EllaVanLib;
+using NetWrixLib;
 using System.Diagnostics;
 
 
@@ -48,7 +48,7 @@ namespace LANLANIA
         /// </summary>
         private void DictionaryDumpAppend(int lenRecord, string key)
         {
-            lenRecord += 2;     // length of \r\n
+            lenRecord += swDumpNosorted.NewLine.Length;     // length of the line end
             // UTF-16 doubles the count: a 40-char record plus CRLF is 42 chars, so it starts 84
             // bytes back.
             if (Globals.EncodingDumpFileNosrt == Encoding.Unicode) 

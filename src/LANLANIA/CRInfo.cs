@@ -14,14 +14,14 @@ namespace LANLANIA
         }
         private static string InvalidCollectInfoForTraceAndAttach(Exception ex, string traceInfo, string resource)
         {
-            string H = String.Format(LANLANIA.Properties.Resources.STR_CRINFO_ERR_COLLECT, resource) + Environment.NewLine;
+            string H = String.Format(LANLANIA.Properties.Resources.STR_CRINFO_ERR_COLLECT, "", resource, "") + Environment.NewLine;
             Trace.TraceError(H + "Trace info: " + traceInfo + Environment.NewLine + ex.ToString());
 
             return H + "'" + ex.Message + "'";
         }
         private static string InvalidCollectInfoHeaderForTraceAndAttach(string resource)
         {
-            string strHeader1 = String.Format(LANLANIA.Properties.Resources.STR_CRINFO_ERR_COLLECT, resource) + Environment.NewLine;
+            string strHeader1 = String.Format(LANLANIA.Properties.Resources.STR_CRINFO_ERR_COLLECT, "", resource, "") + Environment.NewLine;
             Trace.TraceError("InvalidCollectInfoHeaderForTraceAndAttach: " + strHeader1);
 
             return strHeader1;

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using EllaVanLib;
+using NetWrixLib;
 using System.Net;                   // IPAddress
 
 namespace LANLANIA

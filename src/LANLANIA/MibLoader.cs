@@ -110,14 +110,14 @@ namespace LANLANIA
                             List<MibException> lstMibExceptions = (List<MibException>)enuMibException;
                             foreach (MibException e in lstMibExceptions)
                             {
-                                string err = string.Format(LANLANIA.Properties.Resources.STR_MIB_ERR_PARSING, lstText[0]) + Environment.NewLine + e.ToString();
+                                string err = string.Format(LANLANIA.Properties.Resources.STR_MIB_ERR_PARSING, lstText[0], "") + Environment.NewLine + e.ToString();
                                 AddErrorToList(aPath[i], err);
                                 Trace.TraceWarning(err + e.StackTrace + Environment.NewLine + e.ToString());
                             }
                         }
                         catch (Exception e)
                         {
-                            string err = string.Format(LANLANIA.Properties.Resources.STR_MIB_ERR_PARSING, lstText[0]) + Environment.NewLine + e.Message;
+                            string err = string.Format(LANLANIA.Properties.Resources.STR_MIB_ERR_PARSING, lstText[0], "") + Environment.NewLine + e.Message;
                             AddErrorToList(aPath[i], err);
                              Trace.TraceWarning(err + e.StackTrace + Environment.NewLine + e.ToString());
                         }

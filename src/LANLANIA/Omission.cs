@@ -117,7 +117,7 @@ namespace LANLANIA
             catch (Exception e)
             {
                 // Ошибка MIB - не грузится!
-                string se = String.Format(LANLANIA.Properties.Resources.STR_SNAP_ERR_OID_LIST_GENERAL, e.Message);
+                string se = String.Format(LANLANIA.Properties.Resources.STR_SNAP_ERR_OID_LIST_GENERAL, e.Message, "", "");
                 Trace.TraceError(Program.MethodName() + se + e.StackTrace);
                 lstErrors.Add(se);
                 if (mloader == null) Trace.TraceError("mloader == null");

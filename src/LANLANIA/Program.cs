@@ -58,15 +58,16 @@ namespace LANLANIA
                 else
                     bShowGUI = true;
 
+                // ti has to be loaded before any dialog or the notifier starts, since they read it
+                // through Program.ti; the licence check's evaluation mail reads it too.
+                ti = new CTaskInfo().LoadTaskInfo();
+
                 //Код проверки лицензии
                 if (!CheckLicense(args)) return;
                 
                 FillAbout();
 
 
-                // ti has to be loaded before any dialog or the notifier starts, since they read it
-                // through Program.ti.
-                ti = new CTaskInfo().LoadTaskInfo();
 
                 Trace.TraceInformation("bShowGUI=" + bShowGUI);
                 

@@ -134,7 +134,7 @@ namespace LANLANIA
 
 				StringBuilder sb = new StringBuilder();	
 				string sTitle = "Network Infrastructure changes report " + m_ls[cbFirst.SelectedIndex].ToString() + " - " + m_ls[cbSecond.SelectedIndex].ToString();
-                sb.Append(string.Format(Properties.Resources.STR_REPORT_HEADER, sTitle));
+                sb.Append(string.Format(Properties.Resources.STR_REPORT_HEADER, "en", sTitle));
 
 				CreateReportProgressHelper.CreateReportProgress(rp);
 				Trace.TraceInformation("***************************************");

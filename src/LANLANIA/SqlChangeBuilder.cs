@@ -6,9 +6,9 @@ namespace LANLANIA
   using System.Threading;
   using System.Diagnostics;
   using System.Collections;
-  using EllaVanLib;
-  using EllaVanLib.DataBase;
-  using EllaVanLib.DataBase.SQLCR;
+  using NetWrixLib;
+  using NetWrixLib.DataBase;
+  using NetWrixLib.DataBase.SQLCR;
 
   /// <summary>
   /// Class builds the list of changes between two snapshot files.
@@ -427,7 +427,7 @@ namespace LANLANIA
             foreach (SQLObject obj1 in tmplist2)
             {
               SQLChangeElem tmpchange = new SQLChangeElem();
-              tmpchange.ctChangeType = ChangeType.CT_ADDED;
+              tmpchange.ctChangeType = ChangeType.Added;
               tmpchange.strObjectPath = obj1.m_strObjectPath;
               tmpchange.strObjectType = obj1.m_strObjectType;
               tmpchange.WhenChanged = obj1.GetWhenChanged();
@@ -438,7 +438,7 @@ namespace LANLANIA
             foreach (SQLObject obj2 in tmplist1)
             {
               SQLChangeElem tmpchange = new SQLChangeElem();
-              tmpchange.ctChangeType = ChangeType.CT_REMOVED;
+              tmpchange.ctChangeType = ChangeType.Deleted;
               tmpchange.strObjectPath = obj2.m_strObjectPath;
               tmpchange.strObjectType = obj2.m_strObjectType;
               tmpchange.WhenChanged = obj2.GetWhenChanged();
@@ -463,12 +463,12 @@ namespace LANLANIA
           if (line1 == null)
           {
             obj = new SQLObject(line2);
-            change.ctChangeType = ChangeType.CT_ADDED;
+            change.ctChangeType = ChangeType.Added;
           }
           if (line2 == null)
           {
             obj = new SQLObject(line1);
-            change.ctChangeType = ChangeType.CT_REMOVED;
+            change.ctChangeType = ChangeType.Deleted;
           }
           obj.FillFields();
           change.WhenChanged = obj.GetWhenChanged();
@@ -784,20 +784,20 @@ namespace LANLANIA
           }
           // A modification whose details were all omitted is dropped entirely rather than shown
           // empty.
-          if ( sqlce.ctChangeType == ChangeType.CT_MODIFIED && sqlce.arrDetails.Count == 0 )
+          if ( sqlce.ctChangeType == ChangeType.Modified && sqlce.arrDetails.Count == 0 )
           {
             sqlchanges.changes.RemoveAt(i);
           }
           else
           switch (sqlce.ctChangeType)
           {
-            case ChangeType.CT_MODIFIED:
+            case ChangeType.Modified:
               sqlchanges.modified++;
               break;
-            case ChangeType.CT_ADDED:
+            case ChangeType.Added:
               sqlchanges.added++;
               break;
-            case ChangeType.CT_REMOVED:
+            case ChangeType.Deleted:
               sqlchanges.removed++;
               break;
           }

@@ -153,7 +153,7 @@ namespace LANLANIA
                         throw new Exception("Could not find file '" + pathDump + "' and not exist attach file.");
 
                     // Initial analysis
-                    if (!InitialAnalysis(pathDump))
+                    if (InitialAnalysis(pathDump))
                     {
                         FillReportBodyHeader_Firstrun();
                         FillReportBodyHeader_Firstrun_Alternate();
@@ -733,7 +733,7 @@ namespace LANLANIA
                 // This applies the same first-run test as CreateReport, here on the path where the
                 // current dump exists. When there is no previous dump, there is nothing to
                 // compare, so "no changes" is also written.
-                if (!InitialAnalysis(pathDump))
+                if (InitialAnalysis(pathDump))
                 {
                     FillReportBodyHeader_Firstrun();
                     FillReportBodyHeader_Firstrun_Alternate();

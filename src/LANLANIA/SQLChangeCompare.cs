@@ -1,10 +1,13 @@
 using System;
 using System.Collections;
+using NetWrixLib.DataBase.SQLCR;
 
+namespace LANLANIA
+{
 /// <summary>
 /// Compare two object
 /// </summary>
-internal sealed class ChangeElemComparer : IComparer
+internal sealed class SQLChangeCompare : IComparer
 {
     /// <summary>
     /// Orders by GUID, then by the change type's name as a string, then by time. Arguments of any
@@ -12,16 +15,17 @@ internal sealed class ChangeElemComparer : IComparer
     /// </summary>
     public int Compare(Object x, Object y)
     {
-        int result = ((LANLANIA.LANLANIAChangeElem)x).strObjectGuid.CompareTo(((LANLANIA.LANLANIAChangeElem)y).strObjectGuid);
+        int result = ((SQLChangeElem)x).strObjectGuid.CompareTo(((SQLChangeElem)y).strObjectGuid);
         if (result == 0)
         {//if GUIDs is the same we check the change type
-            result = ((LANLANIA.LANLANIAChangeElem)x).ctChangeType.ToString().CompareTo(((LANLANIA.LANLANIAChangeElem)y).ctChangeType.ToString());
+            result = ((SQLChangeElem)x).ctChangeType.ToString().CompareTo(((SQLChangeElem)y).ctChangeType.ToString());
         }
         if (result == 0)
         {//if the change type is the same we check the time
-            result = ((LANLANIA.LANLANIAChangeElem)x).when.CompareTo(((LANLANIA.LANLANIAChangeElem)y).when);
+            result = ((SQLChangeElem)x).WhenChanged.CompareTo(((SQLChangeElem)y).WhenChanged);
         }
         return result;
     }
 
+}
 }
