@@ -234,11 +234,7 @@ namespace LANLANIA
             // 
             this.txtIP.FormattingEnabled = true;
             this.txtIP.Items.AddRange(new object[] {
-            "127.0.0.1",
-            "192.168.1.1",
-            "10.30.47.17",
-            "10.30.47.19",
-            "10.30.47.20"});
+            "127.0.0.1"});
             this.txtIP.Location = new System.Drawing.Point(93, 44);
             this.txtIP.Name = "txtIP";
             this.txtIP.Size = new System.Drawing.Size(101, 21);
@@ -525,7 +521,7 @@ namespace LANLANIA
         /// </summary>
         internal void Discovery2()
         {
-            NetworkAgentOption nAO = new NetworkAgentOption("10.30.47.17", SNMPVersion.V2);
+            NetworkAgentOption nAO = new NetworkAgentOption(txtIP.Text, SNMPVersion.V2);
 
             string oid = ".1.0";
             nAO.OIDs.Add(new NetworkAgentOption.OID(oid, OIDAction.GetSubtree));
@@ -578,7 +574,7 @@ namespace LANLANIA
         {
             List<NetworkAgentOption> opts = new List<NetworkAgentOption>();
 
-            NetworkAgentOption op = new NetworkAgentOption("10.30.47.17", SNMPVersion.V2);
+            NetworkAgentOption op = new NetworkAgentOption(txtIP.Text, SNMPVersion.V2);
 
             op.OIDs.Add(new NetworkAgentOption.OID(".1.3.6.1.2.1.1.1.0", OIDAction.Get));
             op.OIDs.Add(new NetworkAgentOption.OID(".1.3.6.1.2.1.1.5.0", OIDAction.Get));
@@ -598,7 +594,7 @@ namespace LANLANIA
 
         internal void ReadNext()
         {
-            NetworkAgentOption nAO = new NetworkAgentOption("10.30.47.17", SNMPVersion.V2);
+            NetworkAgentOption nAO = new NetworkAgentOption(txtIP.Text, SNMPVersion.V2);
             nAO.communityRead = "public2";
             nAO.OIDs.Add(new NetworkAgentOption.OID(".1.0", OIDAction.GetNext));
             SnmpQuery snmpRequest = new SnmpQuery(nAO);
@@ -614,7 +610,7 @@ namespace LANLANIA
 
         internal void ReadBulk()
         {
-            NetworkAgentOption nAO = new NetworkAgentOption("10.30.47.20", SNMPVersion.V3);
+            NetworkAgentOption nAO = new NetworkAgentOption(txtIP.Text, SNMPVersion.V3);
             nAO.communityRead = "public2";
             string oid = ".1.0";
             nAO.OIDs.Add(new NetworkAgentOption.OID(oid, OIDAction.Walk));
@@ -644,7 +640,7 @@ namespace LANLANIA
             /// </summary>
             internal static void ReadBulk(frmTest frm)
             {
-                NetworkAgentOption opts = new NetworkAgentOption(@"10.30.47.17", SNMPVersion.V2);
+                NetworkAgentOption opts = new NetworkAgentOption(frm.txtIP.Text, SNMPVersion.V2);
                 opts.OIDs.Add(new NetworkAgentOption.OID(".1.0"));
 
                 List<Variable> variables = new List<Variable>();

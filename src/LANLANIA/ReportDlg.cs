@@ -102,7 +102,7 @@ namespace LANLANIA
 
 			if (string.IsNullOrEmpty(cbFirst.Text) ||string.IsNullOrEmpty(cbSecond.Text))
 			{
-				strError = Properties.Resources.STR_WRN_NOENOUGH_SNAPSHOTS;
+				strError = string.Format(Properties.Resources.STR_WRN_NOENOUGH_SNAPSHOTS, m_ls.Count, 2);
 				MessageBox.Show(strError, Properties.Resources.STR_WRN_WORD,
 					MessageBoxButtons.OK, MessageBoxIcon.Warning);
 				
