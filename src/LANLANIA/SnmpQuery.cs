@@ -392,7 +392,7 @@ namespace LANLANIA
                 // The library's generic "error in response" text is swapped for a localized
                 // message; other library error messages are marked with "(*)".
                 if (ex.Message == "error in response")
-                    err = LANLANIA.Properties.Resources.STR_SNMP_ERR_RESPONSE;
+                    err = String.Format(LANLANIA.Properties.Resources.STR_SNMP_ERR_RESPONSE, ((ErrorException)ex).Body.Pdu.ErrorStatus, opt.ip);
                 else
                     err = ex.Message + "(*)";
                 ErrorException errr = (ErrorException)ex;
@@ -409,13 +409,13 @@ namespace LANLANIA
             }
             else if (ex is Lextm.SharpSnmpLib.Messaging.TimeoutException)
             {
-                err = LANLANIA.Properties.Resources.STR_SNMP_ERR_TIMEOUT;
+                err = String.Format(LANLANIA.Properties.Resources.STR_SNMP_ERR_TIMEOUT, opt.ip);
             }
             else
             {
                 err = ex.Message;
             }
-            string err_s = opt.ip + ":" + opt.port + " (SNMP version: " + opt.version + "): " + String.Format(LANLANIA.Properties.Resources.STR_SNMP_ERR_COMPLETING, err) + " " + add_info;
+            string err_s = opt.ip + ":" + opt.port + " (SNMP version: " + opt.version + "): " + LANLANIA.Properties.Resources.STR_SNMP_ERR_COMPLETING + " " + err + " " + add_info;
             if(!lstErrors.Contains(err_s)) lstErrors.Add(err_s);
             Trace.TraceError(trace_prefix + err_s);
         }

@@ -5,9 +5,15 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using Xunit;
 
 namespace LANLANIA.Tests
 {
+    [CollectionDefinition("snmpd")]
+    public class SnmpdCollection : ICollectionFixture<SnmpdFixture>
+    {
+    }
+
     public sealed class SnmpdFixture : IDisposable
     {
         public const string Address = "127.0.0.2";
