@@ -746,6 +746,9 @@ namespace LANLANIA
                 addr = new NetAddr(txtIP.Text, int.Parse(txtMask.Text));
 
             Pinger ping = new Pinger();
+            System.Threading.Thread t = new System.Threading.Thread(ping.AsyncPing);
+            t.Start(new IPRange(addr.ToCidr()));
+            t.Join();
             listBox1.Items.Clear();
             listBox1.Sorted = false;
             listBox1.Update();

@@ -264,8 +264,9 @@ namespace LANLANIA
         {
             mloader.name_oid_session[en_name] = MibLoader.name_oid_cache[en_name];
             // false marks a single-name OID. Omission reads this flag to choose between a ".0" and
-            // a ".*" suffix.
-            mloader.loadedOids_session[mloader.name_oid_session[en_name]] = false;
+            // a ".*" suffix. A module met again as another file's dependency keeps its columns' true.
+            if (!mloader.loadedOids_session.ContainsKey(mloader.name_oid_session[en_name]))
+                mloader.loadedOids_session[mloader.name_oid_session[en_name]] = false;
             
             string i = en_name;
             // For a name with a "[" suffix, the reverse map keeps the shorter base name, but only
