@@ -280,7 +280,7 @@ namespace LANLANIA
                     }
                     if (String.IsNullOrEmpty(m_TaskInfo.strErrorGP))
                     {
-                        CTaskInfo.strError = "NOTIFIER: " + Properties.Resources.STR_ERR_REPORT_GENERAL + e.Message;
+                        m_TaskInfo.strErrorGP = "NOTIFIER: " + Properties.Resources.STR_ERR_REPORT_GENERAL + e.Message;
                         Trace.TraceError(CTaskInfo.strError);
                         CEventLog.GetInstance().LogEvent("ERROR", m_TaskInfo.strErrorGP);
                     }

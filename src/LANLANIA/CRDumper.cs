@@ -83,7 +83,7 @@ namespace LANLANIA
                     Int64 pos = sr.BaseStream.Seek(p.Value, SeekOrigin.Begin);
                     sr.DiscardBufferedData();
                     line = sr.ReadLine();
-                    swSorting.WriteLine(line);
+                    swSorting.Write(line + "\r\n");     // CRLF on every system: SqlChangeBuilder seeks by it
                 }
                 Trace.TraceInformation("      End bilding sorted file. " + DateTime.Now.ToLongTimeString());
                 swSorting.Flush();

@@ -46,9 +46,7 @@ namespace LANLANIA
 			if (!m_bInitOmitProps)
 			{
 				m_OmitProps = new Hashtable();
-				string strPath = System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName;
-				strPath = strPath.Remove(strPath.LastIndexOf("\\"));
-				strPath += "\\omitproplist.txt";
+				string strPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "omitproplist.txt");
 
 				if (File.Exists(strPath))
 				{

@@ -509,9 +509,7 @@ namespace LANLANIA
     {
       StreamReader      file = null;     
       m_OmitObjs = new Hashtable();
-      String objectfilename = Process.GetCurrentProcess().MainModule.FileName;
-      objectfilename = objectfilename.Remove(objectfilename.LastIndexOf("\\"));
-      objectfilename += @"\" + "omitobjlist.txt";
+      String objectfilename = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "omitobjlist.txt");
       if (File.Exists(objectfilename))
       {
         file = new StreamReader(objectfilename, Encoding.Default);
@@ -532,9 +530,7 @@ namespace LANLANIA
       }
 
       m_PropsMap = new Hashtable();
-      objectfilename = Process.GetCurrentProcess().MainModule.FileName;
-      objectfilename = objectfilename.Remove(objectfilename.LastIndexOf("\\"));
-      objectfilename += @"\" + "propnames.txt";
+      objectfilename = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "propnames.txt");
       if (File.Exists(objectfilename))
       {
         file = new StreamReader(objectfilename, Encoding.Default);
@@ -555,9 +551,7 @@ namespace LANLANIA
       }
 
       m_OmitPaths = new Hashtable();
-      objectfilename = Process.GetCurrentProcess().MainModule.FileName;
-      objectfilename = objectfilename.Remove(objectfilename.LastIndexOf("\\"));
-      objectfilename += @"\" + "omitpathlist.txt";
+      objectfilename = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "omitpathlist.txt");
       if (File.Exists(objectfilename))
       {
         file = new StreamReader(objectfilename, Encoding.Default);

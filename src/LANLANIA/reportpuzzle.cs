@@ -483,7 +483,7 @@ namespace LANLANIA
                     _reportHeader.Append(Properties.Resources.STR_MAIL_BODY_WARNING + "<br><br>");
                 else
                     if (reportErrors.Count == 0)
-                    _reportHeader.Append(Properties.Resources.STR_MAIL_BODY_SUCCESS);
+                    _reportHeader.Append(String.Format(Properties.Resources.STR_MAIL_BODY_SUCCESS, Program.productname));
                 else
                     _reportHeader.Append(Properties.Resources.STR_MAIL_BODY_WARNING_SHORT + "<br><br>");
             }
@@ -573,7 +573,7 @@ namespace LANLANIA
             }
             else
             {
-                _reportBodyHeader.Append(String.Format(Properties.Resources.STR_MAIL_BODY_ADMIN_FREE) + "<br><br>");
+                _reportBodyHeader.Append(String.Format(Properties.Resources.STR_MAIL_BODY_ADMIN_FREE, "") + "<br><br>");
             }
         }
 
