@@ -37,6 +37,8 @@ namespace LANLANIA
             swDumpNosorted = new StreamWriter(pathDumpNosorted, false, Globals.EncodingDumpFileNosrt);
             swErr = new StreamWriter(pathErr, false, Globals.EncodingDumpErrorFile);
 
+            // Dump lines end in CRLF on every system: the offsets here and in SqlChangeBuilder count on it.
+            swDumpNosorted.NewLine = "\r\n";
             swDumpNosorted.AutoFlush = true;
             swErr.AutoFlush = true;
         }
@@ -48,7 +50,7 @@ namespace LANLANIA
         /// </summary>
         private void DictionaryDumpAppend(int lenRecord, string key)
         {
-            lenRecord += swDumpNosorted.NewLine.Length;     // length of the line end
+            lenRecord += 2;     // length of \r\n
             // UTF-16 doubles the count: a 40-char record plus CRLF is 42 chars, so it starts 84
             // bytes back.
             if (Globals.EncodingDumpFileNosrt == Encoding.Unicode) 
@@ -71,6 +73,7 @@ namespace LANLANIA
             StreamReader sr = new StreamReader(pathDumpNosorted, Globals.EncodingDumpFileNosrt);
             string pathSorting = pathDumpSorted + ".srt";
             StreamWriter swSorting = new StreamWriter(pathSorting, false, Globals.EncodingDumpFile);
+            swSorting.NewLine = "\r\n";
             string line;
 
             try
@@ -83,7 +86,7 @@ namespace LANLANIA
                     Int64 pos = sr.BaseStream.Seek(p.Value, SeekOrigin.Begin);
                     sr.DiscardBufferedData();
                     line = sr.ReadLine();
-                    swSorting.Write(line + "\r\n");     // CRLF on every system: SqlChangeBuilder seeks by it
+                    swSorting.WriteLine(line);
                 }
                 Trace.TraceInformation("      End bilding sorted file. " + DateTime.Now.ToLongTimeString());
                 swSorting.Flush();

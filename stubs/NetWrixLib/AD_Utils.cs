@@ -115,8 +115,7 @@ namespace NetWrixLib
 
         /// <summary>
         /// Encoding of a file from its byte order mark: FF FE gives Encoding.Unicode, EF BB BF gives
-        /// Encoding.UTF8, FE FF gives Encoding.BigEndianUnicode (the shared instances, so callers can
-        /// compare by reference). Without a BOM, or if the file cannot be read, Encoding.Default.
+        /// Encoding.UTF8 (the shared instances, so callers can compare by reference). Without a BOM, or if the file cannot be read, Encoding.Default.
         /// </summary>
         public static Encoding DetectEncoding(string path)
         {
@@ -137,8 +136,6 @@ namespace NetWrixLib
             }
             if (n >= 2 && bom[0] == 0xFF && bom[1] == 0xFE)
                 return Encoding.Unicode;
-            if (n >= 2 && bom[0] == 0xFE && bom[1] == 0xFF)
-                return Encoding.BigEndianUnicode;
             if (n >= 3 && bom[0] == 0xEF && bom[1] == 0xBB && bom[2] == 0xBF)
                 return Encoding.UTF8;
             Encoding enc = Encoding.Default;

@@ -3,11 +3,11 @@ namespace NetWrixLib.TaskScheduler
 {
     public static class CScheduledTaskMaster
     {
-        public static string JobName { get; private set; } = string.Empty;
+        private static string jobName = string.Empty;
 
-        public static void SetJobName(string jobName)
+        public static void SetJobName(string name)
         {
-            JobName = jobName ?? string.Empty;
+            jobName = name ?? string.Empty;
         }
     }
 }
