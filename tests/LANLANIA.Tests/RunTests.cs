@@ -74,6 +74,8 @@ END
                 agent.OIDs.Add(new NetworkAgentOption.OID(SysName));
                 ti.lstAgentOption.Add(agent);
                 new CNotifier().Run();
+                // Dump names hold the time to the second: the next run must not take the same name.
+                System.Threading.Thread.Sleep(1100);
 
                 // The agent is now read for one more object, and a second range has no agent.
                 agent.OIDs.Add(new NetworkAgentOption.OID(SysLocation));
