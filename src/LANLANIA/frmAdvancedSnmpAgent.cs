@@ -152,19 +152,21 @@ namespace LANLANIA
         {
             bool    bIsValid = true;
 
-            // FillAgentOption writes into optParentLvTag before the duplicate check. In Edit mode
-            // that object is the Tag of the parent row, so the row's data already holds the new
-            // values even if the duplicate check then rejects them.
-            if (!FillAgentOption(optParentLvTag))
+            // In Edit mode optParentLvTag is the Tag of the parent row, so a copy is filled and
+            // put into the row only once the duplicate check accepts it.
+            NetworkAgentOption opt = modeDeviceConfigure == ModeDeviceConfigure.Edit
+                                     ? new NetworkAgentOption(optParentLvTag) : optParentLvTag;
+            if (!FillAgentOption(opt))
                 bIsValid = false;
             else if (modeDeviceConfigure == ModeDeviceConfigure.Edit)
             {
                 // Passes the index of the row being edited along with the address.
-                if (frmMain.DuplicateIP(optParentLvTag.ip, numEditRow))
+                if (frmMain.DuplicateIP(opt.ip, numEditRow))
                     bIsValid = false;
                 else
                 {
                     ListViewItem lvItem = lvParent.Items[numEditRow];
+                    lvItem.Tag = optParentLvTag = opt;
                     lvItem.Text = optParentLvTag.ip;
                     lvItem.SubItems[1].Text = optParentLvTag.port.ToString();
                     lvItem.SubItems[2].Text = optParentLvTag.version.ToString();
