@@ -107,6 +107,7 @@ namespace LANLANIA
 				}
 				catch (System.Runtime.InteropServices.COMException ex)
 				{
+					message.Dispose();
 					suc = false;
 					strLastError = ex.Message + (ex.InnerException == null ? "" : ex.InnerException.Message);
 					NetWrixLib.CEventLog.GetInstance().LogEvent("WRN", string.Format(Properties.Resources.STR_WRN_FAIL_NOTIF_ADMIN, toaddr, strLastError));
@@ -114,6 +115,7 @@ namespace LANLANIA
 				}
 				catch (Exception ex)
 				{
+					message.Dispose();
 					suc = false;
 					strLastError = ex.Message + (ex.InnerException == null ? "" : ex.InnerException.Message);
 					NetWrixLib.CEventLog.GetInstance().LogEvent("WRN", string.Format(Properties.Resources.STR_WRN_FAIL_NOTIF_ADMIN, toaddr, strLastError));
@@ -121,9 +123,9 @@ namespace LANLANIA
 				}
 			}
 
-			// The result is always true, even when a recipient failed. Callers see failures only
-			// through strLastError and the event log.
-			return true;
+			// The result is false when any recipient failed; strLastError and the event log tell
+			// which.
+			return suc;
 			#endregion
 		}
 		#endregion

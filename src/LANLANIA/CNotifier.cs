@@ -281,7 +281,7 @@ namespace LANLANIA
                     if (String.IsNullOrEmpty(m_TaskInfo.strErrorGP))
                     {
                         m_TaskInfo.strErrorGP = "NOTIFIER: " + Properties.Resources.STR_ERR_REPORT_GENERAL + e.Message;
-                        Trace.TraceError(CTaskInfo.strError);
+                        Trace.TraceError(m_TaskInfo.strErrorGP);
                         CEventLog.GetInstance().LogEvent("ERROR", m_TaskInfo.strErrorGP);
                     }
                 }

@@ -117,6 +117,8 @@ namespace LANLANIA
                 string serr = "Error sorting file pathSorting: " + e.Message;
                 swErr.WriteLine(System.DateTime.Now.ToString() + ": " + serr);
                 Trace.TraceInformation(serr + e.StackTrace);
+                sr.Close();
+                swSorting.Close();
             }
             Trace.TraceInformation("End sorting. " + DateTime.Now.ToLongTimeString());
         }
@@ -143,6 +145,7 @@ namespace LANLANIA
                 StreamWriter swErr = new StreamWriter(pathErr, false, Globals.EncodingDumpErrorFile);
                 swErr.AutoFlush = true;
                 swErr.WriteLine(DateTime.Now + ": " + serr + Environment.NewLine);
+                swErr.Close();
             }
             catch (Exception)
             {

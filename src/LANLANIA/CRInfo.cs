@@ -171,7 +171,7 @@ namespace LANLANIA
                 foreach (string ip in IPs)
                     if (ip != "127.0.0.1" && ip != "0.0.0.0")
                         stringIPs += ip + ", ";
-                if (!stringIPs.Contains(defaultIP) && defaultIP != "127.0.0.1" && defaultIP != "0.0.0.0")
+                if (Array.IndexOf(IPs, defaultIP) < 0 && defaultIP != "127.0.0.1" && defaultIP != "0.0.0.0")
                     stringIPs += defaultIP;
                 if (stringIPs.EndsWith(", "))
                     stringIPs = stringIPs.Substring(0, stringIPs.Length - 2);
@@ -219,7 +219,7 @@ namespace LANLANIA
             if (strParts.Length == 2)
             {
                 if (!int.TryParse(strParts[1], out mask))
-                    throw new ArgumentException("Invalid parse mask: " + mask);
+                    throw new ArgumentException("Invalid parse mask: " + strParts[1]);
             }
             else
                 mask = 32;
@@ -275,8 +275,8 @@ namespace LANLANIA
             }
             else
             {
-                this._rangeIPFirst = "255.255.255.255";
-                this._rangeIPLast = "255.255.255.255";
+                this._rangeIPFirst = ConvertUIntIPToString(_u_rangeIPFirst);
+                this._rangeIPLast = ConvertUIntIPToString(_u_rangeIPLast);
             }
             this._rangeIPCount = (int)(_u_rangeIPLast - _u_rangeIPFirst) + 1;
         }

@@ -10,7 +10,7 @@ namespace LANLANIA
 		{
 			TripleDESCryptoServiceProvider des3 = GetDes3Provider(secretphrase);
 
-			ASCIIEncoding ae = new ASCIIEncoding();
+			UTF8Encoding ae = new UTF8Encoding();
 			byte[] ba = ae.GetBytes(original);
 			String enc = Convert.ToBase64String(des3.CreateEncryptor().TransformFinalBlock(ba, 0, ba.Length));
 
@@ -23,7 +23,7 @@ namespace LANLANIA
 			TripleDESCryptoServiceProvider des3 = GetDes3Provider(secretphrase);
 
 			byte[] ba = Convert.FromBase64String(encrypted);
-			String dec = (new ASCIIEncoding()).GetString(des3.CreateDecryptor().TransformFinalBlock(ba, 0, ba.Length));
+			String dec = (new UTF8Encoding()).GetString(des3.CreateDecryptor().TransformFinalBlock(ba, 0, ba.Length));
 
 			des3 = null;
 			return dec;

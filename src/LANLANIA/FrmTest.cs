@@ -653,13 +653,12 @@ namespace LANLANIA
                 // the list as it is.
                 if (opts.version != SNMPVersion.V3)
                 {
-                    int max = 1000;
                     int max_rep = 10;
                     VersionCode v = SnmpQuery.ConvertLanlaniaSnmpVersionToSharpLib(opts.version);
                     // SharpSnmpLib takes non-repeaters then max-repetitions as the fourth and
-                    // fifth arguments, so max_rep goes in as non-repeaters and max as
-                    // max-repetitions.
-                    var request = new GetBulkRequestMessage(0, v, new OctetString(opts.communityRead), max_rep, max, variables);
+                    // fifth arguments: no non-repeaters, so the one binding is repeated max_rep
+                    // times.
+                    var request = new GetBulkRequestMessage(0, v, new OctetString(opts.communityRead), 0, max_rep, variables);
                     var response = request.GetResponse(opts.timeout, ep);
                     // Any non-zero error status in the response ends the method with an exception
                     // before the list is touched.
@@ -1145,6 +1144,7 @@ namespace LANLANIA
                 // be read here.
                 saveInitDir = Path.GetDirectoryName(files[0]);
             }
+            dlg.Dispose();
             return files;
         }
 
@@ -1157,8 +1157,7 @@ namespace LANLANIA
             List<string> files = new List<string>(1);
             foreach (string f in this.listBox2.Items)
             {
-                // Only items that exist as files are parsed. listBox2 can also hold the report
-                // lines this method adds below.
+                // Only items that exist as files are parsed.
                 if (File.Exists(f)) files.Add(f);
             }
 
@@ -1196,7 +1195,7 @@ namespace LANLANIA
                 listBox1.Items.Add("-------------");
 
                 // This compares both ways. Entities with no matching object, then objects with no
-                // matching entity, are added to listBox2, split by a dashed line. A match needs
+                // matching entity, are added to listBox1, split by a dashed line. A match needs
                 // parent, name and value to agree.
                 foreach (Lextm.SharpSnmpLib.IEntity ent in module.Entities)
                 {
@@ -1209,9 +1208,9 @@ namespace LANLANIA
                             break;
                         }
                     }
-                    if (!isFinded) listBox2.Items.Add(ent.ModuleName + "::" + ent.Name + "=" + ent.Parent + "." + ent.Value);
+                    if (!isFinded) listBox1.Items.Add(ent.ModuleName + "::" + ent.Name + "=" + ent.Parent + "." + ent.Value);
                 }
-                listBox2.Items.Add("-------------");
+                listBox1.Items.Add("-------------");
                 foreach (Lextm.SharpSnmpLib.IEntity obj in module.Objects)
                 {
                     bool isFinded = false;
@@ -1223,7 +1222,7 @@ namespace LANLANIA
                             break;
                         }
                     }
-                    if (!isFinded) listBox2.Items.Add(obj.ModuleName + "::" + obj.Name + "=" + obj.Parent + "." + obj.Value);
+                    if (!isFinded) listBox1.Items.Add(obj.ModuleName + "::" + obj.Name + "=" + obj.Parent + "." + obj.Value);
                 }
             }
         }
@@ -1247,12 +1246,14 @@ namespace LANLANIA
             // closes.
             ReportDlg r = new ReportDlg(Program.ti);
             r.ShowDialog(this);
+            r.Dispose();
         }
 
         private void btnLANLANIAMainFrm_Click(object sender, EventArgs e)
         {
             MainDlg m = new MainDlg();
             m.ShowDialog(this);
+            m.Dispose();
         }
 
         private void btnTest_Click(object sender, EventArgs e)

@@ -168,7 +168,7 @@ namespace LANLANIA
                 else
                 {
                     u_currentIP++;
-                    if (u_currentIP > includeRange_max[currentIndex])
+                    if (currentIndex >= includeRange_min.Count || u_currentIP > includeRange_max[currentIndex])
                     {
                         if (++currentIndex >= includeRange_min.Count)
                         {

@@ -164,6 +164,7 @@ namespace LANLANIA
                                         existsAnNewEntity = true;
                                         mm1.EntityAdd(ppp);
                                     }
+                                    else if ((string)hListEntityNames[ppp.Name] != ppp.Parent) existsAnNewEntity = true; // to be renamed below
 
                                 if (existsAnNewEntity)
                                 {

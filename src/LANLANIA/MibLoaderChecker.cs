@@ -69,13 +69,13 @@ namespace LANLANIA
                                     {
                                         // When the quote comes first, the whole line is taken as
                                         // string content and skipped.
-                                        if (quotationPos >= commentPos)
+                                        if (quotationPos < commentPos)
                                         {
                                             if (quotationPos2 == -1)
                                                 IsError = true;
                                             continue;
                                         }
-                                        if(quotationPos <= commentPos)
+                                        if(quotationPos > commentPos)
                                         {
                                             line = line.Substring(0, commentPos).Trim();
                                         }
@@ -132,7 +132,7 @@ namespace LANLANIA
                                 int pos = prevLine.IndexOf("::=");
                                 // If the previous line ended in "::=", this line is that
                                 // assignment's value, so the keyword is not a new definition.
-                                if (pos + 3 == prevLine.Length)
+                                if (pos > -1 && pos + 3 == prevLine.Length)
                                     mod = "";
                             }       
                         }
@@ -167,7 +167,7 @@ namespace LANLANIA
                                 {
                                     CheckingDefinitions = false;
                                     if (prevLine.Contains("DEFINITIONS"))
-                                        GetModNamme(line);
+                                        GetModNamme(currentLine);
                                     else
                                         FillDicPathObjChecker(currentLine, num_line);
                                 }

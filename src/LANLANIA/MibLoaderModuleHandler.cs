@@ -276,7 +276,7 @@ namespace LANLANIA
             if (ind > -1)
             {
                 i = i.Remove(ind);
-                if (MibLoader.name_oid_cache.ContainsKey(i) && MibLoader.name_oid_cache[en_name] != MibLoader.name_oid_cache[i])
+                if (!MibLoader.name_oid_cache.ContainsKey(i) || MibLoader.name_oid_cache[en_name] != MibLoader.name_oid_cache[i])
                 {
                     i = en_name;
                 }

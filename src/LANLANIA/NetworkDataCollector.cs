@@ -333,7 +333,7 @@ namespace LANLANIA
                     err = "";
                     foreach (string s in sQuery.lstErrors)
                         err = err + Environment.NewLine + s;
-                    lstErrors.Add(tDev.Status + err);
+                    lock (m_lock) lstErrors.Add(tDev.Status + err);
                     tDev = null;
                 }
                 else
@@ -572,7 +572,7 @@ namespace LANLANIA
 
             SnmpQuery sQuery = new SnmpQuery(nopt);
             Dictionary<string, NetworkDeviceParameter> propsOid_paramValue = sQuery.ExecQuery();
-            lstErrors.AddRange(sQuery.lstErrors);
+            lock (m_lock) lstErrors.AddRange(sQuery.lstErrors);
 
             return propsOid_paramValue;
         }
@@ -595,7 +595,7 @@ namespace LANLANIA
 
             SnmpQuery sQuery = new SnmpQuery(nopt);
             Dictionary<string, NetworkDeviceParameter> propsOid_paramValue = sQuery.ExecQuery();
-            lstErrors.AddRange(sQuery.lstErrors);
+            lock (m_lock) lstErrors.AddRange(sQuery.lstErrors);
             NetworkDeviceParameter param = null;
             int ifNumber = 0;
 
@@ -622,7 +622,7 @@ namespace LANLANIA
         {
             SnmpQuery sQuery = new SnmpQuery(opt);
             Dictionary<string, NetworkDeviceParameter> propsOid_paramValue = sQuery.ExecQuery();
-            lstErrors.AddRange(sQuery.lstErrors);
+            lock (m_lock) lstErrors.AddRange(sQuery.lstErrors);
 
             foreach (NetworkDeviceParameter ndp in propsOid_paramValue.Values)
             {

@@ -98,8 +98,8 @@ namespace LANLANIA
                             {
                                 string se = String.Format(LANLANIA.Properties.Resources.STR_SNAP_ERR_OID_LIST_CREATING, s_names[i], oid_name);
                                 // An unknown name leaves the entry unresolved, so it is stored in
-                                // its original text without the suffix. The message is built but
-                                // not added to lstErrors.
+                                // its original text without the suffix, and the caller is told.
+                                lstErrors.Add(se);
                                 s_oid = oid_name2;
                                 break;
                             }
@@ -247,8 +247,8 @@ namespace LANLANIA
         }
         internal static bool ShowNumerulOids_Report(string oidName, string numeric_oid)
         {
-            // Returns true only when the name did not resolve, meaning the display name and the
-            // numeric OID are the same string.
+            // Returns true only when the name resolved. An OID that no MIB names keeps its numeric
+            // text as display name, gives false, and is left out of the report.
             return oidName != numeric_oid;
         }
         internal static bool OmitProp_Report(string numeric_oid, Dictionary<string, bool> omitOids)

@@ -49,6 +49,10 @@ namespace LANLANIA
                 }
                 catch (Exception ex)
                 {
+                    // No callback comes for a ping that was not sent: it is not counted, and its
+                    // Ping object is disposed here.
+                    pingCounter--;
+                    pingSender.Dispose();
                     Trace.TraceWarning("SendAsync exception. "+ex.ToString());
                 }              
             }
@@ -84,13 +88,13 @@ namespace LANLANIA
             try
             {
                 // Counted before the status check, so failed and timed-out pings also count as
-                // completed.
-                pingCompletedCounter++;
+                // completed. Callbacks run on several threads at once.
+                Interlocked.Increment(ref pingCompletedCounter);
                 if (e.Reply.Status == IPStatus.Success)
                 {
                     Trace.TraceInformation("Ping success " + e.Reply.Address);
                     if (e.Reply.Status == IPStatus.Success)
-                        aliveIPs[e.Reply.Address.ToString()] = 0;
+                        lock (aliveIPs) aliveIPs[e.Reply.Address.ToString()] = 0;
                 }
             }
             catch (Exception ex)
@@ -140,6 +144,7 @@ namespace LANLANIA
                     if (pingReply.Options != null) Trace.TraceError(pingReply.Options.ToString());
                 }
             }
+            pingSender.Dispose();
             return ret;
         }
     }

@@ -228,7 +228,7 @@ namespace LANLANIA
         {
             //UnhandledException Handling
             string sErr = Resources.STR_ERR_OCCURED;
-            Trace.TraceError("UnhandledException: " + sender.ToString());
+            Trace.TraceError("UnhandledException: " + sender.ToString() + ": " + e.ExceptionObject);
             Trace.TraceInformation(e.IsTerminating.ToString());
         }
 

@@ -109,7 +109,7 @@ namespace LANLANIA
 				return;
 			}
 
-			OpenFileDialog saveDlg = new OpenFileDialog();
+			SaveFileDialog saveDlg = new SaveFileDialog();
 
 			saveDlg.Filter = "Html document (*.html)|*.html";
 			saveDlg.FileName = "Network Infrastructure Change Report.html";
@@ -133,7 +133,7 @@ namespace LANLANIA
 				rp.flgReportDlg = true;
 
 				StringBuilder sb = new StringBuilder();	
-				string sTitle = "Network Infrastructure changes report " + m_ls[cbFirst.SelectedIndex].ToString() + " - " + m_ls[cbSecond.SelectedIndex].ToString();
+				string sTitle = "Network Infrastructure changes report " + m_ls[cbFirst.SelectedIndex].ToLocalTime().ToString() + " - " + m_ls[cbSecond.SelectedIndex].ToLocalTime().ToString();
                 sb.Append(string.Format(Properties.Resources.STR_REPORT_HEADER, "en", sTitle));
 
 				CreateReportProgressHelper.CreateReportProgress(rp);
@@ -149,9 +149,8 @@ namespace LANLANIA
 				{
                     sb.Append(Properties.Resources.STR_REPORT_FOOTER);	
 
-				    StreamWriter sw = new StreamWriter(strFilePath);
-                    sw.Write((sb.ToString()).Replace("{DB_ERR}", "")); //db error
-				    sw.Close();
+				    using (StreamWriter sw = new StreamWriter(strFilePath))
+                        sw.Write((sb.ToString()).Replace("{DB_ERR}", "")); //db error
 
 				    try
 				    {

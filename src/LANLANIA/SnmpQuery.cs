@@ -352,9 +352,10 @@ namespace LANLANIA
                         if (maxRepetitions >= 1)
                         {
                             // Resuming from the last received OID avoids fetching rows already
-                            // accumulated; if nothing arrived, the retry restarts from the same
-                            // start OID.
-                            if (result.Count > 0)
+                            // accumulated; if nothing arrived, or the walk keeps within the subtree
+                            // of its start OID, the retry restarts from that OID, and the rows
+                            // fetched again are merged by OID.
+                            if (result.Count > 0 && mode != WalkMode.WithinSubtree)
                             {
                                 sOidStart = result[result.Count - 1].Id.ToString();
                             }

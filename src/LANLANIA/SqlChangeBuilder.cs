@@ -351,12 +351,12 @@ namespace LANLANIA
               SQLObject   tmpobj1 = null;
               if (line1 != null)
               {
-                // Here every non-Unicode encoding is counted as UTF-8, unlike the first-pair step,
-                // which counts other encodings one byte per char.
+                // Every non-Unicode line is counted in the reader's own encoding: UTF-8 as in the
+                // first-pair step, and a single-byte code page one byte per char.
                 if (f1.CurrentEncoding == Encoding.Unicode)
                   pos_1 += (line1.Length + 2) * 2;
                 else
-                  pos_1 += utf8.GetByteCount(line1) + 2; // 2 is for CRLF
+                  pos_1 += f1.CurrentEncoding.GetByteCount(line1) + 2; // 2 is for CRLF
                 tmpobj1 = new SQLObject(line1);
               }
 
@@ -366,7 +366,7 @@ namespace LANLANIA
                 if (f2.CurrentEncoding == Encoding.Unicode)
                   pos_2 += (line2.Length + 2) * 2;
                 else
-                  pos_2 += utf8.GetByteCount(line2) + 2; // 2 is for CRLF
+                  pos_2 += f2.CurrentEncoding.GetByteCount(line2) + 2; // 2 is for CRLF
                 tmpobj2 = new SQLObject(line2);
               }
               if (tmpobj1 != null)
@@ -535,19 +535,26 @@ namespace LANLANIA
       {
         file = new StreamReader(objectfilename, Encoding.Default);
         string line;
-        do
+        try
         {
-          line = file.ReadLine();
-          if (!string.IsNullOrEmpty(line) 
-              && !line.StartsWith("#"))
+          do
           {
-            // Each line has the form key=readable name; a line without "=" makes Substring throw.
-            m_PropsMap[line.Substring(0, line.IndexOf("=")).Trim()] =
-              line.Substring(line.IndexOf("=") + 1).Trim();
+            line = file.ReadLine();
+            if (!string.IsNullOrEmpty(line) 
+                && !line.StartsWith("#"))
+            {
+              // Each line has the form key=readable name; a line without "=" makes Substring
+              // throw, and the reader is still closed.
+              m_PropsMap[line.Substring(0, line.IndexOf("=")).Trim()] =
+                line.Substring(line.IndexOf("=") + 1).Trim();
+            }
           }
+          while (!file.EndOfStream);
         }
-        while (!file.EndOfStream);
-        file.Close();
+        finally
+        {
+          file.Close();
+        }
       }
 
       m_OmitPaths = new Hashtable();

@@ -181,11 +181,12 @@ namespace LANLANIA
                 _reportBodyFooter = new System.Text.StringBuilder();
                 _reportBodyColumnNames = new System.Text.StringBuilder();
 
-                // Unresolved error
+                // Unresolved error: recorded, so the header does not report success
                 if (reportErrors.Count == 0)
                 {
                     string sError = string.Format(LANLANIA.Properties.Resources.STR_ERR_REPORT_GENERATING, ex.Message);
                     Trace.TraceError(sError);
+                    reportErrors.Add(sError);
                 }
                 // A cancel is recognized by comparing the message text to sTaskCanceled, so
                 // changing that string changes how a cancel is logged.

@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using Xunit;
 
 namespace LANLANIA.Tests
@@ -105,6 +108,33 @@ namespace LANLANIA.Tests
         }
 
         [Fact]
+        public void TestBenchCheckerFindsEveryDefinitionBesideCommentsAndStrings()
+        {
+            // The header is split over two lines; a quote stands in a comment, and a comment
+            // marker in a string that goes on to the next line.
+            string file = Path.Combine(Path.GetTempPath(), "CHECK-MIB-" + Guid.NewGuid().ToString("N") + ".mib");
+            File.WriteAllText(file, "CHECK-MIB DEFINITIONS\n    ::= BEGIN\nIMPORTS OBJECT-TYPE, mib-2 FROM SNMPv2-SMI;\n" +
+                "checkRoot OBJECT IDENTIFIER ::= { mib-2 4242 }  -- a 19\" rack\n" +
+                "checkName OBJECT-TYPE\n    SYNTAX OCTET STRING MAX-ACCESS read-only STATUS current\n    DESCRIPTION \"Name -- of the\n    rack.\"\n    ::= { checkRoot 1 }\n" +
+                "checkPlace OBJECT-TYPE\n    SYNTAX OCTET STRING MAX-ACCESS read-only STATUS current DESCRIPTION \"Place.\"\n    ::= { checkRoot 2 }\nEND\n");
+            try
+            {
+                using (var bench = new frmTest())
+                {
+                    ((ListBox)bench.Controls.Find("listBox2", true)[0]).Items.Add(file);
+                    typeof(frmTest).GetMethod("btnSharpSnmpLibParseChecker_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(bench, new object[] { null, null });
+
+                    Assert.Contains("OK.", ((ListBox)bench.Controls.Find("listBox1", true)[0]).Items.Cast<object>().Select(i => i.ToString()));
+                }
+                Assert.StartsWith("CHECK-MIB:", MibLoader.path_oids_checker[file]["checkPlace"]);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
         public void OmitOidsLeaveOutTheNamedOids()
         {
             ti.omitOidsReport["devName"] = 1;
@@ -122,7 +152,9 @@ namespace LANLANIA.Tests
             Assert.True(Omission.OmitProp_Report(Device + ".0", omit));
             Assert.True(Omission.OmitProp_Report(Device + ".2.1.3.7", omit));
             Assert.False(Omission.OmitProp_Report(Device + ".2.1.3.8", omit));
-            Assert.Contains("TEST-BROKEN-MIB", Assert.Single(errors));   // the loader's errors reach the report
+            Assert.Equal(2, errors.Count);
+            Assert.Equal(string.Format(LANLANIA.Properties.Resources.STR_SNAP_ERR_OID_LIST_CREATING, "noSuchName", "noSuchName.0"), errors[0]);
+            Assert.Contains("TEST-BROKEN-MIB", errors[1]);   // the loader's errors reach the report
         }
 
         [Fact]

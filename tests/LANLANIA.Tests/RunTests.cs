@@ -166,6 +166,17 @@ END
         }
 
         [Fact]
+        public void ReportThatFailsIsNotShownAsSuccess()
+        {
+            var report = new ReportPuzzle("", Path.Combine(dir, "2024-01-09_00-00-00.dmp"));   // no such dump
+
+            report.CreateReport();
+
+            Assert.NotEmpty(report.reportErrors);
+            Assert.DoesNotContain(string.Format(Resources.STR_MAIL_BODY_SUCCESS, Program.productname), report.reportHeader);
+        }
+
+        [Fact]
         public void ViewerReportRunsThroughTheProgressWindowAndItsCancel()
         {
             WriteDumps(out string prev, out string cur);

@@ -52,14 +52,26 @@ namespace LANLANIA.Tests
         [Fact]
         public void TestBenchPingsTheSubnetInItsAddressBox()
         {
+            Assert.Contains("IPCount=2", PressBenchButton("btnTestPingSubnet_Click", "127.0.0.2", "30"));
+        }
+
+        [Fact]
+        public void TestBenchRangeOfASingleHostIsThatHost()
+        {
+            string[] lines = PressBenchButton("btnNetAddr_Click", "127.0.0.2", "32");
+            Assert.Contains("rangeIPFirst=127.0.0.2", lines);
+            Assert.Contains("rangeIPLast=127.0.0.2", lines);
+        }
+
+        // Fills the test bench's address and mask boxes, presses the button and returns its list.
+        private static string[] PressBenchButton(string handler, string ip, string mask)
+        {
             using (var bench = new frmTest())
             {
-                bench.Controls.Find("txtIP", true)[0].Text = "127.0.0.2";
-                bench.Controls.Find("txtMask", true)[0].Text = "30";
-                typeof(frmTest).GetMethod("btnTestPingSubnet_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(bench, new object[] { null, null });
-
-                ListBox list = (ListBox)bench.Controls.Find("listBox1", true)[0];
-                Assert.Contains("IPCount=2", list.Items.Cast<object>().Select(i => i.ToString()));
+                bench.Controls.Find("txtIP", true)[0].Text = ip;
+                bench.Controls.Find("txtMask", true)[0].Text = mask;
+                typeof(frmTest).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(bench, new object[] { null, null });
+                return ((ListBox)bench.Controls.Find("listBox1", true)[0]).Items.Cast<object>().Select(i => i.ToString()).ToArray();
             }
         }
     }
