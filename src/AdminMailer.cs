@@ -118,10 +118,12 @@ sealed public class AdminMailer
 				// Send Mail Message to SMTP Server
 				SendMessageToMailServer(oTaskInfo, oMSG);
 			} catch (System.Runtime.InteropServices.COMException smtpEx) {
+				oMSG.Dispose();
 				errorMessage = smtpEx.Message + (smtpEx.InnerException != null ? smtpEx.InnerException.Message : string.Empty);
 				CEventLog.GetInstance().LogEvent("LANLANIAMail", string.Format(AppResources.ResourceText103(), strTempSMTPAddr, errorMessage));
 				System.Diagnostics.Trace.TraceInformation(string.Format(AppResources.ResourceText103(), strTempSMTPAddr, errorMessage), "LANLANIAMail");
 			} catch (Exception ex) {
+				oMSG.Dispose();
 				errorMessage = ex.Message + (ex.InnerException != null ? ex.InnerException.Message : string.Empty);
 				CEventLog.GetInstance().LogEvent("LANLANIAMail", string.Format(AppResources.ResourceText103(), strTempSMTPAddr, errorMessage));
 				System.Diagnostics.Trace.TraceInformation(string.Format(AppResources.ResourceText103(), strTempSMTPAddr, errorMessage), "LANLANIAMail");

@@ -64,8 +64,8 @@ public sealed partial class AgentEditorForm : Form
         else
         {
             item = listViewConnections.Items[_selectedIndex];
-            // newOption is the same object as this item's Tag, so UpdateItemFromUI writes straight
-            // onto the listed option.
+            // newOption is the same object as this item's Tag; btnOK_Click fills a copy and puts it
+            // in the item only once ValidateUpdateOption accepts it.
             newOption = (NetworkAgentOption)item.Tag;
 
             txtToIpPart.Enabled = !_IsIpRangeDefined;
@@ -127,7 +127,8 @@ public sealed partial class AgentEditorForm : Form
     private void btnOK_Click(object sender, EventArgs e)
     {
         bool bClose = true;
-        if (!UpdateItemFromUI(newOption))
+        NetworkAgentOption option = mode == EditMode.EditItem ? new NetworkAgentOption(newOption) : newOption;
+        if (!UpdateItemFromUI(option))
         {
             bClose = false;
         }
@@ -144,7 +145,7 @@ public sealed partial class AgentEditorForm : Form
         }
         else if (mode == EditMode.EditItem)
         {
-            if (!parentSettingsForm.ValidateUpdateOption(newOption.ip, _selectedIndex))
+            if (!parentSettingsForm.ValidateUpdateOption(option.ip, _selectedIndex))
             {
                 bClose = false;
             }
@@ -152,6 +153,7 @@ public sealed partial class AgentEditorForm : Form
             {
                 ListViewItem item = listViewConnections.Items[_selectedIndex];
 
+                item.Tag = newOption = option;
                 item.Text = newOption.ip;
                 // Sub-item 1 holds the port and 2 the version; AddConnectionToList must add them
                 // in this same order.
@@ -427,7 +429,7 @@ public sealed partial class AgentEditorForm : Form
         {
             // Only a dotted address is combined with the end octet; a host name without a dot is
             // passed on unchanged.
-            ipHost = ipHost + "." + ipHost.Remove(ipHost.LastIndexOf('.')) + "." + txtToIpPart.Text;
+            ipHost = ipHost + " - " + ipHost.Remove(ipHost.LastIndexOf('.')) + "." + txtToIpPart.Text;
         }
 
         var ipType = NetworkValidator.ValidateVersionRange(ipHost);
@@ -464,7 +466,7 @@ public sealed partial class AgentEditorForm : Form
                 {
                     string[] asSegments = ipHost.Split(new char[] { '-', ' ' }, StringSplitOptions.RemoveEmptyEntries);
 
-                    ipHost = asSegments[1] + "." + asSegments[0];
+                    ipHost = asSegments[1] + " - " + asSegments[0];
                 }
             }
 

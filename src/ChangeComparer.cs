@@ -184,7 +184,7 @@ internal sealed class ChangeComparer {
                         if ( oldReader.CurrentEncoding == Encoding.Unicode ) {
                            oldOffset += ( oldLine.Length + 2 ) * 2;
                         } else {
-                           oldOffset += utf8.GetByteCount( oldLine ) + 2;
+                           oldOffset += oldReader.CurrentEncoding.GetByteCount( oldLine ) + 2;
                         }
                         nextOldSpec = new ObjectSpec( oldLine );
                      }
@@ -193,7 +193,7 @@ internal sealed class ChangeComparer {
                         if ( newReader.CurrentEncoding == Encoding.Unicode ) {
                            newOffset += ( newLine.Length + 2 ) * 2;
                         } else {
-                           newOffset += utf8.GetByteCount( newLine ) + 2;
+                           newOffset += newReader.CurrentEncoding.GetByteCount( newLine ) + 2;
                         }
                         nextNewSpec = new ObjectSpec( newLine );
                      }
@@ -338,17 +338,20 @@ internal sealed class ChangeComparer {
       if ( File.Exists( path ) ) {
          reader = new StreamReader( path, Encoding.Default );
          string line;
-         do {
-            line = reader.ReadLine();
-            if ( !string.IsNullOrEmpty( line ) && !line.StartsWith( ResourceStrings.ResolveString( 429115702 ) ) ) {
-               // Each line must contain the separator. The key is the trimmed text before its
-               // first occurrence, and the value is everything after that one character. A line
-               // without the separator makes Substring throw, and the exception leaves
-               // ProcessReport. A repeated key keeps the last value.
-               this.displayNames[ line.Substring( 0, line.IndexOf( ResourceStrings.ResolveString( 429123098 ) ) ).Trim() ] = line.Substring( line.IndexOf( ResourceStrings.ResolveString( 429123098 ) ) + 1 ).Trim();
-            }
-         } while ( !reader.EndOfStream );
-         reader.Close();
+         try {
+            do {
+               line = reader.ReadLine();
+               if ( !string.IsNullOrEmpty( line ) && !line.StartsWith( ResourceStrings.ResolveString( 429115702 ) ) ) {
+                  // Each line must contain the separator. The key is the trimmed text before its
+                  // first occurrence, and the value is everything after that one character. A line
+                  // without the separator makes Substring throw, and the exception leaves
+                  // ProcessReport once the reader is closed. A repeated key keeps the last value.
+                  this.displayNames[ line.Substring( 0, line.IndexOf( ResourceStrings.ResolveString( 429123098 ) ) ).Trim() ] = line.Substring( line.IndexOf( ResourceStrings.ResolveString( 429123098 ) ) + 1 ).Trim();
+               }
+            } while ( !reader.EndOfStream );
+         } finally {
+            reader.Close();
+         }
       }
       this.excludedPaths = new Hashtable();
       path = Process.GetCurrentProcess().MainModule.FileName;

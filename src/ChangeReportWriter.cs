@@ -645,14 +645,14 @@ internal sealed class ChangeReportWriter
         if (IsPerRunCounting())
         {
             TotalAdded      += GetSnapshot().FirstTally;
-            TotalModified   += GetSnapshot().SecondTally;
-            TotalDeleted    += GetSnapshot().ThirdTally;
+            TotalModified   += GetSnapshot().ThirdTally;
+            TotalDeleted    += GetSnapshot().SecondTally;
         }
         else
         {
             string added    = GetSnapshot().FirstTally.ToString();
-            string modified = GetSnapshot().SecondTally.ToString();
-            string deleted  = GetSnapshot().ThirdTally.ToString();
+            string modified = GetSnapshot().ThirdTally.ToString();
+            string deleted  = GetSnapshot().SecondTally.ToString();
             sb_Totals.Append(string.Concat(new string[] {
                 ResourceStrings.ResolveString(429109211), added,
                 ResourceStrings.ResolveString(429108935), modified,

@@ -268,7 +268,7 @@ internal sealed class HistoryCleanupTask
                 }
 
                 if (String.IsNullOrEmpty(_taskinfo.strErrorGP)) {
-                    CTaskInfo.strError = ResourceStrings.ResolveString(429120253) + AppResources.ResourceText031() + ex.Message;
+                    _taskinfo.strErrorGP = ResourceStrings.ResolveString(429120253) + AppResources.ResourceText031() + ex.Message;
                     Trace.TraceError(CTaskInfo.strError);
                     CEventLog.GetInstance().LogEvent(ResourceStrings.ResolveString(429120487), _taskinfo.strErrorGP);
                 }

@@ -148,12 +148,15 @@ internal sealed class HostScanner
     {
         try
         {
-            completedCount = completedCount + 1;
+            Interlocked.Increment(ref completedCount);
             if (e.Reply.Status == IPStatus.Success)
             {
                 // The value is only a marker. A repeated reply from one address keeps a single
                 // entry.
-                results[e.Reply.Address.ToString()] = 0;
+                lock (results)
+                {
+                    results[e.Reply.Address.ToString()] = 0;
+                }
             }
         }
         catch (Exception ex)
@@ -184,7 +187,6 @@ internal sealed class HostScanner
             int pingTimeout = 1000;
             reply = ping.Send(host, pingTimeout, buffer);
             status = reply.Status;
-            ((IDisposable)ping).Dispose();
         }
         catch (Exception ex)
         {
@@ -198,6 +200,10 @@ internal sealed class HostScanner
                     Trace.TraceError(reply.Options.ToString());
                 }
             }
+        }
+        finally
+        {
+            ((IDisposable)ping).Dispose();
         }
         return status;
     }

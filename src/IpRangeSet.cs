@@ -109,7 +109,7 @@ internal sealed partial class IpRangeSet
             }
         }
 
-        // Each exception cuts into every inclusion that wholly contains it, for example 5-10 minus
+        // Each exception cuts into every inclusion that it overlaps, for example 5-10 minus
         // 7-8 leaves 5-6 and 9-10. Pieces are appended at the end, so walking inclusions backwards
         // never revisits them in the same pass. Range order then no longer follows the input.
         for (iii = arrExcAddressFrom.Count - 1; iii >= 0; iii--)
@@ -126,7 +126,7 @@ internal sealed partial class IpRangeSet
                 uint t1 = arrAddressFrom[ix];
                 uint t2 = arrAddressTo[ix];
 
-                if (iTempFrom < t1 || iTempTo > t2) continue;
+                if (iTempTo < t1 || iTempFrom > t2) continue;
 
                 arrAddressFrom.RemoveAt(ix);
                 arrAddressTo.RemoveAt(ix);

@@ -287,6 +287,7 @@ public sealed class MibImportForm : Form
                 lastFolder = selectedPath;
             }
         }
+        folderBrowserDialog.Dispose();
         return files;
     }
 
@@ -385,8 +386,8 @@ public sealed class MibImportForm : Form
                             }
                         }
                         sourceInfo.CopyTo(targetFile, true);
+                        knownFiles[sourceInfo.Name.ToLower() + "-" + sourceInfo.Length.ToString()] = 1;
                         sourceInfo = null;
-                        knownFiles[Path.GetFileName(targetFile).ToLower()] = 1;
                         successCount++;
                         ShowProgress(successCount, failedCount, 50);
                         Thread.Sleep(1);
@@ -458,6 +459,7 @@ public sealed class MibImportForm : Form
                 lastFolder = Path.GetDirectoryName(files[0]);
             }
         }
+        openFileDialog.Dispose();
         return files;
     }
 
@@ -532,10 +534,10 @@ public sealed class MibImportForm : Form
 
     private void StartMinimized(string path)
     {
+        Process process = new Process();
         try
         {
             SuspendLayout();
-            Process process = new Process();
             ProcessStartInfo processStartInfo = new ProcessStartInfo(path);
             process.StartInfo = processStartInfo;
             processStartInfo.WindowStyle = ProcessWindowStyle.Minimized;
@@ -551,8 +553,13 @@ public sealed class MibImportForm : Form
         }
         catch (Exception ex)
         {
+            ResumeLayout();
             Trace.TraceInformation(ex.Message);
             AgentStore.ShowMessage("Warning:not installed " + AppConfig.BackupFolder);
+        }
+        finally
+        {
+            process.Dispose();
         }
     }
 

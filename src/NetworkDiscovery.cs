@@ -52,13 +52,28 @@ internal sealed class NetworkDiscovery
             System.Diagnostics.Trace.TraceInformation(ResourceStrings.ResolveString(429108075) + ranges.TotalCount);
             tracker = new ChangeTracker();
             progress = progress + ResourceStrings.ResolveString(429108048);
-            loader = new System.Threading.Thread(new System.Threading.ParameterizedThreadStart(tracker.LoadChanges));
+            Exception loadError = null;
+            loader = new System.Threading.Thread(delegate (object state)
+            {
+                try
+                {
+                    tracker.LoadChanges(state);
+                }
+                catch (Exception loadEx)
+                {
+                    loadError = loadEx;
+                }
+            });
             loader.Start(ranges);
             // Join blocks until LoadChanges returns, so ResultsByName is complete before it is
-            // read below. An exception thrown inside LoadChanges is raised on that thread and is
-            // not caught by the catch block of this method.
+            // read below. An exception thrown inside LoadChanges is kept on that thread and raised
+            // again here, so the catch block of this method turns it into a DiscoveryException.
             loader.Join();
             loader = null;
+            if (loadError != null)
+            {
+                throw loadError;
+            }
             progress = progress + ResourceStrings.ResolveString(429108058);
             System.Diagnostics.Trace.TraceInformation(ResourceStrings.ResolveString(429108012) + tracker.ResultsByName.Count);
             agentsByEndpoint = new Dictionary<string, NetworkAgentOption>();

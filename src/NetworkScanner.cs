@@ -331,6 +331,7 @@ internal sealed class NetworkScanner
                     }
                 }
                 processNT.WaitForExit();
+                processNT.Close();
                 macAddress = macAddress.Trim();
             }
         }

@@ -148,6 +148,7 @@ internal sealed class MibLoader
         ImportedModules.Clear();
         OidByObjectName.Clear();
         ObjectNameByOid.Clear();
+        ModuleMessages.Clear();
     }
 
     private void LoadModules()
@@ -247,6 +248,10 @@ internal sealed class MibLoader
                             {
                                 flag = true;
                                 existing.EntityAdd(entity);
+                            }
+                            else if (((string)hashtable[entity.Name]) != entity.Parent)
+                            {
+                                flag = true;
                             }
                         }
                         if (flag)

@@ -377,7 +377,8 @@ internal sealed class ObjectSpec
 				continue;
 			}
 			AttributeEntry otherEntry = (AttributeEntry)other.Attributes[entry.kp];
-			// This mutates other's entry, so differences only in excluded keys do not reach kt.
+			// This mutates both entries, so differences only in excluded keys do not reach kt.
+			RemoveExcludedEntries(ref entry, ObjectType);
 			RemoveExcludedEntries(ref otherEntry, ObjectType);
 			bool flag2 = false;
 			string text = string.Empty;

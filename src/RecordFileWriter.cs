@@ -105,6 +105,8 @@ internal sealed class RecordFileWriter
             string message = ResourceStrings.ResolveString(429113658) + exception.Message;
             this.logWriter.WriteLine(DateTime.Now.ToString() + ResourceStrings.ResolveString(429116398) + message);
             Trace.TraceInformation(message + exception.StackTrace);
+            reader.Close();
+            writer.Close();
         }
         Trace.TraceInformation(ResourceStrings.ResolveString(429113569) + DateTime.Now.ToLongTimeString());
     }

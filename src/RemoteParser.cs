@@ -210,11 +210,10 @@ internal sealed class SettingsParser
                             {
                                 bInEntry = false;
                                 // The check looks at the line before the terminator line, and
-                                // ParseMibOIDLine receives the terminator line itself rather than
-                                // strEntryLine.
+                                // ParseMibOIDLine receives strEntryLine, as on the one-line path.
                                 if (strPrevLine.Contains(ResourceStrings.ResolveString(429118155)))
                                 {
-                                    ParseMibOIDLine(strLine);
+                                    ParseMibOIDLine(strEntryLine);
                                 }
                                 else
                                 {

@@ -667,6 +667,7 @@ internal sealed class SnmpBrowserForm : System.Windows.Forms.Form
 			// Only the first file's folder is remembered, and only after OK.
 			iniDirectory = Path.GetDirectoryName(niaFilesToLoad[0]);
 		}
+		openFileDialog1.Dispose();
 		return niaFilesToLoad;
 	}
 
@@ -675,8 +676,7 @@ internal sealed class SnmpBrowserForm : System.Windows.Forms.Form
 		List<string> mibFilesToLoad3 = new List<string>(1);
 		foreach (string file in listBoxMibFiles.Items)
 		{
-			// Paths that do not exist are dropped here. This also filters out any non-path lines
-			// that other handlers added to this list.
+			// Paths that do not exist are dropped here.
 			if (File.Exists(file))
 			{
 				mibFilesToLoad3.Add(file);
@@ -736,12 +736,11 @@ internal sealed class SnmpBrowserForm : System.Windows.Forms.Form
 				}
 				if (!found)
 				{
-					// Mismatches go into the MIB file list, not the status list. They then also
-					// reach GetListedMibFiles.
-					listBoxMibFiles.Items.Add(entity1.ModuleName + ResourceStrings.ResolveString(429122768) + entity1.Name + ResourceStrings.ResolveString(429123098) + entity1.Parent + ResourceStrings.ResolveString(429122777) + entity1.Value);
+					// Mismatches go into the status list, so the MIB file list keeps only files.
+					listBoxStatus.Items.Add(entity1.ModuleName + ResourceStrings.ResolveString(429122768) + entity1.Name + ResourceStrings.ResolveString(429123098) + entity1.Parent + ResourceStrings.ResolveString(429122777) + entity1.Value);
 				}
 			}
-			listBoxMibFiles.Items.Add(ResourceStrings.ResolveString(429122844));
+			listBoxStatus.Items.Add(ResourceStrings.ResolveString(429122844));
 
 			foreach (IEntity objType1 in module1.Objects)
 			{
@@ -756,7 +755,7 @@ internal sealed class SnmpBrowserForm : System.Windows.Forms.Form
 				}
 				if (!found)
 				{
-					listBoxMibFiles.Items.Add(objType1.ModuleName + ResourceStrings.ResolveString(429122768) + objType1.Name + ResourceStrings.ResolveString(429123098) + objType1.Parent + ResourceStrings.ResolveString(429122777) + objType1.Value);
+					listBoxStatus.Items.Add(objType1.ModuleName + ResourceStrings.ResolveString(429122768) + objType1.Name + ResourceStrings.ResolveString(429123098) + objType1.Parent + ResourceStrings.ResolveString(429122777) + objType1.Value);
 				}
 			}
 		}
@@ -781,12 +780,14 @@ internal sealed class SnmpBrowserForm : System.Windows.Forms.Form
 		MainWindow window = new MainWindow(AppLauncher.TaskInfo);
 		// ShowDialog with this as owner blocks this form until the window is closed.
 		window.ShowDialog(this);
+		window.Dispose();
 	}
 
 	void btn_agentstoreClick(object sender, EventArgs e)
 	{
 		AgentStore store = new AgentStore();
 		store.ShowDialog(this);
+		store.Dispose();
 	}
 
 	void btn_validatesubnetClick(object sender, EventArgs e)
@@ -1256,11 +1257,10 @@ internal sealed class SnmpBrowserForm : System.Windows.Forms.Form
 
 			if (myAgent.version != SNMPVersion.V3)
 			{
-				// Under GetBulk rules, non-repeaters is capped at the number of bindings. With one
-				// binding and 10 non-repeaters, that binding gets a single successor, and
-				// max-repetitions does not apply.
+				// With no non-repeaters, the one binding is repeated up to max-repetitions times, so
+				// the subtree is fetched in bulk.
 				messageMaxRepetitions = 1000;
-				messageNonRepeaters = 10;
+				messageNonRepeaters = 0;
 				vcode = SnmpWalker.ToVersionCode(myAgent.version);
 
 				GetBulkRequestMessage message = new GetBulkRequestMessage(0, vcode, new OctetString(myAgent.communityRead), messageNonRepeaters, messageMaxRepetitions, myVariable);

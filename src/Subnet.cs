@@ -37,9 +37,8 @@ internal sealed class Subnet
         {
             if (!int.TryParse(arr[1], out iBits)) //если нельзя перевести значение маски к int то такую маску использовать нельзя
             {
-                // After a failed TryParse, iBits is 0, so the message shows 0 rather than the text
-                // given.
-                throw new System.ArgumentException(ResourceStrings.ResolveString(429099684) + iBits);//выкинуть исключения
+                // The message shows the text given, since a failed TryParse leaves iBits at 0.
+                throw new System.ArgumentException(ResourceStrings.ResolveString(429099684) + arr[1]);//выкинуть исключения
             }
         }
         else
