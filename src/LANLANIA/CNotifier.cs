@@ -101,13 +101,13 @@ namespace LANLANIA
             string report = "";
 
             StringBuilder bodyString = new StringBuilder();
-            int newVersion = 0;
+            int importance = 0;
             string header = "";
             StringBuilder errors = new StringBuilder();
             ReportPuzzle.InitAccumulateSummary();
 
             int countTotal = 0;
-            int countFirstRun = 0;
+            int countWithChanges = 0;
             int countFirstRunWarn = 0;
             int countFirstRunSuccess = 0;
             string firstRunBodyHeader = "";
@@ -152,35 +152,35 @@ namespace LANLANIA
                     int importantChanges = 30;
                     int importantSuccess = 20;
                     int importantWarnFirstRun = 70;
-                    if (rc.isAttach && newVersion < importantError)
+                    if (rc.isAttach && importance < importantError)
                     {
                         header = rc.reportHeader;
-                        newVersion = importantError;
+                        importance = importantError;
                     }
-                    else if (rc.reportErrors.Count > 0 && newVersion < importantWarning)
+                    else if (rc.reportErrors.Count > 0 && importance < importantWarning)
                     {
                         header = rc.reportHeader;
-                        newVersion = importantWarning;
+                        importance = importantWarning;
                     }
-                    else if (!rc.isNoChanges && newVersion < importantChanges)
+                    else if (!rc.isNoChanges && importance < importantChanges)
                     {
                         header = rc.reportHeader;
-                        newVersion = importantChanges;
+                        importance = importantChanges;
                     }
-                    else if (rc.resultFirstRun == ReportFirstRunResult.Warnings && newVersion < importantWarnFirstRun)
+                    else if (rc.resultFirstRun == ReportFirstRunResult.Warnings && importance < importantWarnFirstRun)
                     {
                         header = rc.reportHeader;
-                        newVersion = importantWarnFirstRun;
+                        importance = importantWarnFirstRun;
                     }
-                    else if (rc.resultFirstRun == ReportFirstRunResult.Success && newVersion < importantSuccess)
+                    else if (rc.resultFirstRun == ReportFirstRunResult.Success && importance < importantSuccess)
                     {
                         header = rc.reportHeader;
-                        newVersion = importantSuccess;
+                        importance = importantSuccess;
                     }
-                    else if (newVersion < 1)
+                    else if (importance < 1)
                     {
                         header = rc.reportHeader;
-                        newVersion = 1;         // nothing changed
+                        importance = 1;         // nothing changed
                     }
 
                     if (rc.reportErrors.Count > 0)
@@ -196,8 +196,8 @@ namespace LANLANIA
                     // before the first of them.
                     if (!rc.isNoChanges)
                     {
-                        countFirstRun++;
-                        if (countFirstRun == 1)
+                        countWithChanges++;
+                        if (countWithChanges == 1)
                         {
                             bodyString.Append(rc.reportBodyHeader);
                             bodyString.Append(rc.reportBodyColumnNames);
@@ -208,10 +208,6 @@ namespace LANLANIA
                     {
                         if (rc.resultFirstRun != ReportFirstRunResult.None)
                         {
-                            // The counters here are swapped relative to the result names: a
-                            // Success result increments countFirstRunWarn, and other results
-                            // increment countFirstRunSuccess. The header-capture conditions follow
-                            // those same counters.
                             if (rc.resultFirstRun == ReportFirstRunResult.Success)
                             {
                                 if (countFirstRunSuccess == 0 && countFirstRunWarn == 0)
@@ -219,16 +215,16 @@ namespace LANLANIA
                                     firstRunBodyHeader = rc.reportBodyHeader;
                                     firstRunBodyHeader2Alt = rc.reportBodyHeaderAlternate;
                                 }
-                                countFirstRunWarn++;
+                                countFirstRunSuccess++;
                             }
                             else
                             {
-                                if (countFirstRunSuccess == 0)
+                                if (countFirstRunWarn == 0)
                                 {
                                     firstRunBodyHeader = rc.reportBodyHeader;
                                     firstRunBodyHeader2Alt = rc.reportBodyHeaderAlternate;
                                 }
-                                countFirstRunSuccess++;
+                                countFirstRunWarn++;
                             }
                         }
                         else
@@ -242,7 +238,7 @@ namespace LANLANIA
                     // throws before reaching here, no footer is added.
                     if (i == snap.lstPathDumps.Count - 1)
                     {
-                        if (countFirstRun > 0)
+                        if (countWithChanges > 0)
                         {
                             bodyString.Append(rc.reportBodyFooter);
                             rc.SetReportAccumulateSummary();
@@ -259,7 +255,7 @@ namespace LANLANIA
                         }
                         // The no-changes text is added only when no dump changed and not all of
                         // them were first runs.
-                        if (countFirstRun == 0 && !String.IsNullOrEmpty(checkTypeHeader))
+                        if (countWithChanges == 0 && !String.IsNullOrEmpty(checkTypeHeader))
                         {
                             if(countFirstRunSuccess + countFirstRunWarn != countTotal)
                                 errors.Append((errors.Length == 0 ? "" : "<br>") + checkTypeHeader);

@@ -10,9 +10,7 @@ internal sealed class DetailChangeCompare : IComparer
 		// Both arguments must be SQLChangeDetails or the cast throws. A null display name on the
 		// first throws, while a null second one sorts before any string. The comparison is
 		// culture-sensitive.
-		int num = ((SQLChangeDetails)obj).strPropName.CompareTo (((SQLChangeDetails)obj2).strPropName);
-		int result = num;
-		return result;
+		return ((SQLChangeDetails)obj).strPropName.CompareTo (((SQLChangeDetails)obj2).strPropName);
 	}
 }
 }

@@ -151,7 +151,7 @@ namespace LANLANIA
                                 CheckingDefinitions = false;
 
                                 if (mod == "DEFINITIONS")
-                                    GetModNamme(currentLine);
+                                    GetModName(currentLine);
                                 else
                                     FillDicPathObjChecker(currentLine, num_line);
                             }
@@ -167,7 +167,7 @@ namespace LANLANIA
                                 {
                                     CheckingDefinitions = false;
                                     if (prevLine.Contains("DEFINITIONS"))
-                                        GetModNamme(currentLine);
+                                        GetModName(currentLine);
                                     else
                                         FillDicPathObjChecker(currentLine, num_line);
                                 }
@@ -257,7 +257,7 @@ namespace LANLANIA
             }    
         }
 
-        private static void GetModNamme(string line)
+        private static void GetModName(string line)
         {
             string[] words = line.Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
             // The module name is the first word of the "X DEFINITIONS ::= BEGIN" line. An empty

@@ -26,7 +26,7 @@ namespace LANLANIA
         /// Match returns the OIDs that are found in the list. NoMatch returns the ones that are
         /// not.
         /// </summary>
-        enum KindOfMathing { Match, NoMatch }
+        enum KindOfMatching { Match, NoMatch }
 
         /// <summary>
         /// Parameterized Constructor
@@ -73,9 +73,8 @@ namespace LANLANIA
                 //Getting Interfaces from devices
                 foreach (NetworkAgentOption opt in inDevOptions)
                 {
-                    net_opt = opt as NetworkAgentOption;
                     threads.Add(new Thread(new ParameterizedThreadStart(GetRequiredDataDevice)));
-                    threads[threads.Count - 1].Start(new RequiredDataDeviceThreadParams(net_opt, usedIPs, localDevices));
+                    threads[threads.Count - 1].Start(new RequiredDataDeviceThreadParams(opt, usedIPs, localDevices));
                 }
 
                 i = 0;
@@ -98,8 +97,8 @@ namespace LANLANIA
                 threads = new List<Thread>();
                 foreach (KeyValuePair<NetworkAgentOption, NetworkDevice> pairOptDev in localDevices)
                 {
-                    net_opt = pairOptDev.Key as NetworkAgentOption;
-                    dev = pairOptDev.Value as NetworkDevice;
+                    net_opt = pairOptDev.Key;
+                    dev = pairOptDev.Value;
                     //Avoid re-scaning a known interface
                     if (!usedIPs.ContainsKey(dev.IPsToString())) continue;
                     usedIPs.Remove(dev.IPsToString());
@@ -138,7 +137,7 @@ namespace LANLANIA
                         {
                             // The removals are gathered first and applied afterwards, because
                             // removing from dev.parameters while enumerating its keys would throw.
-                            List<string> wrongOids = GetListFavoritOids(dev.parameters, oidsCollect, KindOfMathing.NoMatch);
+                            List<string> wrongOids = GetListFavoritOids(dev.parameters, oidsCollect, KindOfMatching.NoMatch);
                             foreach (string oid in wrongOids)
                                 dev.parameters.Remove(oid);
                         }
@@ -149,7 +148,7 @@ namespace LANLANIA
                         if (dev.supportedSnmp != SNMPVersion.UnsupportedDevice &&
                             dev.supportedSnmp != SNMPVersion.Unknown)
                         {
-                            List<string> wrongOids = GetListFavoritOids(dev.parameters, oidsNoCollect, KindOfMathing.Match);
+                            List<string> wrongOids = GetListFavoritOids(dev.parameters, oidsNoCollect, KindOfMatching.Match);
                             foreach (string oid in wrongOids)
                                 dev.parameters.Remove(oid);
                         }
@@ -173,20 +172,19 @@ namespace LANLANIA
         /// <param name="matchOids"></param>
         /// <param name="Match"></param>
         /// <returns></returns>
-        private List<string> GetListFavoritOids(Dictionary<string, NetworkDeviceParameter> devparams, Dictionary<string, bool> matchOids, KindOfMathing kindOfMathing)
+        private List<string> GetListFavoritOids(Dictionary<string, NetworkDeviceParameter> devparams, Dictionary<string, bool> matchOids, KindOfMatching kindOfMatching)
         {
             List<string> lstOids = new List<string>();
             bool match;
 
             foreach (string oid in devparams.Keys)
             {
-                match = false; //Turn off flag. Begin execution.
                 match = matchOids.ContainsKey(oid);
                 match = match || Omission.MaskedTailOrColumnIsFound(oid, matchOids);
 
-                if (kindOfMathing == KindOfMathing.Match && match) //If contains key
+                if (kindOfMatching == KindOfMatching.Match && match) //If contains key
                     lstOids.Add(oid);
-                else if (kindOfMathing == KindOfMathing.NoMatch && !match) //If doesn't contain key
+                else if (kindOfMatching == KindOfMatching.NoMatch && !match) //If doesn't contain key
                     lstOids.Add(oid);
             }
 
@@ -242,17 +240,11 @@ namespace LANLANIA
                 ExploreDevice(tParams.opt, tParams.dev);
             }
 
-            object locker;
             // devices is a plain Dictionary shared by all explore threads, so every write must
             // hold m_lock.
-            Monitor.Enter(locker = m_lock);
-            try
+            lock (m_lock)
             {
-                devices[tParams.dev.deviceID] = tParams.dev as NetworkDevice;
-            }
-            finally
-            {
-                Monitor.Exit(locker);
+                devices[tParams.dev.deviceID] = tParams.dev;
             }
         }
 
@@ -263,13 +255,9 @@ namespace LANLANIA
         private void GetRequiredDataDevice(object oParam)
         {
             RequiredDataDeviceThreadParams oDevListParam = oParam as RequiredDataDeviceThreadParams;
-            NetworkDevice tDev = new NetworkDevice();
+            NetworkDevice tDev = GetRequiredDataDevice(oDevListParam.opt);
 
-            tDev = GetRequiredDataDevice(oDevListParam.opt as NetworkAgentOption);
-
-            object locker;
-            Monitor.Enter(locker = m_lock);
-            try
+            lock (m_lock)
             {
                 // Both shared dictionaries are mutated under m_lock because many of these threads
                 // run at once.
@@ -277,17 +265,13 @@ namespace LANLANIA
                 {
                     //Obtiene los IP de los dispositivos
                     oDevListParam.usedIPs[tDev.IPsToString()] = 0;
-                    oDevListParam.localDevices[oDevListParam.opt as NetworkAgentOption] = tDev;
+                    oDevListParam.localDevices[oDevListParam.opt] = tDev;
                 }
                 else
                 {
                     if (oDevListParam.opt.ip != null)
                         oDevListParam.usedIPs[oDevListParam.opt.ip] = 0;
                 }
-            }
-            finally
-            {
-                Monitor.Exit(locker);
             }
         }
 

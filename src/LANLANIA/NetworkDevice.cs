@@ -57,13 +57,8 @@ namespace LANLANIA
 
         List<NetworkDeviceParameter> _parametersTemp = new List<NetworkDeviceParameter>();
 
-        /// <summary>
-        /// The local status is never shown, so the text always uses the Status field.
-        /// </summary>
         public override string ToString()
         {
-            string status = "";
-            if (status.Length == 0) status = "OK";
             return "Device ID: " + deviceID + ";   Status: " + Status + ";   IP: " + representingIP + " (" +
                 this.IPsToString() + ")";
         }

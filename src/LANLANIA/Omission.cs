@@ -245,7 +245,7 @@ namespace LANLANIA
             isOmitting = ElementIsInWildcards(search_string, htOmit);
             return isOmitting;
         }
-        internal static bool ShowNumerulOids_Report(string oidName, string numeric_oid)
+        internal static bool ShowOid_Report(string oidName, string numeric_oid)
         {
             // Returns true only when the name resolved. An OID that no MIB names keeps its numeric
             // text as display name, gives false, and is left out of the report.
@@ -333,8 +333,8 @@ namespace LANLANIA
                 // agents to contact.
                 lstData.Add(new IPRange.InputData(ip, IPRange.InclExcl.Exclude));
             }
-            IPRange iprOmitted = new IPRange(lstData);
-            return iprOmitted;
+            IPRange iprGather = new IPRange(lstData);
+            return iprGather;
         }
         internal static bool MaskedTailOrColumnIsFound(string oid, Dictionary<string, bool> matchOids)
         {

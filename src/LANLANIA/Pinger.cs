@@ -58,7 +58,7 @@ namespace LANLANIA
             }
             Trace.TraceInformation("sleep_start="+sleep_start+", sleep="+sleep);
             // Waits until the callbacks have been counted, so aliveIPs is filled before returning.
-            int losePacketCounter = PingWaiter();
+            PingWaiter();
         }
 
         private int PingWaiter()

@@ -88,7 +88,7 @@ namespace LANLANIA
             // A single get-next from ".1.3" is enough to see whether the agent answers with the
             // configured version and credentials.
             opt.OIDs.Add(new NetworkAgentOption.OID(".1.3", OIDAction.GetNext));
-            Dictionary<string, NetworkDeviceParameter> dogs = ExecQuery();
+            ExecQuery();
             string err_s = "";
             // Any recorded error, including one from an earlier query on this instance, marks the
             // device as unsupported; lstErrors is not cleared here.
@@ -260,9 +260,6 @@ namespace LANLANIA
             }
             else if (opt.version == SNMPVersion.V3)
             {
-                ObjectIdentifier startOid = new ObjectIdentifier(sOidStart);
-                IList<Variable> result = new List<Variable>();
-                int maxRepetitions = opt.maxRepetitions;
                 ProviderPair securityRecord;
                 ReportMessage report;
                 string user;
@@ -274,8 +271,8 @@ namespace LANLANIA
         }
         /// <summary>
         /// Collects walk results into accumulatedVars and, on a failed v2c/v3 bulk walk, retries
-        /// with half the repetitions from the last OID received. Example: 20 gives 10, then 5, 3
-        /// (2.5 rounds to even 2? no, Math.Round(2.5) is 2), then 1, then 0 stops.
+        /// with half the repetitions from the last OID received. Example: 20 gives 10, then 5, then
+        /// 2 (Math.Round(2.5) is 2), then 1, then 0 stops.
         /// </summary>
         void BulkAccum(NetworkAgentOption opt, string sOidStart, int maxRepetitions, WalkMode mode, ProviderPair record, ISnmpMessage report, IList<Variable> accumulatedVars)
         {
@@ -288,7 +285,6 @@ namespace LANLANIA
 
             VersionCode curVersion = ConvertLanlaniaSnmpVersionToSharpLib(opt.version);
             IPEndPoint endPoint = new IPEndPoint(IPAddress.Parse(opt.ip), opt.port);
-            int nonRepeaters = opt.nonRepeaters;
             ObjectIdentifier startOid = new ObjectIdentifier(sOidStart);
             IList<Variable> result = new List<Variable>();
             string user = null;
@@ -342,9 +338,8 @@ namespace LANLANIA
                     bool to_accum = GetAccumFlag(ex, accumulatedVars.Count);
                     if (to_accum)
                     {                        
-                        // Halving uses banker's rounding by default, so 5 becomes 3 but 3 becomes
-                        // 2 and 2.5 rounds to 2; any value of 1 or less drops to 0 and ends the
-                        // retries.
+                        // Halving uses banker's rounding by default, so 5 (2.5) becomes 2 and 3
+                        // (1.5) becomes 2; any value of 1 or less drops to 0 and ends the retries.
                         if (maxRepetitions > 1)
                             maxRepetitions = (int)Math.Round(((double)maxRepetitions) / 2, 0);
                         else

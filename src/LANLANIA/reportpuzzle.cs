@@ -369,7 +369,7 @@ namespace LANLANIA
                     // The detail is filtered by its MIB-translated name together with its raw OID.
                     // This needs mlMnemonic to be loaded before this method runs.
                     string translatedPropName = mlMnemonic.GetOidNameFromMib(strPropName);
-                    if (!Omission.ShowNumerulOids_Report(translatedPropName, strPropName) || Omission.OmitProp_Report(detail.strPropName, noRptOids))
+                    if (!Omission.ShowOid_Report(translatedPropName, strPropName) || Omission.OmitProp_Report(detail.strPropName, noRptOids))
                         elem.arrDetails.RemoveAt(i);
                 }
                 // An object marked Modified with no details left has nothing to show, so it is
