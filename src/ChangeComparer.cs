@@ -51,7 +51,7 @@ internal sealed class ChangeComparer {
             this.ProgressBar.min = 0;
             // The total line count is unknown, so the bar runs over a fixed 100000 steps. It
             // redraws every 1000 steps (max / 100) and wraps to zero when full.
-            this.ProgressBar.max = 0x186A0;
+            this.ProgressBar.max = 100000;
             if ( this.ProgressBar.max < 1 ) {
                this.ProgressBar.max = 1;
             }
@@ -62,8 +62,6 @@ internal sealed class ChangeComparer {
             }
          }
          while ( true ) {
-            long oldLineStart;
-            long newLineStart;
             if ( this.ProgressBar != null ) {
                this.CheckCancel( oldReader, newReader );
                if ( progressValue >= this.ProgressBar.max ) {
@@ -76,8 +74,8 @@ internal sealed class ChangeComparer {
                   Thread.Sleep( 1 );
                }
             }
-            oldLineStart = oldOffset;
-            newLineStart = newOffset;
+            long oldLineStart = oldOffset;
+            long newLineStart = newOffset;
             string oldLine = oldReader.ReadLine();
             string newLine = newReader.ReadLine();
             if ( oldLine == null && newLine == null ) {
@@ -234,45 +232,27 @@ internal sealed class ChangeComparer {
                   }
                   // Additions are listed before removals within one look-ahead block. Each item is
                   // added to the result before its details are filled.
-                  IEnumerator enumerator = addedSpecs.GetEnumerator();
-                  try {
-                     while ( enumerator.MoveNext() ) {
-                        ObjectSpec spec = ( ObjectSpec )enumerator.Current;
-                        LANLANIA.LANLANIAChangeElem item = new LANLANIA.LANLANIAChangeElem();
-                        item.ctChangeType = NetWrixLib.DataBase.ChangeType.Added;
-                        item.strObjectPath = spec.ObjectPath;
-                        item.strObjectType = spec.ObjectType;
-                        item.WhenChanged = spec.GetWhenChanged();
-                        item.SecurityDescriptor = spec.GetSecurityDescriptor();
-                        item.strObjectGuid = spec.ObjectGuid;
-                        result.Items.Add( item );
-                        spec.FillChangeDetails( item );
-                     }
-                  } finally {
-                     IDisposable disposable = enumerator as IDisposable;
-                     if ( disposable != null ) {
-                        disposable.Dispose();
-                     }
+                  foreach ( ObjectSpec spec in addedSpecs ) {
+                     LANLANIA.LANLANIAChangeElem addedChange = new LANLANIA.LANLANIAChangeElem();
+                     addedChange.ctChangeType = NetWrixLib.DataBase.ChangeType.Added;
+                     addedChange.strObjectPath = spec.ObjectPath;
+                     addedChange.strObjectType = spec.ObjectType;
+                     addedChange.WhenChanged = spec.GetWhenChanged();
+                     addedChange.SecurityDescriptor = spec.GetSecurityDescriptor();
+                     addedChange.strObjectGuid = spec.ObjectGuid;
+                     result.Items.Add( addedChange );
+                     spec.FillChangeDetails( addedChange );
                   }
-                  enumerator = removedSpecs.GetEnumerator();
-                  try {
-                     while ( enumerator.MoveNext() ) {
-                        ObjectSpec spec = ( ObjectSpec )enumerator.Current;
-                        LANLANIA.LANLANIAChangeElem item = new LANLANIA.LANLANIAChangeElem();
-                        item.ctChangeType = NetWrixLib.DataBase.ChangeType.Removed;
-                        item.strObjectPath = spec.ObjectPath;
-                        item.strObjectType = spec.ObjectType;
-                        item.WhenChanged = spec.GetWhenChanged();
-                        item.SecurityDescriptor = spec.GetSecurityDescriptor();
-                        item.strObjectGuid = spec.ObjectGuid;
-                        result.Items.Add( item );
-                        spec.FillChangeDetails( item );
-                     }
-                  } finally {
-                     IDisposable disposable = enumerator as IDisposable;
-                     if ( disposable != null ) {
-                        disposable.Dispose();
-                     }
+                  foreach ( ObjectSpec spec in removedSpecs ) {
+                     LANLANIA.LANLANIAChangeElem removedChange = new LANLANIA.LANLANIAChangeElem();
+                     removedChange.ctChangeType = NetWrixLib.DataBase.ChangeType.Removed;
+                     removedChange.strObjectPath = spec.ObjectPath;
+                     removedChange.strObjectType = spec.ObjectType;
+                     removedChange.WhenChanged = spec.GetWhenChanged();
+                     removedChange.SecurityDescriptor = spec.GetSecurityDescriptor();
+                     removedChange.strObjectGuid = spec.ObjectGuid;
+                     result.Items.Add( removedChange );
+                     spec.FillChangeDetails( removedChange );
                   }
                } else {
                   oldSpec.ParseSpec();
@@ -381,8 +361,7 @@ internal sealed class ChangeComparer {
             break;
          }
       }
-      bool result = included;
-      return result;
+      return included;
    }
 
    private bool IsPathIncluded( string objectPath ) {
@@ -395,8 +374,7 @@ internal sealed class ChangeComparer {
             break;
          }
       }
-      bool result = included;
-      return result;
+      return included;
    }
 
    private void RemoveExcludedProperties( LANLANIA.LANLANIAChangeElem change ) {
@@ -404,8 +382,7 @@ internal sealed class ChangeComparer {
       foreach ( DictionaryEntry entry in this.excludedPaths ) {
          // A failure on one entry is swallowed so the remaining entries still apply.
          try {
-            char[] separators = new char[] { ':' };
-            string[] parts = entry.Key.ToString().Split( separators );
+            string[] parts = entry.Key.ToString().Split( ':' );
             // Only entries with exactly three colon-separated parts are property rules. The first
             // two parts, rejoined, form the object path pattern, and the third matches property
             // names.
@@ -442,8 +419,7 @@ internal sealed class ChangeComparer {
             break;
          }
       }
-      string result = displayName;
-      return result;
+      return displayName;
    }
 
    private void DescribeAccountControlChange( LANLANIA.LANLANIAChangeDetails details ) {
@@ -524,8 +500,7 @@ internal sealed class ChangeComparer {
       // reread on every call.
       for ( int index = statistics.Items.Count - 1; index >= 0; index-- ) {
          LANLANIA.LANLANIAChangeElem change = ( LANLANIA.LANLANIAChangeElem )statistics.Items[ index ];
-         string typeDisplay = this.LookupDisplayName( change.strObjectType );
-         change.strObjectTypeDisplay = typeDisplay;
+         change.strObjectTypeDisplay = this.LookupDisplayName( change.strObjectType );
          if ( !this.IsTypeIncluded( change.strObjectType ) ) {
             statistics.Items.RemoveAt( index );
          } else {

@@ -38,20 +38,20 @@ internal sealed class ChangeReportWriter
     private MibLoader m_mibLoader;
 
     private StringBuilder sb_Header         = new StringBuilder();
-    private StringBuilder sb_Preamble       = new StringBuilder();
+    private StringBuilder sb_Footer         = new StringBuilder();
     private StringBuilder sb_FirstStatus    = new StringBuilder();
     private StringBuilder sb_SecondStatus   = new StringBuilder();
-    private StringBuilder sb_ErrorLog       = new StringBuilder();
-    private StringBuilder sb_Notes          = new StringBuilder();
+    private StringBuilder sb_BodyFooter     = new StringBuilder();
+    private StringBuilder sb_ColumnNames    = new StringBuilder();
     private StringBuilder sb_ChangeDetails  = new StringBuilder();
-    private StringBuilder sb_SupportNotice  = new StringBuilder();
+    private StringBuilder sb_NoChanges      = new StringBuilder();
     private StringBuilder sb_Totals         = new StringBuilder();
     private StringBuilder sb_ExpiryNotice   = new StringBuilder();
 
     private List<string> m_lstErrorsList    = new List<string>();
-    private bool m_bComplete                = false;
+    private bool m_bNoChanges               = false;
     private ExecutionStatus m_status        = ExecutionStatus.None;
-    private bool m_bPerRunCounting          = false;
+    private bool m_bAccumulateTotals        = false;
 
     private string m_fileNameOld            = string.Empty;
     private string m_fileNameNew            = string.Empty;
@@ -68,22 +68,22 @@ internal sealed class ChangeReportWriter
     private Dictionary<string, bool> m_DictionaryExcludePropertyTypes = new Dictionary<string, bool>();
 
     public string GetHeader()           { return sb_Header.ToString(); }
-    public string GetPreamble()         { return sb_Preamble.ToString(); }
+    public string GetPreamble()         { return sb_Footer.ToString(); }
     public string GetFirstStatus()      { return sb_FirstStatus.ToString(); }
     public string GetSecondStatus()     { return sb_SecondStatus.ToString(); }
-    public string GetErrorLog()         { return sb_ErrorLog.ToString(); }
-    public string GetNotes()            { return sb_Notes.ToString(); }
+    public string GetErrorLog()         { return sb_BodyFooter.ToString(); }
+    public string GetNotes()            { return sb_ColumnNames.ToString(); }
     public string GetChangeDetails()    { return sb_ChangeDetails.ToString(); }
-    public string GetSupportNotice()    { return sb_SupportNotice.ToString(); }
+    public string GetSupportNotice()    { return sb_NoChanges.ToString(); }
     public string GetTotals()           { return sb_Totals.ToString(); }
     public string GetExpiryNotice()     { return sb_ExpiryNotice.ToString(); }
 
     public List<string> GetErrors()     { return m_lstErrorsList; }
-    public bool IsComplete()            { return m_bComplete; }
+    public bool IsComplete()            { return m_bNoChanges; }
     public ExecutionStatus GetStatus()  { return m_status; }
 
-    public bool IsPerRunCounting()              { return m_bPerRunCounting; }
-    public void SetPerRunCounting(bool value)   { m_bPerRunCounting = value; }
+    public bool IsAccumulatingTotals()          { return m_bAccumulateTotals; }
+    public void SetPerRunCounting(bool value)   { m_bAccumulateTotals = value; }
 
     public string GetBaselineFile()     { return m_fileNameOld; }
     public string GetCurrentFile()      { return m_fileNameNew; }
@@ -102,12 +102,12 @@ internal sealed class ChangeReportWriter
     {
         try
         {
-            // m_bComplete starts true. Only BuildChangeDetails sets it false, and only when change
+            // m_bNoChanges starts true. Only BuildChangeDetails sets it false, and only when change
             // rows exist.
             m_status = ExecutionStatus.None;
-            m_bComplete = true;
-            AppendErrorLogHeader();
-            AppendPreamble();
+            m_bNoChanges = true;
+            AppendBodyFooter();
+            AppendFooter();
 
             if (File.Exists(GetCurrentFile()))
             {
@@ -120,7 +120,7 @@ internal sealed class ChangeReportWriter
             else
             {
                 // If the current snapshot file is missing, the run fails unless HasBaseline is
-                // set. When it is set, only the status and support text are written.
+                // set. When it is set, only the status and no-changes text are written.
                 if (!HasBaseline())
                 {
                     throw new Exception(ResourceStrings.ResolveString(429107643) + GetCurrentFile() + ResourceStrings.ResolveString(429107615));
@@ -131,17 +131,17 @@ internal sealed class ChangeReportWriter
                     AppendFirstStatus();
                     AppendSecondStatus();
                 }
-                AppendSupportNotice();
+                AppendNoChangesNotice();
             }
         }
         catch (Exception ex)
         {
-            // Rows, notes and the error-log section are thrown away, so a failed or cancelled run
+            // Rows, column names and the body footer are thrown away, so a failed or cancelled run
             // never shows a partial change list. The header, statuses, totals and error list are
             // kept.
             sb_ChangeDetails = new StringBuilder();
-            sb_ErrorLog = new StringBuilder();
-            sb_Notes = new StringBuilder();
+            sb_BodyFooter = new StringBuilder();
+            sb_ColumnNames = new StringBuilder();
 
             // The inner steps add their own formatted message to the error list before rethrowing.
             // This trace therefore fires only for failures raised outside them, such as the
@@ -298,9 +298,9 @@ internal sealed class ChangeReportWriter
         {
             // The message is added to the error list before rethrowing, so Generate does not trace
             // it a second time.
-            string s = string.Format(AppResources.ResourceText029(), ex.Message);
-            Trace.TraceInformation(ResourceStrings.ResolveString(429107449) + s);
-            GetErrors().Add(s);
+            string message = string.Format(AppResources.ResourceText029(), ex.Message);
+            Trace.TraceInformation(ResourceStrings.ResolveString(429107449) + message);
+            GetErrors().Add(message);
             throw;
         }
     }
@@ -384,11 +384,8 @@ internal sealed class ChangeReportWriter
 
         if (prefix == ResourceStrings.ResolveString(429107414) || prefix == ResourceStrings.ResolveString(429107360))
         {
-            byte[] bin;
-            bin = System.Convert.FromBase64String(tempStrValue);
-            OctetString convertedStr;
-            convertedStr = new OctetString(bin);
-            tempStrConvert = convertedStr.ToString();
+            byte[] bin = System.Convert.FromBase64String(tempStrValue);
+            tempStrConvert = new OctetString(bin).ToString();
         }
         return tempStrConvert;
     }
@@ -409,11 +406,8 @@ internal sealed class ChangeReportWriter
             string prefix = tempStrValue.Substring(1, tempStrValue.IndexOf(ResourceStrings.ResolveString(429107381)) - 1);
             if (prefix == ResourceStrings.ResolveString(429107414) || prefix == ResourceStrings.ResolveString(429107360))
             {
-                byte[] bin;
-                bin = System.Convert.FromBase64String(tempStrConvert);
-                OctetString convertedStr;
-                convertedStr = new OctetString(bin);
-                tempStrConvert = convertedStr.ToString();
+                byte[] bin = System.Convert.FromBase64String(tempStrConvert);
+                tempStrConvert = new OctetString(bin).ToString();
             }
         }
         return tempStrConvert;
@@ -427,13 +421,10 @@ internal sealed class ChangeReportWriter
     /// </summary>
     public static bool IsSameValue(string tempStrValue, string tempStrConvert)
     {
-        bool retval = true;
-        byte[] bin;
-        bin = System.Convert.FromBase64String(tempStrValue);
-        string convertedStr;
-        convertedStr = new string(System.Text.Encoding.UTF8.GetChars(bin));
+        byte[] bin = System.Convert.FromBase64String(tempStrValue);
+        string convertedStr = new string(System.Text.Encoding.UTF8.GetChars(bin));
         convertedStr = convertedStr.Replace(ResourceStrings.ResolveString(429107332), string.Empty);
-        retval = (convertedStr == tempStrConvert);
+        bool retval = (convertedStr == tempStrConvert);
 
         if (!retval)
         {
@@ -512,8 +503,7 @@ internal sealed class ChangeReportWriter
             {
                 LANLANIAChangeDetails tempDet = (LANLANIAChangeDetails)tempItem.arrDetails[k];
 
-                string prop_name = tempDet.strPropName;
-                m_mibLoader.ResolveQualifiedName(prop_name);
+                m_mibLoader.ResolveQualifiedName(tempDet.strPropName);
 
                 if (FolderScanner.IsAllowed(tempDet.strPropName, m_DictionaryExcludePropertyTypes))
                 {
@@ -534,10 +524,10 @@ internal sealed class ChangeReportWriter
         return changes;
     }
 
-    private void AppendPreamble()
+    private void AppendFooter()
     {
-        sb_Preamble.Append(AppResources.ResourceText050());
-        sb_Preamble.Append(AppResources.ResourceText082());
+        sb_Footer.Append(AppResources.ResourceText050());
+        sb_Footer.Append(AppResources.ResourceText082());
     }
 
     /// <summary>
@@ -614,8 +604,7 @@ internal sealed class ChangeReportWriter
     private void AppendExpiryNotice()
     {
         string notice = ResourceStrings.ResolveString(429107287);
-        int daysLeft = 0;
-        daysLeft = AppLauncher.License.GetDaysLeft();
+        int daysLeft = AppLauncher.License.GetDaysLeft();
         notice = string.Format(notice, daysLeft);
 
         if (!IsPlainMode())
@@ -636,13 +625,13 @@ internal sealed class ChangeReportWriter
     }
 
     /// <summary>
-    /// With per-run counting, the tallies are added to the static totals shared by every instance,
+    /// When accumulating, the tallies are added to the static totals shared by every instance,
     /// and AppendTotals writes them out later. Otherwise this run's tallies go straight into
     /// sb_Totals.
     /// </summary>
     private void UpdateTotals()
     {
-        if (IsPerRunCounting())
+        if (IsAccumulatingTotals())
         {
             TotalAdded      += GetSnapshot().FirstTally;
             TotalModified   += GetSnapshot().ThirdTally;
@@ -662,7 +651,7 @@ internal sealed class ChangeReportWriter
     }
 
     /// <summary>
-    /// Clears the totals shared by all instances. Call it before a new batch of per-run reports, or
+    /// Clears the totals shared by all instances. Call it before each accumulating batch, or
     /// counts from earlier batches carry over.
     /// </summary>
     internal static void ResetTotals()
@@ -685,17 +674,17 @@ internal sealed class ChangeReportWriter
     {
         if (AppLauncher.IsFullVersion)
         {
-            sb_FirstStatus.Append(string.Format(AppResources.ResourceText052(), new object[0]) + ResourceStrings.ResolveString(429114428));
+            sb_FirstStatus.Append(string.Format(AppResources.ResourceText052()) + ResourceStrings.ResolveString(429114428));
         }
         else
         {
-            sb_FirstStatus.Append(string.Format(AppResources.ResourceText051(), new object[0]) + ResourceStrings.ResolveString(429114428));
+            sb_FirstStatus.Append(string.Format(AppResources.ResourceText051()) + ResourceStrings.ResolveString(429114428));
         }
     }
 
-    private void AppendNotes()
+    private void AppendColumnNames()
     {
-        sb_Notes.Append(ResourceStrings.ResolveString(429108731));
+        sb_ColumnNames.Append(ResourceStrings.ResolveString(429108731));
     }
 
     private bool AppendChangeRow(LANLANIAChangeElem change, long rowIndex, Dictionary<string, bool> dictExcludePropertyTypes, MibLoader mibLoader)
@@ -703,7 +692,7 @@ internal sealed class ChangeReportWriter
         string defaultText = AppResources.ResourceText010();
         // The stripe class alternates on rowIndex: rows 0, 2 and 4 get the first class, rows 1 and
         // 3 the second. The caller advances rowIndex only when a row is actually written.
-        string rowClass = rowIndex % 2L == 0L ? ResourceStrings.ResolveString(429108462) : ResourceStrings.ResolveString(429108452);
+        string rowClass = rowIndex % 2 == 0 ? ResourceStrings.ResolveString(429108462) : ResourceStrings.ResolveString(429108452);
         StringBuilder row = new StringBuilder();
         row.Append(ResourceStrings.ResolveString(429108464) + rowClass + ResourceStrings.ResolveString(429108429));
 
@@ -890,20 +879,20 @@ internal sealed class ChangeReportWriter
         return value;
     }
 
-    private void AppendErrorLogHeader()
+    private void AppendBodyFooter()
     {
-        sb_ErrorLog.Append(ResourceStrings.ResolveString(429105998));
+        sb_BodyFooter.Append(ResourceStrings.ResolveString(429105998));
     }
 
-    private void AppendSupportNotice()
+    private void AppendNoChangesNotice()
     {
-        m_bComplete = true;
+        m_bNoChanges = true;
         // A separator comes before the notice only when a status text was already written.
         if (m_status != ExecutionStatus.None)
         {
-            sb_SupportNotice.Append(ResourceStrings.ResolveString(429113965));
+            sb_NoChanges.Append(ResourceStrings.ResolveString(429113965));
         }
-        sb_SupportNotice.Append(string.Format(AppResources.ResourceText063(), new object[0]) + ResourceStrings.ResolveString(429113965));
+        sb_NoChanges.Append(string.Format(AppResources.ResourceText063()) + ResourceStrings.ResolveString(429113965));
     }
 
     private void AppendSupportExpireInfo()
@@ -923,23 +912,23 @@ internal sealed class ChangeReportWriter
                 AppendSecondStatus();
                 if (GetBaselineFile().Length == 0)
                 {
-                    AppendSupportNotice();
+                    AppendNoChangesNotice();
                 }
                 return;
             }
 
-            // Complete means there are no change rows; BuildReportText then shows the support
+            // m_bNoChanges means there are no change rows; BuildReportText then shows the no-changes
             // notice instead of the totals. A null Result, as CompareSnapshots leaves it when no
             // baseline is set, counts as empty.
-            m_bComplete = Result == null || Result.Count == 0;
+            m_bNoChanges = Result == null || Result.Count == 0;
             if (Result == null || Result.Count == 0)
             {
-                AppendSupportNotice();
+                AppendNoChangesNotice();
             }
             else
             {
                 AppendVersionNote();
-                AppendNotes();
+                AppendColumnNames();
 
                 long rowIndex = 0;
                 int current = 0;
@@ -1061,9 +1050,9 @@ internal sealed class ChangeReportWriter
         }
         catch (Exception ex)
         {
-            string s = string.Format(AppResources.ResourceText027(), ex.Message);
-            Trace.TraceInformation(ResourceStrings.ResolveString(429105951) + s);
-            GetErrors().Add(s);
+            string message = string.Format(AppResources.ResourceText027(), ex.Message);
+            Trace.TraceInformation(ResourceStrings.ResolveString(429105951) + message);
+            GetErrors().Add(message);
             throw;
         }
     }
@@ -1218,8 +1207,8 @@ internal sealed class ChangeReportWriter
     }
 
     /// <summary>
-    /// Each error gets its own line, followed by one separator when any errors exist. A complete
-    /// run then shows the support notice and a closing separator; otherwise the totals are shown.
+    /// Each error gets its own line, followed by one separator when any errors exist. With no
+    /// changes the no-changes notice and a closing separator follow; otherwise the totals do.
     /// </summary>
     public string BuildReportText()
     {

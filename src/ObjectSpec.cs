@@ -30,8 +30,8 @@ internal sealed class ObjectSpec
 	{
 		RawSpec = spec;
 		// The identifier is the text before the first '#', or the whole spec when there is none.
-		int num = RawSpec.IndexOf('#');
-		if (num == -1)
+		int hashIndex = RawSpec.IndexOf('#');
+		if (hashIndex == -1)
 		{
 			ObjectGuid = RawSpec;
 		}
@@ -44,23 +44,23 @@ internal sealed class ObjectSpec
 		if (!PatternsLoaded)
 		{
 			WildcardPatterns = new Hashtable();
-			string text = System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName;
+			string path = System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName;
 			// Cuts the executable path at the last occurrence of the resolved text, then appends
 			// the pattern file name, so the file is looked up beside the program.
-			text = text.Remove(text.LastIndexOf(ResourceStrings.ResolveString(429124503)));
-			text += ResourceStrings.ResolveString(429115735);
-			if (File.Exists(text))
+			path = path.Remove(path.LastIndexOf(ResourceStrings.ResolveString(429124503)));
+			path += ResourceStrings.ResolveString(429115735);
+			if (File.Exists(path))
 			{
-				StreamReader streamReader = new StreamReader(text, System.Text.Encoding.Default);
+				StreamReader streamReader = new StreamReader(path, System.Text.Encoding.Default);
 				while (!streamReader.EndOfStream)
 				{
-					string text2 = streamReader.ReadLine();
-					text2 = text2.Trim();
-					if (!string.IsNullOrEmpty(text2) && !text2.StartsWith(ResourceStrings.ResolveString(429115702)))
+					string line = streamReader.ReadLine();
+					line = line.Trim();
+					if (!string.IsNullOrEmpty(line) && !line.StartsWith(ResourceStrings.ResolveString(429115702)))
 					{
 						// The Hashtable acts as a set, so duplicate lines collapse to one pattern.
 						// Blank lines and lines with the resolved prefix are skipped.
-						WildcardPatterns[text2] = 1;
+						WildcardPatterns[line] = 1;
 					}
 				}
 				streamReader.Close();
@@ -91,13 +91,11 @@ internal sealed class ObjectSpec
 
 	public string GetWhenChanged()
 	{
-		string result = string.Empty;
 		if (WhenChangedText == null)
 		{
 			WhenChangedText = string.Empty;
 		}
-		result = WhenChangedText;
-		return result;
+		return WhenChangedText;
 	}
 
 	/// <summary>
@@ -107,10 +105,9 @@ internal sealed class ObjectSpec
 	/// </summary>
 	public static void RemoveExcludedEntries(ref AttributeEntry entry, string objectType)
 	{
-		ArrayList arrayList = new ArrayList();
-		foreach (DictionaryEntry item in WildcardPatterns)
+		ArrayList keysToRemove = new ArrayList();
+		foreach (DictionaryEntry pattern in WildcardPatterns)
 		{
-			DictionaryEntry pattern = item;
 			if (!pattern.Key.ToString().Contains(ResourceStrings.ResolveString(429122777)))
 			{
 				continue;
@@ -124,26 +121,26 @@ internal sealed class ObjectSpec
 					// An exception on one key only skips that key.
 					try
 					{
-						string text = objectType.Trim() + ResourceStrings.ResolveString(429122777);
+						string composedKey = objectType.Trim() + ResourceStrings.ResolveString(429122777);
 						if (entry.kp.IndexOf(ResourceStrings.ResolveString(429115665)) != -1)
 						{
-							text = text + entry.kp.Remove(entry.kp.IndexOf(ResourceStrings.ResolveString(429115665))).Trim() + ResourceStrings.ResolveString(429122777);
+							composedKey = composedKey + entry.kp.Remove(entry.kp.IndexOf(ResourceStrings.ResolveString(429115665))).Trim() + ResourceStrings.ResolveString(429122777);
 						}
 						else
 						{
-							text = text + entry.kp.Trim() + ResourceStrings.ResolveString(429122777);
+							composedKey = composedKey + entry.kp.Trim() + ResourceStrings.ResolveString(429122777);
 						}
 						if (value.Key.ToString().IndexOf(ResourceStrings.ResolveString(429123098)) != -1)
 						{
-							text += value.Key.ToString().Remove(value.Key.ToString().IndexOf(ResourceStrings.ResolveString(429123098))).Trim();
+							composedKey += value.Key.ToString().Remove(value.Key.ToString().IndexOf(ResourceStrings.ResolveString(429123098))).Trim();
 						}
 						else
 						{
-							text += value.Key.ToString().Trim();
+							composedKey += value.Key.ToString().Trim();
 						}
-						if (AD_Utils.IsInWildcards(text, pattern.Key.ToString()))
+						if (AD_Utils.IsInWildcards(composedKey, pattern.Key.ToString()))
 						{
-							arrayList.Add(value.Key);
+							keysToRemove.Add(value.Key);
 						}
 					}
 					catch (Exception)
@@ -160,15 +157,15 @@ internal sealed class ObjectSpec
 				}
 			}
 		}
-		if (arrayList.Count == 0)
+		if (keysToRemove.Count == 0)
 		{
 			return;
 		}
 		// Removal happens after enumeration because a Hashtable cannot be modified while it is
 		// being enumerated.
-		for (int i = 0; i < arrayList.Count; i++)
+		for (int i = 0; i < keysToRemove.Count; i++)
 		{
-			entry.kr.Remove(arrayList[i]);
+			entry.kr.Remove(keysToRemove[i]);
 		}
 	}
 
@@ -178,35 +175,21 @@ internal sealed class ObjectSpec
 	/// </summary>
 	public static bool IsExcluded(ref AttributeEntry entry, string objectType)
 	{
-		bool flag = false;
 		try
 		{
-			string text = objectType + ResourceStrings.ResolveString(429122777) + entry.kp;
-			IDictionaryEnumerator enumerator = WildcardPatterns.GetEnumerator();
-			try
+			string qualifiedName = objectType + ResourceStrings.ResolveString(429122777) + entry.kp;
+			foreach (DictionaryEntry pattern in WildcardPatterns)
 			{
-				while (enumerator.MoveNext())
+				if (AD_Utils.IsInWildcards(qualifiedName, pattern.Key.ToString()))
 				{
-					DictionaryEntry dictionaryEntry = (DictionaryEntry)enumerator.Current;
-					if (AD_Utils.IsInWildcards(text, dictionaryEntry.Key.ToString()))
-					{
-						return true;
-					}
-				}
-			}
-			finally
-			{
-				System.IDisposable disposable = enumerator as System.IDisposable;
-				if (disposable != null)
-				{
-					disposable.Dispose();
+					return true;
 				}
 			}
 		}
 		catch (Exception)
 		{
 		}
-		return flag;
+		return false;
 	}
 
 	/// <summary>
@@ -215,28 +198,14 @@ internal sealed class ObjectSpec
 	/// </summary>
 	public static bool IsExcludedBy(ObjectSpec spec, ref AttributeEntry entry, string objectType)
 	{
-		bool flag = false;
 		try
 		{
-			string text = objectType + ResourceStrings.ResolveString(429122777) + entry.kp;
-			IDictionaryEnumerator enumerator = WildcardPatterns.GetEnumerator();
-			try
+			string qualifiedName = objectType + ResourceStrings.ResolveString(429122777) + entry.kp;
+			foreach (DictionaryEntry pattern in WildcardPatterns)
 			{
-				while (enumerator.MoveNext())
+				if (AD_Utils.IsInWildcards(qualifiedName, pattern.Key.ToString()))
 				{
-					DictionaryEntry dictionaryEntry = (DictionaryEntry)enumerator.Current;
-					if (AD_Utils.IsInWildcards(text, dictionaryEntry.Key.ToString()))
-					{
-						return true;
-					}
-				}
-			}
-			finally
-			{
-				System.IDisposable disposable = enumerator as System.IDisposable;
-				if (disposable != null)
-				{
-					disposable.Dispose();
+					return true;
 				}
 			}
 			RemoveExcludedEntries(ref entry, spec.ObjectType);
@@ -244,7 +213,7 @@ internal sealed class ObjectSpec
 		catch (Exception)
 		{
 		}
-		return flag;
+		return false;
 	}
 
 	/// <summary>
@@ -255,42 +224,41 @@ internal sealed class ObjectSpec
 	{
 		Attributes = new Hashtable();
 		ObjectPath = string.Empty;
-		int num = RawSpec.IndexOf('#');
-		if (num == -1)
+		int pathStart = RawSpec.IndexOf('#');
+		if (pathStart == -1)
 		{
 			return;
 		}
-		num++;
-		int num2 = RawSpec.IndexOf('#', num);
-		if (num2 == -1)
+		pathStart++;
+		int attributesStart = RawSpec.IndexOf('#', pathStart);
+		if (attributesStart == -1)
 		{
-			ObjectPath = RawSpec.Substring(num);
+			ObjectPath = RawSpec.Substring(pathStart);
 			return;
 		}
-		num2++;
-		// num2 already points past the second '#'. For "g#p#x", num=2 and num2=4, so the length is
-		// 1 and the path is "p".
-		ObjectPath = RawSpec.Substring(num, num2 - num - 1);
-		string text = RawSpec.Substring(num2);
-		string[] array = text.Split('#');
-		foreach (string arg in array)
+		attributesStart++;
+		// attributesStart already points past the second '#'. For "g#p#x", pathStart=2 and
+		// attributesStart=4, so the length is 1 and the path is "p".
+		ObjectPath = RawSpec.Substring(pathStart, attributesStart - pathStart - 1);
+		string[] segments = RawSpec.Substring(attributesStart).Split('#');
+		foreach (string segment in segments)
 		{
 			// Empty segments, for example from a trailing '#', are skipped. A segment counts only
 			// when it holds exactly one '~'.
-			if (arg.Length <= 0)
+			if (segment.Length <= 0)
 			{
 				continue;
 			}
-			string[] array2 = arg.Split('~');
-			if (array2.Length == 2)
+			string[] pair = segment.Split('~');
+			if (pair.Length == 2)
 			{
-				AttributeEntry entry = new AttributeEntry(array2[0], array2[1]);
+				AttributeEntry entry = new AttributeEntry(pair[0], pair[1]);
 				// A repeated attribute name keeps its last value.
 				Attributes[entry.kp] = entry;
 				if (entry.kp.CompareTo(ResourceStrings.ResolveString(429115673)) == 0)
 				{
 					// The type is the last ';'-separated piece of the value: "a;b;c" gives "c".
-					ObjectType = (array2[1].Split(';'))[array2[1].Split(';').Length - 1];
+					ObjectType = pair[1].Split(';')[pair[1].Split(';').Length - 1];
 				}
 			}
 		}
@@ -342,8 +310,7 @@ internal sealed class ObjectSpec
 	/// </summary>
 	public void DiffAgainst(ObjectSpec other, ScanStatistics statistics)
 	{
-		bool flag = RawSpec.CompareTo(other.RawSpec) != 0;
-		if (!flag)
+		if (RawSpec.CompareTo(other.RawSpec) == 0)
 		{
 			return;
 		}
@@ -355,8 +322,7 @@ internal sealed class ObjectSpec
 			{
 				continue;
 			}
-			flag = !other.Attributes.Contains(entry.kp);
-			if (flag)
+			if (!other.Attributes.Contains(entry.kp))
 			{
 				lanlaNiaChangeElem.ctChangeType = ChangeType.CHANGE_MODIFY;
 				// The path and type come from this snapshot, while the change time, descriptor and
@@ -380,11 +346,10 @@ internal sealed class ObjectSpec
 			// This mutates both entries, so differences only in excluded keys do not reach kt.
 			RemoveExcludedEntries(ref entry, ObjectType);
 			RemoveExcludedEntries(ref otherEntry, ObjectType);
-			bool flag2 = false;
-			string text = string.Empty;
-			string text2 = string.Empty;
-			bool flag3 = entry.kt(otherEntry, ref text, ref text2, ref flag2);
-			if (!flag3)
+			bool isMulti = false;
+			string oldText = string.Empty;
+			string newText = string.Empty;
+			if (!entry.kt(otherEntry, ref oldText, ref newText, ref isMulti))
 			{
 				lanlaNiaChangeElem.ctChangeType = ChangeType.CHANGE_MODIFY;
 				lanlaNiaChangeElem.strObjectPath = ObjectPath;
@@ -395,9 +360,9 @@ internal sealed class ObjectSpec
 				LANLANIA.LANLANIAChangeDetails lanlaNiaChangeDetails = new LANLANIA.LANLANIAChangeDetails();
 				lanlaNiaChangeDetails.strPropName = entry.kp;
 				lanlaNiaChangeDetails.strOldVal_Full = entry.kq;
-				lanlaNiaChangeDetails.strOldVal = text;
-				lanlaNiaChangeDetails.strNewVal = text2;
-				lanlaNiaChangeDetails.bMulti = flag2;
+				lanlaNiaChangeDetails.strOldVal = oldText;
+				lanlaNiaChangeDetails.strNewVal = newText;
+				lanlaNiaChangeDetails.bMulti = isMulti;
 				lanlaNiaChangeDetails.WhenChanged = other.GetWhenChanged();
 				lanlaNiaChangeElem.arrDetails.Add(lanlaNiaChangeDetails);
 			}
@@ -416,8 +381,7 @@ internal sealed class ObjectSpec
 				{
 					continue;
 				}
-				flag = otherEntry.ks;
-				if (!flag)
+				if (!otherEntry.ks)
 				{
 					lanlaNiaChangeElem.ctChangeType = ChangeType.CHANGE_MODIFY;
 					lanlaNiaChangeElem.strObjectPath = ObjectPath;
@@ -444,8 +408,7 @@ internal sealed class ObjectSpec
 				disposable.Dispose();
 			}
 		}
-		flag = lanlaNiaChangeElem.arrDetails.Count > 0;
-		if (flag)
+		if (lanlaNiaChangeElem.arrDetails.Count > 0)
 		{
 			statistics.Items.Add(lanlaNiaChangeElem);
 		}
@@ -457,8 +420,7 @@ internal sealed class ObjectSpec
 	/// </summary>
 	public void DiffAgainstCovered(ObjectSpec other, ScanStatistics statistics)
 	{
-		bool flag = RawSpec.CompareTo(other.RawSpec) != 0;
-		if (!flag)
+		if (RawSpec.CompareTo(other.RawSpec) == 0)
 		{
 			return;
 		}
@@ -470,8 +432,7 @@ internal sealed class ObjectSpec
 			{
 				continue;
 			}
-			flag = !other.Attributes.Contains(entry.kp);
-			if (flag)
+			if (!other.Attributes.Contains(entry.kp))
 			{
 				lanlaNiaChangeElem.ctChangeType = ChangeType.CHANGE_MODIFY;
 				lanlaNiaChangeElem.strObjectPath = ObjectPath;
@@ -491,11 +452,10 @@ internal sealed class ObjectSpec
 			}
 			AttributeEntry otherEntry = (AttributeEntry)other.Attributes[entry.kp];
 			RemoveExcludedEntries(ref otherEntry, ObjectType);
-			bool flag2 = false;
-			string text = string.Empty;
-			string text2 = string.Empty;
-			bool flag3 = entry.kt(otherEntry, ref text, ref text2, ref flag2);
-			if (!flag3)
+			bool isMulti = false;
+			string oldText = string.Empty;
+			string newText = string.Empty;
+			if (!entry.kt(otherEntry, ref oldText, ref newText, ref isMulti))
 			{
 				lanlaNiaChangeElem.ctChangeType = ChangeType.CHANGE_MODIFY;
 				lanlaNiaChangeElem.strObjectPath = ObjectPath;
@@ -506,9 +466,9 @@ internal sealed class ObjectSpec
 				LANLANIA.LANLANIAChangeDetails lanlaNiaChangeDetails = new LANLANIA.LANLANIAChangeDetails();
 				lanlaNiaChangeDetails.strPropName = entry.kp;
 				lanlaNiaChangeDetails.strOldVal_Full = entry.kq;
-				lanlaNiaChangeDetails.strOldVal = text;
-				lanlaNiaChangeDetails.strNewVal = text2;
-				lanlaNiaChangeDetails.bMulti = flag2;
+				lanlaNiaChangeDetails.strOldVal = oldText;
+				lanlaNiaChangeDetails.strNewVal = newText;
+				lanlaNiaChangeDetails.bMulti = isMulti;
 				lanlaNiaChangeDetails.WhenChanged = other.GetWhenChanged();
 				lanlaNiaChangeElem.arrDetails.Add(lanlaNiaChangeDetails);
 			}
@@ -525,8 +485,7 @@ internal sealed class ObjectSpec
 				{
 					continue;
 				}
-				flag = otherEntry.ks;
-				if (!flag)
+				if (!otherEntry.ks)
 				{
 					lanlaNiaChangeElem.ctChangeType = ChangeType.CHANGE_MODIFY;
 					lanlaNiaChangeElem.strObjectPath = ObjectPath;
@@ -553,8 +512,7 @@ internal sealed class ObjectSpec
 				disposable.Dispose();
 			}
 		}
-		flag = lanlaNiaChangeElem.arrDetails.Count > 0;
-		if (flag)
+		if (lanlaNiaChangeElem.arrDetails.Count > 0)
 		{
 			statistics.Items.Add(lanlaNiaChangeElem);
 		}
