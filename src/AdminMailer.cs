@@ -15,67 +15,65 @@ sealed public class AdminMailer
 	CTaskInfo oTaskInfo;
 	string strMessage;
 
-	string strReportAttachment;
+	string strExtraInfo;
 
 	/// <summary>
 	/// Used as one file path for the attachment. Null or empty means no attachment is added.
 	/// </summary>
-	string strAttachmentFilesList = string.Empty;
-	string strFileInUse = string.Empty;
+	string strAttachmentPath = string.Empty;
+	string strSubjectSuffix = string.Empty;
 	public string errorMessage = string.Empty;
 
 	// Define public constructor for class
-	public AdminMailer(CTaskInfo spkTaskInfo, string spkMessage)
+	public AdminMailer(CTaskInfo taskInfo, string message)
 	{
-		oTaskInfo = spkTaskInfo;
-		strMessage = spkMessage;
+		oTaskInfo = taskInfo;
+		strMessage = message;
 	}
 
 	public string GetAttachmentPath()
 	{
-		return strAttachmentFilesList;
+		return strAttachmentPath;
 	}
 
 	// Define SetAttachmentPath public method
-	public void SetAttachmentPath(string spkFilesList)
+	public void SetAttachmentPath(string attachmentPath)
 	{
-		strAttachmentFilesList = spkFilesList;
+		strAttachmentPath = attachmentPath;
 	}
 
 	// Define GetExtraInfo public method
 	public string GetExtraInfo()
 	{
-		return strReportAttachment;
+		return strExtraInfo;
 	}
 
 	// Define set method for the extra info
-	public void SetExtraInfo(string spkReportAttachment)
+	public void SetExtraInfo(string extraInfo)
 	{
-		strReportAttachment = spkReportAttachment;
+		strExtraInfo = extraInfo;
 	}
 
 	// Define GetSubjectSuffix public method
 	public string GetSubjectSuffix()
 	{
-		return strFileInUse;
+		return strSubjectSuffix;
 	}
 
 	// Define SetSubjectSuffix public method
-	public void SetSubjectSuffix(string spkFileInUse)
+	public void SetSubjectSuffix(string subjectSuffix)
 	{
-		strFileInUse = spkFileInUse;
+		strSubjectSuffix = subjectSuffix;
 	}
 
 	// Define SendToAdmins public method
 	public bool SendToAdmins()
 	{
-		string strTempSMTPAddr;
 		MailMessage oMSG;
 		Attachment oMailAttachment;
 
 		// Loop through all Email Addresses
-		foreach (string strTempSMTPAddr_loopVariable in oTaskInfo.lstAdminAddrs) {
-			strTempSMTPAddr = strTempSMTPAddr_loopVariable;
+		foreach (string strTempSMTPAddr in oTaskInfo.lstAdminAddrs) {
 
 			// Create MailMessage
 			oMSG = new MailMessage();
@@ -146,9 +144,9 @@ sealed public class AdminMailer
 			// Set Timeout to 1000000 ms
 			oSMTP.Timeout = 1000000;
 
-			NetworkCredential objNNCredentials = new NetworkCredential();
+			NetworkCredential credentials = new NetworkCredential();
 
-			oSMTP.Credentials = objNNCredentials;
+			oSMTP.Credentials = credentials;
 			//Best to use UTF8 to support all Euro & other language characters
 			oMSG.SubjectEncoding = System.Text.Encoding.UTF8;
 			//The BodyEncoding is always best to be set, otherwise weird issues arise with quoted-printable and our message text values

@@ -44,11 +44,9 @@ static class AppLauncher
         {
             CEventLog.SetSourceId(AppName);
 
-            AppDomain currentDomain = default(AppDomain);
-            currentDomain = AppDomain.CurrentDomain;
             // The handler only traces the exception. It does not stop the process from ending when
             // IsTerminating is true.
-            currentDomain.UnhandledException += new UnhandledExceptionEventHandler(MyHandler);
+            AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(HandleUnhandledException);
 
             Trace.TraceInformation(ResourceStrings.ResolveString(429105533) + AppConfig.LineEnding);
             TraceStartInfo(args);
@@ -131,8 +129,8 @@ static class AppLauncher
             else //run inside sheduled task
             {
                 // The scheduled run shows no windows and does its work in HistoryCleanupTask.
-                HistoryCleanupTask RunAgent = new HistoryCleanupTask();
-                RunAgent.Execute();
+                HistoryCleanupTask cleanupTask = new HistoryCleanupTask();
+                cleanupTask.Execute();
             }
         }
         catch (Exception ex)
@@ -175,8 +173,8 @@ static class AppLauncher
                 // run stops.
                 if (!License.bShowGUI && License.IsEval())
                 {
-                    HistoryCleanupTask RunAgent = new HistoryCleanupTask();
-                    RunAgent.SendReport(args);
+                    HistoryCleanupTask cleanupTask = new HistoryCleanupTask();
+                    cleanupTask.SendMail_EvalFinished(args);
                 }
                 return false;
             }
@@ -222,7 +220,7 @@ static class AppLauncher
     }
 
     //**********Handle Application exception**********
-    private static void MyHandler(object sender, UnhandledExceptionEventArgs e)
+    private static void HandleUnhandledException(object sender, UnhandledExceptionEventArgs e)
     {
         Trace.TraceError(ResourceStrings.ResolveString(429107120) + sender.ToString());
         Trace.TraceInformation(e.IsTerminating.ToString());
@@ -233,8 +231,7 @@ static class AppLauncher
     /// </summary>
     internal static string GetCallerName()
     {
-        string strStack = ResourceStrings.ResolveString(429107083) + new System.Diagnostics.StackTrace().GetFrame(1).GetMethod().Name + ResourceStrings.ResolveString(429116398);
-        return strStack;
+        return ResourceStrings.ResolveString(429107083) + new System.Diagnostics.StackTrace().GetFrame(1).GetMethod().Name + ResourceStrings.ResolveString(429116398);
     }
 
     /// <summary>
@@ -279,9 +276,7 @@ static class AppLauncher
 
     internal static string FormatException(Exception ex)
     {
-        string strStack = FormatExceptionWithTrace(ex, string.Empty);
-
-        return strStack;
+        return FormatExceptionWithTrace(ex, string.Empty);
     }
 
     /// <summary>

@@ -9,7 +9,7 @@ public sealed class CredentialsDialog : Form
     public System.Windows.Forms.TextBox PasswordBox;
     public System.Windows.Forms.TextBox AccountBox;
     private System.Windows.Forms.Label label3;
-    private System.Windows.Forms.TextBox textBox5;
+    private System.Windows.Forms.TextBox confirmPasswordBox;
     private System.Windows.Forms.Label label2;
     private System.Windows.Forms.Button okButton;
     private System.Windows.Forms.Button cancelButton;
@@ -48,7 +48,7 @@ public sealed class CredentialsDialog : Form
     private void InitializeComponent()
     {
         System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(CredentialsDialog));
-        this.textBox5 = new System.Windows.Forms.TextBox();
+        this.confirmPasswordBox = new System.Windows.Forms.TextBox();
         this.PasswordBox = new System.Windows.Forms.TextBox();
         this.AccountBox = new System.Windows.Forms.TextBox();
         this.label2 = new System.Windows.Forms.Label();
@@ -60,15 +60,15 @@ public sealed class CredentialsDialog : Form
         this.label6 = new System.Windows.Forms.Label();
         this.SuspendLayout();
         // 
-        // textBox5
+        // confirmPasswordBox
         // 
-        this.textBox5.Location = new System.Drawing.Point(111, 115);
-        this.textBox5.Name = "textBox5";
-        this.textBox5.PasswordChar = '*';
-        this.textBox5.Size = new System.Drawing.Size(207, 20);
-        this.textBox5.TabIndex = 8;
-        this.textBox5.UseSystemPasswordChar = true;
-        this.textBox5.TextChanged += new System.EventHandler(this.textBox_TextChanged);
+        this.confirmPasswordBox.Location = new System.Drawing.Point(111, 115);
+        this.confirmPasswordBox.Name = "textBox5";
+        this.confirmPasswordBox.PasswordChar = '*';
+        this.confirmPasswordBox.Size = new System.Drawing.Size(207, 20);
+        this.confirmPasswordBox.TabIndex = 8;
+        this.confirmPasswordBox.UseSystemPasswordChar = true;
+        this.confirmPasswordBox.TextChanged += new System.EventHandler(this.textBox_TextChanged);
         // 
         // PasswordBox
         // 
@@ -124,7 +124,7 @@ public sealed class CredentialsDialog : Form
         this.okButton.TabIndex = 9;
         this.okButton.Text = ResourceStrings.ResolveString(429127601);
         this.okButton.UseVisualStyleBackColor = true;
-        this.okButton.Click += new System.EventHandler(this.button1_Click);
+        this.okButton.Click += new System.EventHandler(this.okButton_Click);
         // 
         // cancelButton
         // 
@@ -164,7 +164,7 @@ public sealed class CredentialsDialog : Form
         this.Controls.Add(this.label5);
         this.Controls.Add(this.cancelButton);
         this.Controls.Add(this.okButton);
-        this.Controls.Add(this.textBox5);
+        this.Controls.Add(this.confirmPasswordBox);
         this.Controls.Add(this.PasswordBox);
         this.Controls.Add(this.AccountBox);
         this.Controls.Add(this.label2);
@@ -186,11 +186,11 @@ public sealed class CredentialsDialog : Form
 
     #endregion
 
-    private void button1_Click(object sender, EventArgs e)
+    private void okButton_Click(object sender, EventArgs e)
     {
 
-        // The password and its confirmation in textBox5 must match.
-        if (PasswordBox.Text != textBox5.Text)
+        // The password and its confirmation in confirmPasswordBox must match.
+        if (PasswordBox.Text != confirmPasswordBox.Text)
         {
 
             MessageBox.Show(AppResources.ResourceText025(),
@@ -207,9 +207,9 @@ public sealed class CredentialsDialog : Form
         {
 
 
-            string[] sa = AccountBox.Text.Split(new char[1] { '\\' });
+            string[] accountParts = AccountBox.Text.Split(new char[1] { '\\' });
 
-            if (sa.Length > 2)
+            if (accountParts.Length > 2)
             {
 
                 MessageBox.Show(AppResources.ResourceText017(),
@@ -223,23 +223,23 @@ public sealed class CredentialsDialog : Form
             }
 
 
-            string es = string.Empty;
-            bool urba = false;
+            string errorText = string.Empty;
+            bool isValid = false;
 
-            if (sa.Length == 2)
+            if (accountParts.Length == 2)
             {
-                urba = Win32SDK.CheckSchedTaskAccount(sa[0], sa[1], PasswordBox.Text, ref es);
+                isValid = Win32SDK.CheckSchedTaskAccount(accountParts[0], accountParts[1], PasswordBox.Text, ref errorText);
             }
             else
             {
                 // A bare user name is checked with an empty domain.
-                urba = Win32SDK.CheckSchedTaskAccount(string.Empty, sa[0], PasswordBox.Text, ref es);
+                isValid = Win32SDK.CheckSchedTaskAccount(string.Empty, accountParts[0], PasswordBox.Text, ref errorText);
             }
 
 
-            if (!urba)
+            if (!isValid)
             {
-                MessageBox.Show(es,
+                MessageBox.Show(errorText,
                     AppResources.ResourceText041(),
                     MessageBoxButtons.OK, 
                     MessageBoxIcon.Error );

@@ -17,7 +17,7 @@ internal sealed class HistoryCleanupTask
     /// <summary>
     /// Mails a fixed text built from resource strings; no history is read or purged.
     /// </summary>
-    public void SendReport(string[] as1)
+    public void SendMail_EvalFinished(string[] args)
     {
         CEventLog.GetInstance().LogEvent(ResourceStrings.ResolveString(429114409), AppResources.ResourceText044());
 
@@ -30,8 +30,8 @@ internal sealed class HistoryCleanupTask
         str += AppResources.ResourceText082();
         str += AppResources.ResourceText080();
 
-        AdminMailer oCompyLogo = new AdminMailer(_taskinfo, str);
-        oCompyLogo.SendToAdmins();
+        AdminMailer mailer = new AdminMailer(_taskinfo, str);
+        mailer.SendToAdmins();
 
     }
 
@@ -41,9 +41,9 @@ internal sealed class HistoryCleanupTask
         Trace.TraceInformation(ResourceStrings.ResolveString(429114371));
 
         // The purge runs before the report, and both the report and the mail use this same helper.
-        DateHelper oNewVersion = PurgeExpiredHistory();
-        string strDetails = GenerateEmail(oNewVersion);
-        SendMail(oNewVersion, strDetails);
+        DateHelper snapshot = PurgeExpiredHistory();
+        string strDetails = GenerateEmail(snapshot);
+        SendMail(snapshot, strDetails);
 
         // CTaskInfo.strError is shared across the run; any error set during purge or report
         // selects the failure entry.
@@ -60,22 +60,22 @@ internal sealed class HistoryCleanupTask
     }
 
     /// <summary>
-    /// Removes stored history older than the configured retention period.
+    /// Collects a new snapshot (ReadDetails), then removes history older than the retention period.
     /// </summary>
     internal DateHelper PurgeExpiredHistory()
     {
         int currentindex      = 0;
-        DateHelper oVersions = new DateHelper(_taskinfo);
+        DateHelper snapshot = new DateHelper(_taskinfo);
 
         try {
-            oVersions.ReadDetails();
+            snapshot.ReadDetails();
             try {
                 // An exception from one item ends the loop for all remaining items; it is logged,
                 // but CTaskInfo.strError is not set, so Execute still reports success.
-                for (currentindex = 0; currentindex < oVersions.GetUrsList().Count; currentindex++) {
+                for (currentindex = 0; currentindex < snapshot.GetUrsList().Count; currentindex++) {
                     // Retention in days is months times 31, e.g. 6 months gives 186 days; when
                     // history saving is off, 0 is passed.
-                    DateHelper.CheckForFileUpdate(oVersions.GetUrsList()[currentindex], _taskinfo.bSaveHistory ? _taskinfo.iMonthsToSave * 31 : 0);
+                    DateHelper.CheckForFileUpdate(snapshot.GetUrsList()[currentindex], _taskinfo.bSaveHistory ? _taskinfo.iMonthsToSave * 31 : 0);
                 }
             }
             catch (Exception ex)
@@ -92,19 +92,19 @@ internal sealed class HistoryCleanupTask
             Trace.TraceError(ResourceStrings.ResolveString(429120445) + ex.Message + ResourceStrings.ResolveString(429120401) + ex.StackTrace);
         }
 
-        return oVersions;
+        return snapshot;
     }
 
     /// <summary>
     /// Generates email message.
     /// </summary>
-    private string GenerateEmail(DateHelper oNewVersion)
+    private string GenerateEmail(DateHelper snapshot)
     {
         string strSendString = String.Empty;
         StringBuilder sbEmail = new StringBuilder();
         int headerPriority = 0;
         string strHeader = String.Empty;
-        StringBuilder sbForUpdate = new StringBuilder();
+        StringBuilder sbNotices = new StringBuilder();
         // Totals are shared by every writer in this run and must be cleared before the first item,
         // so that AppendTotals on the last item covers them all.
         ChangeReportWriter.ResetTotals();
@@ -116,24 +116,24 @@ internal sealed class HistoryCleanupTask
         string strFirstStatus = String.Empty;
         string strSecondStatus = String.Empty;
 
-        for (int i = 0; i < oNewVersion.GetUrsList().Count; i++) {                      
-            string strUrs = oNewVersion.GetUrsList()[i];
-            string ProductUrl = String.Empty;
-            if (strUrs.Length > 0)
+        for (int i = 0; i < snapshot.GetUrsList().Count; i++) {                      
+            string strDump = snapshot.GetUrsList()[i];
+            string strPreviousDump = String.Empty;
+            if (strDump.Length > 0)
             {
-                ProductUrl = DateHelper.GetProductUrl(strUrs);
+                strPreviousDump = DateHelper.GetProductUrl(strDump);
             }
 
-            Trace.TraceInformation(ResourceStrings.ResolveString(429120352) + strUrs);
-            Trace.TraceInformation(ResourceStrings.ResolveString(429120369) + ProductUrl);
+            Trace.TraceInformation(ResourceStrings.ResolveString(429120352) + strDump);
+            Trace.TraceInformation(ResourceStrings.ResolveString(429120369) + strPreviousDump);
 
-            _reportWriter = new ChangeReportWriter(ProductUrl, strUrs);
+            _reportWriter = new ChangeReportWriter(strPreviousDump, strDump);
             _reportWriter.SetPerRunCounting(true);
 
             // An item counts as having a baseline when any request's iIndex equals the item's
             // position in the list.
-            for (int j = 0; j < oNewVersion.GetRequests().Count; j++) {
-                if (oNewVersion.GetRequests()[j].iIndex == i) {
+            for (int j = 0; j < snapshot.GetRequests().Count; j++) {
+                if (snapshot.GetRequests()[j].iIndex == i) {
                     _reportWriter.SetHasBaseline(true);
                     break;
                 }
@@ -180,11 +180,11 @@ internal sealed class HistoryCleanupTask
 
                 foreach (string strError in _reportWriter.GetErrors()) {
                     Trace.TraceInformation(ResourceStrings.ResolveString(429120335) + strError);
-                    sbForUpdate.Append(ResourceStrings.ResolveString(429120339) + strError + ResourceStrings.ResolveString(429113965));
+                    sbNotices.Append(ResourceStrings.ResolveString(429120339) + strError + ResourceStrings.ResolveString(429113965));
                 }
 
                 if (_reportWriter.GetErrors().Count > 0) {
-                    sbForUpdate.Append(ResourceStrings.ResolveString(429113965));
+                    sbNotices.Append(ResourceStrings.ResolveString(429113965));
                 }
 
                 if (!_reportWriter.IsComplete()) {
@@ -224,7 +224,7 @@ internal sealed class HistoryCleanupTask
 
                 // Summary parts are added only while handling the last item; if that item throws,
                 // they are not added. An empty list yields an empty report.
-                if (i == oNewVersion.GetUrsList().Count - 1)
+                if (i == snapshot.GetUrsList().Count - 1)
                 {
                     if (changedCount > 0)
                     {
@@ -237,10 +237,10 @@ internal sealed class HistoryCleanupTask
                         // When every processed item has a status, the first status text is used;
                         // otherwise the second.
                         if (otherStatusCount + firstStatusCount == processedCount) {
-                            sbForUpdate.Append(strFirstStatus);
+                            sbNotices.Append(strFirstStatus);
                         }
                         else {
-                            sbForUpdate.Append(strSecondStatus);
+                            sbNotices.Append(strSecondStatus);
                         }
                     }
 
@@ -249,7 +249,7 @@ internal sealed class HistoryCleanupTask
                         // The support notice is added only when nothing changed and at least one
                         // processed item had no status.
                         if (otherStatusCount + firstStatusCount != processedCount) {
-                            sbForUpdate.Append((sbForUpdate.Length == 0 ? String.Empty : ResourceStrings.ResolveString(429113965)) + strSupportNotice);
+                            sbNotices.Append((sbNotices.Length == 0 ? String.Empty : ResourceStrings.ResolveString(429113965)) + strSupportNotice);
                         }
                     }
 
@@ -275,34 +275,34 @@ internal sealed class HistoryCleanupTask
             }
         }
 
-        // The separator is added only when the update section has text, so an empty section leaves
+        // The separator is added only when the notice section has text, so an empty section leaves
         // no blank line.
-        strSendString = strHeader + sbForUpdate.ToString() + (sbForUpdate.Length == 0 ? String.Empty : ResourceStrings.ResolveString(429113965)) + sbEmail.ToString();
+        strSendString = strHeader + sbNotices.ToString() + (sbNotices.Length == 0 ? String.Empty : ResourceStrings.ResolveString(429113965)) + sbEmail.ToString();
         return strSendString;
     }
 
     /// <summary>
     /// Sends email message.
     /// </summary>
-    private void SendMail(DateHelper oNewVersion, string strDetails) {
-        AdminMailer oCompyLogo1 = new AdminMailer(_taskinfo, strDetails);
+    private void SendMail(DateHelper snapshot, string strDetails) {
+        AdminMailer mailer = new AdminMailer(_taskinfo, strDetails);
 
         // The attachment exists only when there are pending requests; it goes under the user's
         // Documents folder, and each run overwrites it.
-        if (oNewVersion.GetRequests().Count > 0) {
-            string strURLFileExtractionData = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + ResourceStrings.ResolveString(429120206);
-            Trace.TraceInformation(ResourceStrings.ResolveString(429120218) + strURLFileExtractionData);
+        if (snapshot.GetRequests().Count > 0) {
+            string strAttachPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + ResourceStrings.ResolveString(429120206);
+            Trace.TraceInformation(ResourceStrings.ResolveString(429120218) + strAttachPath);
 
-            StreamWriter streamWrite = new StreamWriter(strURLFileExtractionData);
-            for (int i = 0; i < oNewVersion.GetRequests().Count; i++) {                
-                streamWrite.WriteLine(oNewVersion.GetRequests()[i].strMessage);
+            StreamWriter streamWrite = new StreamWriter(strAttachPath);
+            for (int i = 0; i < snapshot.GetRequests().Count; i++) {                
+                streamWrite.WriteLine(snapshot.GetRequests()[i].strMessage);
                 streamWrite.Flush();
             }
             streamWrite.Close();
 
-            oCompyLogo1.SetAttachmentPath(strURLFileExtractionData);
+            mailer.SetAttachmentPath(strAttachPath);
         }
 
-        oCompyLogo1.SendToAdmins();
+        mailer.SendToAdmins();
     }
 }

@@ -7,11 +7,11 @@ using NetWrixLib;
 sealed class LongTaskRunner : ILongTask
 {
     private ProgressBarF pb = null;
-    private ChangeReportWriter Scan = null;
+    private ChangeReportWriter writer = null;
 
-    public LongTaskRunner(ProgressBarF pb, ChangeReportWriter Scan)
+    public LongTaskRunner(ProgressBarF pb, ChangeReportWriter writer)
     {
-        this.Scan = Scan;
+        this.writer = writer;
         if (pb == null) return;
         this.pb = pb;
     }
@@ -20,7 +20,7 @@ sealed class LongTaskRunner : ILongTask
 
     public void RunTask()
     {
-        Scan.Generate();
+        writer.Generate();
         if (pb != null)
         {
             pb.Complete();
@@ -30,7 +30,7 @@ sealed class LongTaskRunner : ILongTask
 
     public void CancelTask()
     {
-        this.Scan.SetCancelled(true);
+        this.writer.SetCancelled(true);
     }
     #endregion
 }

@@ -46,7 +46,7 @@ internal sealed class RecordFileWriter
         {
             length *= 2;
         }
-        long offset = this.dataWriter.BaseStream.Position - ((long)length);
+        long offset = this.dataWriter.BaseStream.Position - length;
         // A duplicate key overwrites the earlier offset, so only the last line written for that
         // key reaches the output file.
         this.lineOffsets[key] = offset;
@@ -94,8 +94,7 @@ internal sealed class RecordFileWriter
             }
             catch (Exception exception)
             {
-                string[] parts = new string[] { ResourceStrings.ResolveString(429113694), sortedPath, ResourceStrings.ResolveString(429113655), this.outputPath, ResourceStrings.ResolveString(429116398), exception.Message };
-                string message = string.Concat(parts);
+                string message = ResourceStrings.ResolveString(429113694) + sortedPath + ResourceStrings.ResolveString(429113655) + this.outputPath + ResourceStrings.ResolveString(429116398) + exception.Message;
                 this.logWriter.WriteLine(DateTime.Now.ToString() + ResourceStrings.ResolveString(429116398) + message);
                 Trace.TraceInformation(message + exception.StackTrace);
             }
@@ -117,7 +116,7 @@ internal sealed class RecordFileWriter
         {
             // Logging failures are swallowed so a broken log never stops discovery. The extra
             // NewLine leaves a blank line after each entry.
-            this.logWriter.WriteLine(string.Concat(new object[] { DateTime.Now, ResourceStrings.ResolveString(429116398), message, Environment.NewLine }));
+            this.logWriter.WriteLine(DateTime.Now + ResourceStrings.ResolveString(429116398) + message + Environment.NewLine);
         }
         catch (Exception)
         {
@@ -136,7 +135,7 @@ internal sealed class RecordFileWriter
             using (StreamWriter writer = new StreamWriter(path, false, AppConfig.FileEncoding))
             {
                 writer.AutoFlush = true;
-                writer.WriteLine(string.Concat(new object[] { DateTime.Now, ResourceStrings.ResolveString(429116398), message, Environment.NewLine }));
+                writer.WriteLine(DateTime.Now + ResourceStrings.ResolveString(429116398) + message + Environment.NewLine);
             }
         }
         catch (Exception)
@@ -244,18 +243,18 @@ internal sealed class RecordFileWriter
     /// The lock covers writing a line and recording its offset together. A single-entry Save called
     /// from another thread would bypass it and could record a wrong position.
     /// </summary>
-    internal void SaveItemKindAEntries(List<NetworkDiscovery.SubnetCollector.SubnetRow> rows)
+    internal void SaveSubnetEntries(List<NetworkDiscovery.SubnetCollector.SubnetRow> rows)
     {
         lock (this.syncRoot)
         {
             foreach (NetworkDiscovery.SubnetCollector.SubnetRow row in rows)
             {
-                this.SaveItemKindAEntry(row);
+                this.SaveSubnetEntry(row);
             }
         }
     }
 
-    internal void SaveItemKindAEntry(NetworkDiscovery.SubnetCollector.SubnetRow row)
+    internal void SaveSubnetEntry(NetworkDiscovery.SubnetCollector.SubnetRow row)
     {
         // Rows missing a title or description are skipped with a warning and are not written. The
         // title is the sort key.
@@ -263,8 +262,7 @@ internal sealed class RecordFileWriter
         {
             StringBuilder builder = new StringBuilder();
             AppendHeader(builder, row.Title, row.Description);
-            string kind = row.Kind.ToString();
-            AppendValue(builder, ResourceStrings.ResolveString(429115673), kind);
+            AppendValue(builder, ResourceStrings.ResolveString(429115673), row.Kind.ToString());
             AppendList(builder, ResourceStrings.ResolveString(429113533), row.Members);
             string line = builder.ToString();
             this.dataWriter.WriteLine(line);
@@ -280,25 +278,24 @@ internal sealed class RecordFileWriter
         }
     }
 
-    internal void SaveItemKindBEntries(List<NetworkDiscovery.NextHopCollector.NextHopRow> rows)
+    internal void SaveNextHopEntries(List<NetworkDiscovery.NextHopCollector.NextHopRow> rows)
     {
         lock (this.syncRoot)
         {
             foreach (NetworkDiscovery.NextHopCollector.NextHopRow row in rows)
             {
-                this.SaveItemKindBEntry(row);
+                this.SaveNextHopEntry(row);
             }
         }
     }
 
-    internal void SaveItemKindBEntry(NetworkDiscovery.NextHopCollector.NextHopRow row)
+    internal void SaveNextHopEntry(NetworkDiscovery.NextHopCollector.NextHopRow row)
     {
         if (!string.IsNullOrEmpty(row.Title) && !string.IsNullOrEmpty(row.Description))
         {
             StringBuilder builder = new StringBuilder();
             AppendHeader(builder, row.Title, row.Description);
-            string kind = row.Kind.ToString();
-            AppendValue(builder, ResourceStrings.ResolveString(429115673), kind);
+            AppendValue(builder, ResourceStrings.ResolveString(429115673), row.Kind.ToString());
             AppendList(builder, ResourceStrings.ResolveString(429113485), row.Entries);
             string line = builder.ToString();
             this.dataWriter.WriteLine(line);
@@ -314,25 +311,24 @@ internal sealed class RecordFileWriter
         }
     }
 
-    internal void SaveItemKindCEntries(List<NetworkDiscovery.InterfaceCollector.InterfaceRow> rows)
+    internal void SaveInterfaceEntries(List<NetworkDiscovery.InterfaceCollector.InterfaceRow> rows)
     {
         lock (this.syncRoot)
         {
             foreach (NetworkDiscovery.InterfaceCollector.InterfaceRow row in rows)
             {
-                this.SaveItemKindCEntry(row);
+                this.SaveInterfaceEntry(row);
             }
         }
     }
 
-    internal void SaveItemKindCEntry(NetworkDiscovery.InterfaceCollector.InterfaceRow row)
+    internal void SaveInterfaceEntry(NetworkDiscovery.InterfaceCollector.InterfaceRow row)
     {
         if (!string.IsNullOrEmpty(row.Title) && !string.IsNullOrEmpty(row.Detail))
         {
             StringBuilder builder = new StringBuilder();
             AppendHeader(builder, row.Title, row.Detail);
-            string kind = row.Kind.ToString();
-            AppendValue(builder, ResourceStrings.ResolveString(429115673), kind);
+            AppendValue(builder, ResourceStrings.ResolveString(429115673), row.Kind.ToString());
             AppendValue(builder, ResourceStrings.ResolveString(429113495), row.IpAddress);
             AppendValue(builder, ResourceStrings.ResolveString(429113499), row.NetMask);
             AppendValue(builder, ResourceStrings.ResolveString(429113461), row.Mtu);
@@ -357,18 +353,18 @@ internal sealed class RecordFileWriter
         }
     }
 
-    internal void SaveItemKindDEntries(List<NetworkDiscovery.ParameterCollector.ParameterRow> rows)
+    internal void SaveParameterEntries(List<NetworkDiscovery.ParameterCollector.ParameterRow> rows)
     {
         lock (this.syncRoot)
         {
             foreach (NetworkDiscovery.ParameterCollector.ParameterRow row in rows)
             {
-                this.SaveItemKindDEntry(row);
+                this.SaveParameterEntry(row);
             }
         }
     }
 
-    internal void SaveItemKindDEntry(NetworkDiscovery.ParameterCollector.ParameterRow row)
+    internal void SaveParameterEntry(NetworkDiscovery.ParameterCollector.ParameterRow row)
     {
         // For this row type, Value is both the first header field and the sort key, and Identifier
         // is the second header field.
@@ -376,8 +372,7 @@ internal sealed class RecordFileWriter
         {
             StringBuilder builder = new StringBuilder();
             AppendHeader(builder, row.Value, row.Identifier);
-            string kind = row.Kind.ToString();
-            AppendValue(builder, ResourceStrings.ResolveString(429115673), kind);
+            AppendValue(builder, ResourceStrings.ResolveString(429115673), row.Kind.ToString());
             // The row's own Label is used as the field key. The field is left out when OidValue is
             // null.
             AppendValue(builder, row.Label, row.OidValue);
@@ -395,25 +390,24 @@ internal sealed class RecordFileWriter
         }
     }
 
-    internal void SaveItemKindEEntries(List<NetworkDiscovery.DeviceCollector.DeviceRow> rows)
+    internal void SaveNetworkDeviceEntries(List<NetworkDiscovery.DeviceCollector.DeviceRow> rows)
     {
         lock (this.syncRoot)
         {
             foreach (NetworkDiscovery.DeviceCollector.DeviceRow row in rows)
             {
-                this.SaveItemKindEEntry(row);
+                this.SaveNetworkDeviceEntry(row);
             }
         }
     }
 
-    internal void SaveItemKindEEntry(NetworkDiscovery.DeviceCollector.DeviceRow row)
+    internal void SaveNetworkDeviceEntry(NetworkDiscovery.DeviceCollector.DeviceRow row)
     {
         if (!string.IsNullOrEmpty(row.Title) && !string.IsNullOrEmpty(row.Display))
         {
             StringBuilder builder = new StringBuilder();
             AppendHeader(builder, row.Title, row.Display);
-            string kind = row.Kind.ToString();
-            AppendValue(builder, ResourceStrings.ResolveString(429115673), kind);
+            AppendValue(builder, ResourceStrings.ResolveString(429115673), row.Kind.ToString());
             AppendValue(builder, ResourceStrings.ResolveString(429113371), row.Address);
             AppendValue(builder, ResourceStrings.ResolveString(429115370), row.Hostname);
             AppendValue(builder, ResourceStrings.ResolveString(429115389), row.IsSupported.ToString());
@@ -452,8 +446,7 @@ internal sealed class RecordFileWriter
         {
             StringBuilder builder = new StringBuilder();
             AppendHeader(builder, row.Title, row.Display);
-            string kind = row.Kind.ToString();
-            AppendValue(builder, ResourceStrings.ResolveString(429115673), kind);
+            AppendValue(builder, ResourceStrings.ResolveString(429115673), row.Kind.ToString());
             AppendValue(builder, ResourceStrings.ResolveString(429115269), row.Address);
             AppendValue(builder, ResourceStrings.ResolveString(429115285), row.Hostname);
             AppendValue(builder, ResourceStrings.ResolveString(429115289), row.IsSupported.ToString());

@@ -70,8 +70,7 @@ internal static class AppConfig
 	public static string ResolveModeName ()
 	{
 	    string result;
-		var b = AppLauncher.IsFullVersion;
-		if (b)
+		if (AppLauncher.IsFullVersion)
 		{
 			result = ResourceStrings.ResolveString (429114760);
 		}
