@@ -203,7 +203,7 @@ internal sealed class HostScanner
         }
         finally
         {
-            ((IDisposable)ping).Dispose();
+            ping.Dispose();
         }
         return status;
     }

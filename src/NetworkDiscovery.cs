@@ -206,7 +206,6 @@ internal sealed class NetworkDiscovery
     private static string[] GetSortedNames(Device device)
     {
         List<string> names = new List<string>();
-        string[] sorted;
         foreach (string name in device.jj.Keys)
         {
             if (name != ResourceStrings.ResolveString(429128384) && name != ResourceStrings.ResolveString(429118544))
@@ -214,7 +213,7 @@ internal sealed class NetworkDiscovery
                 names.Add(name);
             }
         }
-        sorted = names.ToArray();
+        string[] sorted = names.ToArray();
         Array.Sort<string>(sorted);
 
         return sorted;
@@ -253,8 +252,7 @@ internal sealed class NetworkDiscovery
     /// </summary>
     private static string GetIpSuffix(string oid)
     {
-        string suffix = GetLastParts(oid, 4);
-        return suffix;
+        return GetLastParts(oid, 4);
     }
 
     /// <summary>
@@ -262,8 +260,7 @@ internal sealed class NetworkDiscovery
     /// </summary>
     private static string GetIndexSuffix(string oid)
     {
-        string suffix = GetLastParts(oid, 1);
-        return suffix;
+        return GetLastParts(oid, 1);
     }
 
     /// <summary>
@@ -296,8 +293,7 @@ internal sealed class NetworkDiscovery
     {
         string message = string.Format(AppResources.ResourceText011(), objectType) + Environment.NewLine;
         System.Diagnostics.Trace.TraceError(message + ResourceStrings.ResolveString(429107710) + progress + Environment.NewLine + exception.ToString());
-        string result = message + ResourceStrings.ResolveString(429115665) + exception.Message + ResourceStrings.ResolveString(429115665);
-        return result;
+        return message + ResourceStrings.ResolveString(429115665) + exception.Message + ResourceStrings.ResolveString(429115665);
     }
 
     /// <summary>

@@ -27,25 +27,25 @@ internal sealed class NetworkScanner
     internal Dictionary<string, Device> Devices = new Dictionary<string, Device>(); // Key is the MAC addr
     internal List<string> Messages = new List<string>();
 
-    List<NetworkAgentOption> agts = new List<NetworkAgentOption>();
+    List<NetworkAgentOption> agentOptions = new List<NetworkAgentOption>();
 
     object locker = new object();
 
     internal NetworkScanner(List<NetworkAgentOption> netopts)
     {
         // The caller's list is kept, not copied, and its options are changed during the scan.
-        this.agts = netopts;
+        this.agentOptions = netopts;
     }
 
     internal NetworkScanner(string hostname)
     {
         NetworkAgentOption no = new NetworkAgentOption(hostname);
-        this.agts.Add(no);
+        this.agentOptions.Add(no);
     }
 
     internal NetworkScanner(NetworkAgentOption netopt)
     {
-        this.agts.Add(netopt);
+        this.agentOptions.Add(netopt);
     }
 
     /// <summary>
@@ -61,16 +61,16 @@ internal sealed class NetworkScanner
     internal Dictionary<string, Device> DiscoverDevices()
     {
         // Keyed by option object, one entry per host whose probe succeeded.
-        Dictionary<NetworkAgentOption, Device> hmm = new Dictionary<NetworkAgentOption, Device>();
-        Dictionary<string, Device> ipAddrSNMap = new Dictionary<string, Device>();
+        Dictionary<NetworkAgentOption, Device> probedDevices = new Dictionary<NetworkAgentOption, Device>();
+        Dictionary<string, Device> devicesByMac = new Dictionary<string, Device>();
         try
         {
-            Dictionary<string, int> serials = new Dictionary<string, int>();
+            Dictionary<string, int> seenNames = new Dictionary<string, int>();
             List<Thread> threads = new List<Thread>();
-            foreach (NetworkAgentOption netopt in this.agts)
+            foreach (NetworkAgentOption netopt in this.agentOptions)
             {
                 threads.Add(new Thread(DiagnoseDevice));
-                threads[threads.Count - 1].Start(new ScanTask(netopt, serials, hmm));
+                threads[threads.Count - 1].Start(new ScanTask(netopt, seenNames, probedDevices));
             }
 
             for (int i = 0; i < threads.Count; i++)
@@ -78,26 +78,26 @@ internal sealed class NetworkScanner
                 threads[i].Join();
             }
 
-            foreach (KeyValuePair<NetworkAgentOption, Device> ns in hmm)
+            foreach (KeyValuePair<NetworkAgentOption, Device> pair in probedDevices)
             {
-                NetworkAgentOption netopt = ns.Key;
-                Device raw = ns.Value;
+                NetworkAgentOption netopt = pair.Key;
+                Device raw = pair.Value;
 
-                // serials holds each probed name once. Removing it here lets only the first device
+                // seenNames holds each probed name once. Removing it here lets only the first device
                 // with a given name through, and later ones with the same name are skipped.
-                if (!serials.ContainsKey(raw.GetName()))
+                if (!seenNames.ContainsKey(raw.GetName()))
                 {
                     continue;
                 }
 
-                serials.Remove(raw.GetName());
+                seenNames.Remove(raw.GetName());
                 raw.DeviceIPAddr = netopt.ip;
                 raw.MacAddr = ResolveMacAddress(raw, netopt);
                 if (!(raw.MacAddr.Length == 0))
                 {
                     // Add throws if two devices resolve to the same key. The catch below then
                     // records the message, and the map built so far is returned.
-                    ipAddrSNMap.Add(raw.MacAddr, raw);
+                    devicesByMac.Add(raw.MacAddr, raw);
                 }
             }
         }
@@ -106,7 +106,7 @@ internal sealed class NetworkScanner
             this.Messages.Add(er.GetType().Name + ResourceStrings.ResolveString(429116398) + er.Message);
             Trace.TraceInformation(AppLauncher.FormatException(er));
         }
-        return ipAddrSNMap;
+        return devicesByMac;
     }
 
     /// <summary>
@@ -116,13 +116,13 @@ internal sealed class NetworkScanner
     {
         try
         {
-            Dictionary<string, int> serials = new Dictionary<string, int>();
-            Dictionary<NetworkAgentOption, Device> hmm = new Dictionary<NetworkAgentOption, Device>();
+            Dictionary<string, int> seenNames = new Dictionary<string, int>();
+            Dictionary<NetworkAgentOption, Device> probedDevices = new Dictionary<NetworkAgentOption, Device>();
             List<Thread> threads = new List<Thread>();
-            foreach (NetworkAgentOption netopt in agts)
+            foreach (NetworkAgentOption netopt in agentOptions)
             {
                 threads.Add(new Thread(DiagnoseDevice));
-                threads[threads.Count - 1].Start(new ScanTask(netopt, serials, hmm));
+                threads[threads.Count - 1].Start(new ScanTask(netopt, seenNames, probedDevices));
             }
 
             for (int i = 0; i < threads.Count; i++)
@@ -130,25 +130,25 @@ internal sealed class NetworkScanner
                 threads[i].Join();
             }
 
-            Trace.TraceInformation(ResourceStrings.ResolveString(429106575) + hmm.Count);
-            foreach (Device ga in hmm.Values)
+            Trace.TraceInformation(ResourceStrings.ResolveString(429106575) + probedDevices.Count);
+            foreach (Device device in probedDevices.Values)
             {
-                Trace.TraceInformation(new string(' ', 8) + ga.ToString());
+                Trace.TraceInformation(new string(' ', 8) + device.ToString());
             }
 
             // The second phase starts only after every probe has finished, so the name check below
             // sees all results.
             threads = new List<Thread>();
-            foreach (KeyValuePair<NetworkAgentOption, Device> ns in hmm)
+            foreach (KeyValuePair<NetworkAgentOption, Device> pair in probedDevices)
             {
-                NetworkAgentOption netopt = ns.Key;
-                Device raw = ns.Value;
-                if (!serials.ContainsKey(raw.GetName()))
+                NetworkAgentOption netopt = pair.Key;
+                Device raw = pair.Value;
+                if (!seenNames.ContainsKey(raw.GetName()))
                 {
                     continue;
                 }
 
-                serials.Remove(raw.GetName());
+                seenNames.Remove(raw.GetName());
                 threads.Add(new Thread(RequestDevice));
                 threads[threads.Count - 1].Start(new ResolveTask(netopt, raw));
             }
@@ -159,14 +159,14 @@ internal sealed class NetworkScanner
             }
 
             Trace.TraceInformation(ResourceStrings.ResolveString(429106549) + Devices.Count);
-            foreach (Device ga in Devices.Values)
+            foreach (Device device in Devices.Values)
             {
-                Trace.TraceInformation(new string(' ', 8) + ga.ToString());
+                Trace.TraceInformation(new string(' ', 8) + device.ToString());
             }
 
-            foreach (KeyValuePair<string, Device> ga in Devices)
+            foreach (KeyValuePair<string, Device> pair in Devices)
             {
-                Device raw = ga.Value;
+                Device raw = pair.Value;
 
                 if (IncludeNames.Count > 0)
                 {
@@ -176,7 +176,7 @@ internal sealed class NetworkScanner
                     {
                         // Keys are collected first and removed afterwards, because removing from a
                         // Dictionary while enumerating it throws.
-                        List<string> removals = GetUnknownKeys(raw.GetOidValues(), IncludeNames, FilterMode.Include);
+                        List<string> removals = GetKeysToRemove(raw.GetOidValues(), IncludeNames, FilterMode.Include);
 
                         foreach (string oidkey in removals)
                         {
@@ -191,7 +191,7 @@ internal sealed class NetworkScanner
                 {
                     if (!(raw.AgentType == SNMPVersion.UnsupportedDevice || raw.AgentType == SNMPVersion.Unknown))
                     {
-                        List<string> removals = GetUnknownKeys(raw.GetOidValues(), ExcludeNames, FilterMode.Exclude);
+                        List<string> removals = GetKeysToRemove(raw.GetOidValues(), ExcludeNames, FilterMode.Exclude);
 
                         foreach (string oidkey in removals)
                         {
@@ -208,28 +208,26 @@ internal sealed class NetworkScanner
         }
     }
 
-    List<string> GetUnknownKeys(Dictionary<string, NetworkDeviceParameter> oidVals, Dictionary<string, bool> ctns, FilterMode mode)
+    List<string> GetKeysToRemove(Dictionary<string, NetworkDeviceParameter> oidVals, Dictionary<string, bool> names, FilterMode mode)
     {
-        List<string> retAddrs = new List<string>();
-        foreach (string tk in oidVals.Keys)
+        List<string> removals = new List<string>();
+        foreach (string oid in oidVals.Keys)
         {
-            bool hit = false;
-
-            hit = ctns.ContainsKey(tk);
-            // A hit is an exact key match or a wildcard match. The bool values in ctns are never
+            bool hit = names.ContainsKey(oid);
+            // A hit is an exact key match or a wildcard match. The bool values in names are never
             // read.
-            hit = hit || FolderScanner.HasWildcardEntry(tk, ctns);
+            hit = hit || FolderScanner.HasWildcardEntry(oid, names);
 
             if (mode == FilterMode.Exclude && hit)
             {
-                retAddrs.Add(tk);
+                removals.Add(oid);
             }
             else if (mode == FilterMode.Include && !hit)
             {
-                retAddrs.Add(tk);
+                removals.Add(oid);
             }
         }
-        return retAddrs;
+        return removals;
     }
 
     /// <summary>
@@ -237,58 +235,56 @@ internal sealed class NetworkScanner
     /// </summary>
     private string ResolveMacAddress(Device raw, NetworkAgentOption netopt)
     {
-        string hmMac = string.Empty;
+        string mac = string.Empty;
         foreach (string key in raw.Interfaces.Keys)
         {
             // Takes the first interface key that does not end with AppConfig.ResourceFolder and
-            // passes isLocalAddr. Keys with that ending are the placeholders made in ProbeDevice
+            // passes IsValidMacAddress. Keys with that ending are the placeholders made in ProbeDevice
             // for rows without a hardware address.
-            if (!(key.EndsWith(AppConfig.ResourceFolder) || !isLocalAddr(key)))
+            if (!(key.EndsWith(AppConfig.ResourceFolder) || !IsValidMacAddress(key)))
             {
-                hmMac = key.ToUpper();
+                mac = key.ToUpper();
                 break;
             }
         }
 
-        if (hmMac.Length == 0)
+        if (mac.Length == 0)
         {
             HostScanner.PingHost(netopt.ip);
             // The ping and the one-second wait come before the ARP lookup. Each device without an
             // SNMP hardware address therefore costs at least a second.
             Thread.Sleep(1000);
             string arpMac = GetMacAddress(netopt.ip);
-            if (isLocalAddr(arpMac))
+            if (IsValidMacAddress(arpMac))
             {
-                hmMac = arpMac.ToUpper();
+                mac = arpMac.ToUpper();
             }
         }
 
         // The NetBIOS lookup is the last fallback. An empty result leaves the key empty, and
         // callers then drop the device.
-        if (hmMac.Length == 0)
+        if (mac.Length == 0)
         {
-            string nbtMac = arp_getnbtstat(netopt.ip);
-            if (isLocalAddr(nbtMac))
+            string nbtMac = GetNbtstatMacAddress(netopt.ip);
+            if (IsValidMacAddress(nbtMac))
             {
-                hmMac = nbtMac.ToUpper();
+                mac = nbtMac.ToUpper();
             }
         }
 
-        if (hmMac.Length > 0)
+        if (mac.Length > 0)
         {
             // The port is appended so that one hardware address reached through different ports
             // gives different keys in Devices and in the DiscoverDevices result.
-            hmMac += ResourceStrings.ResolveString(429121651) + netopt.port;
+            mac += ResourceStrings.ResolveString(429121651) + netopt.port;
         }
 
-        return hmMac;
+        return mac;
     }
 
-    private string arp_getnbtstat(string remoteIPAddress)
+    private string GetNbtstatMacAddress(string remoteIPAddress)
     {
         // NetBios stat
-        System.Diagnostics.ProcessStartInfo processStrtInfo = default(System.Diagnostics.ProcessStartInfo);
-        System.Diagnostics.Process processNT = default(System.Diagnostics.Process);
 
         string macAddress = string.Empty;
 
@@ -299,7 +295,7 @@ internal sealed class NetworkScanner
             // result stays empty.
             if (Uri.CheckHostName(remoteIPAddress) != UriHostNameType.Unknown)
             {
-                processStrtInfo = new System.Diagnostics.ProcessStartInfo();
+                System.Diagnostics.ProcessStartInfo processStrtInfo = new System.Diagnostics.ProcessStartInfo();
                 processStrtInfo.CreateNoWindow = true;
                 processStrtInfo.FileName = ResourceStrings.ResolveString(429106473);
                 processStrtInfo.RedirectStandardInput = false;
@@ -307,19 +303,19 @@ internal sealed class NetworkScanner
                 processStrtInfo.Arguments = ResourceStrings.ResolveString(429106495) + remoteIPAddress;
                 processStrtInfo.UseShellExecute = false;
 
-                processNT = System.Diagnostics.Process.Start(processStrtInfo);
+                System.Diagnostics.Process processNT = System.Diagnostics.Process.Start(processStrtInfo);
 
                 int pos = -1;
                 while (pos <= -1)
                 {
-                    string s = ResourceStrings.ResolveString(429106433);
+                    string marker = ResourceStrings.ResolveString(429106433);
                     // Each line is lower-cased before the search, so the marker must be lower case
                     // to match. The first pass checks the still empty string before anything is
                     // read.
-                    pos = macAddress.ToLower().IndexOf(s);
+                    pos = macAddress.ToLower().IndexOf(marker);
                     if (pos > -1)
                     {
-                        macAddress = macAddress.Substring(pos + s.Length).Replace(ResourceStrings.ResolveString(429123269), string.Empty);
+                        macAddress = macAddress.Substring(pos + marker.Length).Replace(ResourceStrings.ResolveString(429123269), string.Empty);
                         break;
                     }
                     // Reaching the end of the output without the marker gives an empty result.
@@ -383,34 +379,34 @@ internal sealed class NetworkScanner
         return macAddress;
     }
 
-    bool isLocalAddr(string hmAddr)
+    bool IsValidMacAddress(string mac)
     {
         bool hit = true;
         string dbg_msg = ResourceStrings.ResolveString(429106290);
 
         // The checks are chained, so once one fails the rest stay false. The trace shows where the
         // first false appeared.
-        hit = hit && hmAddr.Length > 0;
+        hit = hit && mac.Length > 0;
         dbg_msg = dbg_msg + hit.ToString() + ResourceStrings.ResolveString(429106247);
         // Twelve characters is six bytes written as hex without separators, the form
         // PhysicalAddress.ToString produces. Comparisons are made upper-case, so the input's case
         // does not matter.
-        hit = hit && (hmAddr.Length <= 12);
+        hit = hit && (mac.Length <= 12);
         dbg_msg = dbg_msg + hit.ToString() + ResourceStrings.ResolveString(429106250);
-        hit = hit && (hmAddr.ToUpper() != ResourceStrings.ResolveString(429106269));
+        hit = hit && (mac.ToUpper() != ResourceStrings.ResolveString(429106269));
         dbg_msg = dbg_msg + hit.ToString() + ResourceStrings.ResolveString(429106216);
-        hit = hit && (hmAddr.ToUpper() != ResourceStrings.ResolveString(429106227));
+        hit = hit && (mac.ToUpper() != ResourceStrings.ResolveString(429106227));
         dbg_msg = dbg_msg + hit.ToString() + ResourceStrings.ResolveString(429106178);
-        hit = hit && (hmAddr.ToUpper() != ResourceStrings.ResolveString(429106197));
+        hit = hit && (mac.ToUpper() != ResourceStrings.ResolveString(429106197));
         dbg_msg = dbg_msg + hit.ToString() + ResourceStrings.ResolveString(429112300);
 
-        Trace.TraceInformation(ResourceStrings.ResolveString(429112311), hmAddr, dbg_msg);
+        Trace.TraceInformation(ResourceStrings.ResolveString(429112311), mac, dbg_msg);
         return hit;
     }
 
-    private void RequestDevice(Object arg1)
+    private void RequestDevice(Object state)
     {
-        ResolveTask task = arg1 as ResolveTask;
+        ResolveTask task = state as ResolveTask;
         NetworkAgentOption netopt = task.Option;
         Device raw = task.Device;
 
@@ -435,9 +431,9 @@ internal sealed class NetworkScanner
         }
     }
 
-    private void DiagnoseDevice(Object arg1)
+    private void DiagnoseDevice(Object state)
     {
-        ScanTask task = arg1 as ScanTask;
+        ScanTask task = state as ScanTask;
         Device raw = ProbeDevice(task.Option);
 
         // SeenNames and Devices are shared by all probe threads and Dictionary is not thread-safe,
@@ -504,12 +500,12 @@ internal sealed class NetworkScanner
                 raw.AgentType = version;
             }
 
-            int nDeviceVersion = 0;
-            // Runs for every detected version, including unknown ones. nDeviceVersion stays 0 if
+            int interfaceCount = 0;
+            // Runs for every detected version, including unknown ones. interfaceCount stays 0 if
             // the device returns no such value, and then the table walks below are skipped.
-            this.ProbeFujitsu(false, netopt, raw, ref nDeviceVersion);
+            this.ProbeFujitsu(false, netopt, raw, ref interfaceCount);
 
-            if (nDeviceVersion > 0)
+            if (interfaceCount > 0)
             {
                 string oid_prefix = ResourceStrings.ResolveString(429107943);
                 Dictionary<string, NetworkDeviceParameter> ndp = this.queryTree(false, netopt, oid_prefix);
@@ -519,48 +515,48 @@ internal sealed class NetworkScanner
                 string vTable_index = oid_prefix + ResourceStrings.ResolveString(429119831);
                 string vTable_mac = oid_prefix + ResourceStrings.ResolveString(429112155);
                 string vTable_descr = oid_prefix + ResourceStrings.ResolveString(429112108);
-                string vTable_offset = oid_prefix + ResourceStrings.ResolveString(429112117);
-                string vTable_limit = oid_prefix + ResourceStrings.ResolveString(429112126);
-                List<string> ifTable = getDataIndexes(ndp, vTable_index);
+                string vTable_operStatus = oid_prefix + ResourceStrings.ResolveString(429112117);
+                string vTable_type = oid_prefix + ResourceStrings.ResolveString(429112126);
+                List<string> rowIndexes = getDataIndexes(ndp, vTable_index);
 
-                foreach (string ifIndex in ifTable)
+                foreach (string ifIndex in rowIndexes)
                 {
                     ScanOptions entry = new ScanOptions();
 
                     if (ndp.ContainsKey(vTable_index + ifIndex))
                     {
-                        entry.MaxDepth = ToInt(ndp[vTable_index + ifIndex], entry.MaxDepth);
+                        entry.ifIndex = ToInt(ndp[vTable_index + ifIndex], entry.ifIndex);
                     }
 
                     if (ndp.ContainsKey(vTable_mac + ifIndex))
                     {
-                        entry.Prefix = ToMacString(ndp[vTable_mac + ifIndex]);
+                        entry.MAC = ToMacString(ndp[vTable_mac + ifIndex]);
                     }
 
                     if (ndp.ContainsKey(vTable_descr + ifIndex))
                     {
-                        entry.Suffix = ToText(ndp[vTable_descr + ifIndex]);
+                        entry.ifDescr = ToText(ndp[vTable_descr + ifIndex]);
                     }
 
-                    if (ndp.ContainsKey(vTable_offset + ifIndex))
+                    if (ndp.ContainsKey(vTable_operStatus + ifIndex))
                     {
-                        entry.Offset = ToInt(ndp[vTable_offset + ifIndex], entry.Offset);
+                        entry.ifOperStatus = ToInt(ndp[vTable_operStatus + ifIndex], entry.ifOperStatus);
                     }
 
-                    if (ndp.ContainsKey(vTable_limit + ifIndex))
+                    if (ndp.ContainsKey(vTable_type + ifIndex))
                     {
-                        entry.Limit = ToInt(ndp[vTable_limit + ifIndex], entry.Limit);
+                        entry.ifType = ToInt(ndp[vTable_type + ifIndex], entry.ifType);
                     }
 
-                    if (string.IsNullOrEmpty(entry.Prefix))
+                    if (string.IsNullOrEmpty(entry.MAC))
                     {
                         // An interface row without a hardware address still gets a unique key, so
                         // such rows do not overwrite each other. ResolveMacAddress never picks
                         // these keys.
-                        entry.Prefix = Guid.NewGuid().ToString() + AppConfig.ResourceFolder;
+                        entry.MAC = Guid.NewGuid().ToString() + AppConfig.ResourceFolder;
                     }
 
-                    raw.Interfaces[entry.Prefix] = entry;
+                    raw.Interfaces[entry.MAC] = entry;
                 }
 
                 if (ndp2.Count > 0)
@@ -568,9 +564,9 @@ internal sealed class NetworkScanner
                     string aTable_addr = oid_prefix2 + ResourceStrings.ResolveString(429119831);
                     string aTable_index = oid_prefix2 + ResourceStrings.ResolveString(429112108);
                     string aTable_mask = oid_prefix2 + ResourceStrings.ResolveString(429112126);
-                    ifTable = getDataIndexes(ndp2, aTable_addr);
+                    rowIndexes = getDataIndexes(ndp2, aTable_addr);
 
-                    foreach (string ifIndex in ifTable)
+                    foreach (string ifIndex in rowIndexes)
                     {
                         int index = -1;
                         string address = string.Empty;
@@ -644,12 +640,12 @@ internal sealed class NetworkScanner
         return datalist;
     }
 
-    private string ToText(NetworkDeviceParameter ngd)
+    private string ToText(NetworkDeviceParameter parameter)
     {
         string text = string.Empty;
-        if (ngd != null)
+        if (parameter != null)
         {
-            text = ngd.ToString();
+            text = parameter.ToString();
         }
         else
         {
@@ -658,12 +654,12 @@ internal sealed class NetworkScanner
         return text;
     }
 
-    private string ToMacString(NetworkDeviceParameter ngd)
+    private string ToMacString(NetworkDeviceParameter parameter)
     {
         string text = string.Empty;
-        if (ngd != null)
+        if (parameter != null)
         {
-            byte[] bytes = ngd.oidValue;
+            byte[] bytes = parameter.oidValue;
             text = new PhysicalAddress(bytes).ToString();
         }
         else
@@ -673,14 +669,14 @@ internal sealed class NetworkScanner
         return text;
     }
 
-    private int ToInt(NetworkDeviceParameter ngd, int defaultValue)
+    private int ToInt(NetworkDeviceParameter parameter, int defaultValue)
     {
         int status = 0;
         int value = defaultValue;
-        if (ngd != null)
+        if (parameter != null)
         {
             // status is ignored. The default stays when the parameter is null.
-            value = ngd.CastOidValue(value, ref status);
+            value = parameter.CastOidValue(value, ref status);
         }
         else
         {
@@ -717,17 +713,17 @@ internal sealed class NetworkScanner
     }
 
     /// <summary>
-    /// Gets the device description and version
+    /// Gets the device description and interface count
     /// </summary>
-    private void ProbeFujitsu(bool verbose, NetworkAgentOption netopt, Device raw, ref int nDeviceVersion)
+    private void ProbeFujitsu(bool verbose, NetworkAgentOption netopt, Device raw, ref int interfaceCount)
     {
         NetworkAgentOption netOption2 = new NetworkAgentOption(netopt);
 
         netOption2.OIDs.Clear();
-        string vers = ResourceStrings.ResolveString(429111866);
-        netOption2.OIDs.Add(new NetworkAgentOption.OID(vers));
-        string seri = ResourceStrings.ResolveString(429111827);
-        netOption2.OIDs.Add(new NetworkAgentOption.OID(seri));
+        string descriptionOid = ResourceStrings.ResolveString(429111866);
+        netOption2.OIDs.Add(new NetworkAgentOption.OID(descriptionOid));
+        string interfaceCountOid = ResourceStrings.ResolveString(429111827);
+        netOption2.OIDs.Add(new NetworkAgentOption.OID(interfaceCountOid));
 
         SnmpWalker data = new SnmpWalker(netOption2);
         Dictionary<string, NetworkDeviceParameter> ndp = data.ReadDeviceParameters();
@@ -740,16 +736,16 @@ internal sealed class NetworkScanner
             }
         }
 
-        if (ndp.ContainsKey(vers))
+        if (ndp.ContainsKey(descriptionOid))
         {
             // The description value is decoded from base 64.
-            raw.Description = ndp[vers].ToStringFromBase64();
+            raw.Description = ndp[descriptionOid].ToStringFromBase64();
         }
 
-        if (ndp.ContainsKey(seri))
+        if (ndp.ContainsKey(interfaceCountOid))
         {
             int status = 0;
-            nDeviceVersion = ndp[seri].CastOidValue(0, ref status);
+            interfaceCount = ndp[interfaceCountOid].CastOidValue(0, ref status);
         }
     }
 
@@ -759,7 +755,7 @@ internal sealed class NetworkScanner
     void QueryDevice(NetworkAgentOption netOption, Device raw)
     {
         SnmpWalker data = new SnmpWalker(netOption);
-        Dictionary<string, NetworkDeviceParameter> nmp = data.ReadDeviceParameters();
+        Dictionary<string, NetworkDeviceParameter> parameters = data.ReadDeviceParameters();
 
         lock (locker)
         {
@@ -767,9 +763,9 @@ internal sealed class NetworkScanner
         }
 
         // Values are keyed by OID, so a repeated OID keeps the last value.
-        foreach (NetworkDeviceParameter ngd in nmp.Values)
+        foreach (NetworkDeviceParameter parameter in parameters.Values)
         {
-            raw.GetOidValues()[ngd.oid] = ngd;
+            raw.GetOidValues()[parameter.oid] = parameter;
         }
     }
 

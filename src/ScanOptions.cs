@@ -3,9 +3,9 @@
 /// </summary>
 internal sealed class ScanOptions
 {
-    internal int MaxDepth = -1;
-    internal string Prefix = string.Empty;
-    internal string Suffix = string.Empty;
-    internal int Limit = -1;
-    internal int Offset = -1;
+    internal int ifIndex = -1;
+    internal string MAC = string.Empty;
+    internal string ifDescr = string.Empty;
+    internal int ifType = -1;
+    internal int ifOperStatus = -1;
 }

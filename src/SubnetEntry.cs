@@ -10,16 +10,14 @@ internal sealed class SubnetEntry
     internal int Index;
     internal Subnet Subnet;
 
-    internal SubnetEntry(int iKey, string address, string strIpMask)
+    internal SubnetEntry(int index, string address, string strIpMask)
     {
-        this.Index = iKey;
+        this.Index = index;
         this.Subnet = new Subnet(address, strIpMask);
     }
 
     public override string ToString()
     {
-        string str;
-        str = this.Index.ToString() + ResourceStrings.ResolveString(429121651) + this.Subnet.ToString();
-        return str;
+        return this.Index.ToString() + ResourceStrings.ResolveString(429121651) + this.Subnet.ToString();
     }
 }
