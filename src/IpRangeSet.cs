@@ -21,13 +21,11 @@ internal sealed partial class IpRangeSet
     UInt32 curIxAddr = UInt32.MaxValue;
 
     //Constructor
-    internal IpRangeSet(List<RangeItem> netDecAddr)
+    internal IpRangeSet(List<RangeItem> ranges)
     {
-        RangeItem r;
         RangeKind state;
         string strAddr;
         NetworkValidator.ValidationResult ipCheck;
-        bool ipSecondStateVariable;
         string[] arr;
         IPAddress ipAddr;
         UInt32 fromIP;
@@ -37,27 +35,23 @@ internal sealed partial class IpRangeSet
         UInt32 iTempFrom;
         UInt32 iTempTo;
 
-        foreach (RangeItem ma in netDecAddr)
+        foreach (RangeItem item in ranges)
         {
-            r = ma;
             {
-                state = r.Kind;
-                strAddr = r.Text;
+                state = item.Kind;
+                strAddr = item.Text;
                 // Invalid entries are skipped. Only the incorrect-IP and incorrect-network results
                 // show a message.
                 ipCheck = NetworkValidator.ValidateVersionRange(strAddr);
-                ipSecondStateVariable = ipCheck == NetworkValidator.ValidationResult.Correct;
-                if (!ipSecondStateVariable)
+                if (ipCheck != NetworkValidator.ValidationResult.Correct)
                 {
-                    ipSecondStateVariable = ipCheck == NetworkValidator.ValidationResult.IncorrectIP;
-                    if (ipSecondStateVariable)
+                    if (ipCheck == NetworkValidator.ValidationResult.IncorrectIP)
                     {
                         AgentStore.wd(string.Format(AppResources.ResourceText020(), strAddr));
                     }
                     else
                     {
-                        ipSecondStateVariable = ipCheck == NetworkValidator.ValidationResult.IncorrectNetwork;
-                        if (ipSecondStateVariable)
+                        if (ipCheck == NetworkValidator.ValidationResult.IncorrectNetwork)
                         {
                             AgentStore.wd(string.Format(AppResources.ResourceText021(), strAddr));
                         }

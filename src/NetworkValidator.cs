@@ -22,7 +22,6 @@ internal static partial class NetworkValidator
 
     internal static ValidationResult ValidateVersionRange(string value)
     {
-        ValidationResult status = ValidationResult.Success;
         string[] strArray = value.Split(new char[] { '-', ' ' }, StringSplitOptions.RemoveEmptyEntries);
         if (strArray.Length != 1)
         {
@@ -43,7 +42,7 @@ internal static partial class NetworkValidator
                     return ValidationResult.WrongRange;
                 }
             }
-            return status;
+            return ValidationResult.Success;
         }
         try
         {
@@ -58,21 +57,20 @@ internal static partial class NetworkValidator
 
     internal static ValidationResult ValidateEndpoint(string value)
     {
-        ValidationResult success = ValidationResult.Success;
         // The text before the first ':' is the address part and the next piece is the port. Any
         // further pieces are ignored, and an empty value is checked as an empty address.
         string[] strArray = value.Split(new char[] { ':' }, StringSplitOptions.RemoveEmptyEntries);
-        success = NetworkValidator.ValidateVersionRange(strArray.Length > 0 ? strArray[0] : string.Empty);
+        ValidationResult result = NetworkValidator.ValidateVersionRange(strArray.Length > 0 ? strArray[0] : string.Empty);
         // The port is checked only once the address part has passed, so an address error takes
         // precedence over a port error.
-        if ((success == ValidationResult.Success) && (strArray.Length > 1))
+        if ((result == ValidationResult.Success) && (strArray.Length > 1))
         {
             if (!NetworkValidator.IsValidPortText(strArray[1]))
             {
                 return ValidationResult.PortFormat;
             }
         }
-        return success;
+        return result;
     }
 
     internal static bool IsValidPortText(string strPort)
@@ -116,13 +114,13 @@ internal sealed class MibLoader
     internal static bool SkipValidation = false;
     private static Dictionary<string, string> standardNameByOid = new Dictionary<string, string>();
     internal static Dictionary<string, string> NameByOidCache = new Dictionary<string, string>();
-    internal static Dictionary<string, string> OidByNameCacheAlias = new Dictionary<string, string>();
+    internal static Dictionary<string, string> OidByNameCache = new Dictionary<string, string>();
     internal static Dictionary<string, Lextm.SharpSnmpLib.IModule> GlobalModules = new Dictionary<string, Lextm.SharpSnmpLib.IModule>();
     internal static Dictionary<string, List<string>> ModuleDependencies = new Dictionary<string, List<string>>();
     internal static Dictionary<string, Dictionary<string, string>> ModuleSymbols = new Dictionary<string, Dictionary<string, string>>();
     private static Hashtable loggedMessages = new Hashtable();
 
-    internal MibLoader(List<string> lst, bool b)
+    internal MibLoader(List<string> files, bool clearCaches)
     {
         Trace.TraceInformation(ResourceStrings.ResolveString(429120114));
 
@@ -136,7 +134,7 @@ internal sealed class MibLoader
     internal static void ClearStaticCaches()
     {
         NameByOidCache.Clear();
-        OidByNameCacheAlias.Clear();
+        OidByNameCache.Clear();
         GlobalModules.Clear();
         ModuleDependencies.Clear();
         ModuleSymbols.Clear();
@@ -364,8 +362,8 @@ internal sealed class MibLoader
         }
         catch (Exception exception3)
         {
-            string str7 = string.Format(AppResources.ResourceText069(), exception3.Message);
-            AddWarning(string.Empty, str7, Environment.NewLine + AppLauncher.GetCallerName() + exception3.StackTrace);
+            string message = string.Format(AppResources.ResourceText069(), exception3.Message);
+            AddWarning(string.Empty, message, Environment.NewLine + AppLauncher.GetCallerName() + exception3.StackTrace);
         }
     }
 
@@ -453,7 +451,7 @@ internal sealed class MibLoader
     {
         OidByObjectName[name] = oid;
         ObjectNameByOid[oid] = name;
-        OidByNameCacheAlias[name] = oid;
+        OidByNameCache[name] = oid;
         NameByOidCache[oid] = name;
         standardNameByOid[oid] = name;
     }

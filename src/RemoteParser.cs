@@ -234,24 +234,21 @@ internal sealed class SettingsParser
                 Trace.TraceWarning(ResourceStrings.ResolveString(429118127) + e.ToString());
             }
         }
-        ProcessSignatrues();
-        bool bOdd = bOddQuota;
-        return bOdd;
+        AddOtherOids();
+        return bOddQuota;
     }
 
     /// <summary>
     /// Cross-links names between the current file and every other file in MibLoader.ModuleSymbols
     /// whose entries share a prefix.
     /// </summary>
-    private static void ProcessSignatrues()
+    private static void AddOtherOids()
     {
-        KeyValuePair<string, string> item;
         // The current file must be a key of MibLoader.ModuleSymbols, otherwise the indexer throws.
         var dicCurDic = MibLoader.ModuleSymbols[msSigFileCurName];
         var dicCurSigns = new Dictionary<string, string>();
-        foreach (KeyValuePair<string, string> KV in dicCurDic)
+        foreach (KeyValuePair<string, string> item in dicCurDic)
         {
-            item = KV;
             // Keeps the text before the first ':'. For example "abc:12" gives "abc". A value
             // without ':' makes Substring throw.
             dicCurSigns[item.Key] = item.Value.Substring(0, item.Value.IndexOf(':'));
@@ -267,16 +264,14 @@ internal sealed class SettingsParser
         {
             var dicOtherSigns = MibLoader.ModuleSymbols[lstSigFiles[fileIdx]];
             var dicOtherDic = new Dictionary<string, string>();
-            foreach (KeyValuePair<string, string> KV in dicOtherSigns)
+            foreach (KeyValuePair<string, string> item in dicOtherSigns)
             {
-                item = KV;
                 dicOtherDic[item.Key] = item.Value.Substring(0, item.Value.IndexOf(':'));
             }
             string strPreValue = string.Empty;
             bool bFirstRun = true;
-            foreach (KeyValuePair<string, string> KV in dicCurSigns)
+            foreach (KeyValuePair<string, string> item in dicCurSigns)
             {
-                item = KV;
                 // bFirstRun holds the last lookup result. A run of consecutive entries with the
                 // same prefix is rechecked only while that prefix was found, so a failed
                 // ContainsValue scan is not repeated for the run.
@@ -300,9 +295,8 @@ internal sealed class SettingsParser
             // added to the current file.
             strPreValue = string.Empty;
             bFirstRun = true;
-            foreach (KeyValuePair<string, string> KV in dicOtherDic)
+            foreach (KeyValuePair<string, string> item in dicOtherDic)
             {
-                item = KV;
                 if ((bFirstRun) || (strPreValue != item.Value))
                 {
                     strPreValue = item.Value;
@@ -526,8 +520,7 @@ internal sealed class FolderScanner
 
     internal static bool IsExcluded(string strFile)
     {
-        bool bIsDepend = MatchesWildcard(strFile, AppLauncher.TaskInfo.hSignDeps);
-        return bIsDepend;
+        return MatchesWildcard(strFile, AppLauncher.TaskInfo.hSignDeps);
     }
 
     internal static void ReadConfigFile(string strFile, Hashtable hashTable, List<string> lstStrFiles)
@@ -611,41 +604,34 @@ internal sealed class FolderScanner
                 break;
             }
         }
-        bool bIsPresentKey = bFound;
-        return bIsPresentKey;
+        return bFound;
     }
 
     internal static bool MatchesAnyWildcard(string key, IEnumerable<string> listKeyNames)
     {
-        bool bFound = false;
         Hashtable tableKeyNames = new Hashtable();
         foreach (string item in listKeyNames)
         {
             // Duplicate names collapse into one key, which does not change the result.
             tableKeyNames[item] = 0;
         }
-        bFound = MatchesWildcard(key, tableKeyNames);
-        bool bIsPresentKey = bFound;
-        return bIsPresentKey;
+        return MatchesWildcard(key, tableKeyNames);
     }
 
     internal static bool IsDifferent(string key1, string key2)
     {
-        bool bDiff = key1 != key2;
-        return bDiff;
+        return key1 != key2;
     }
 
     internal static bool IsAllowed(string key1, Dictionary<string, bool> dicFileNames)
     {
         // An exact key wins; otherwise parent keys with the true suffix are checked.
-        bool bFound = false;
-        bFound = dicFileNames.ContainsKey(key1);
+        bool bFound = dicFileNames.ContainsKey(key1);
         if (!bFound)
         {
             bFound = HasWildcardEntry(key1, dicFileNames);
         }
-        bool bFoundMib = bFound;
-        return bFoundMib;
+        return bFound;
     }
 
     /// <summary>
@@ -678,8 +664,7 @@ internal sealed class FolderScanner
                 }
             }
         }
-        bool bFilters = bFilter;
-        return bFilters;
+        return bFilter;
     }
 
     internal static bool FindInvalidNames(string key, List<string> listNetPrefix)
@@ -726,8 +711,7 @@ internal sealed class FolderScanner
                 }
             }
         }
-        bool bFilterss = bFilters;
-        return bFilterss;
+        return bFilters;
     }
 
     internal static IpRangeSet BuildTaskList()
@@ -749,9 +733,7 @@ internal sealed class FolderScanner
             lstOidInfo.Add(new IpRangeSet.RangeItem(item, IpRangeSet.RangeKind.Subnet));
         }
 
-        IpRangeSet varTok = new IpRangeSet(lstOidInfo);
-        IpRangeSet varbindComposite = varTok;
-        return varbindComposite;
+        return new IpRangeSet(lstOidInfo);
     }
 
     internal static bool HasWildcardEntry(string key1, Dictionary<string, bool> dicFileNames)
@@ -769,8 +751,7 @@ internal sealed class FolderScanner
                 break;
             }
         }
-        bool bFoundEntry = bFound;
-        return bFoundEntry;
+        return bFound;
     }
 
     internal static void RefreshTasks()

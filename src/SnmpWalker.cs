@@ -59,10 +59,10 @@ internal sealed partial class SnmpWalker
                 {
                     // With no OIDs configured, one walk starts from AppConfig.DataFolder. The loop
                     // below then does nothing.
-                    result = Asksnmptoenum(network_agent_option, AppConfig.DataFolder, OIDAction.Walk);
+                    result = ActionWalk(network_agent_option, AppConfig.DataFolder, OIDAction.Walk);
                     if (result != null)
                     {
-                        make_enum_id(result, result_parameter);
+                        SnmpResponseToDevParams(result, result_parameter);
                     }
                 }
                 /// more
@@ -76,25 +76,25 @@ internal sealed partial class SnmpWalker
                     {
                         if (type == OIDAction.GetSubtree || type == OIDAction.Walk)
                         {
-                            result = Asksnmptoenum(network_agent_option, network_agent_option.OIDs[i].oid, type);
+                            result = ActionWalk(network_agent_option, network_agent_option.OIDs[i].oid, type);
                         }
                         else 
                         {
                             if (network_agent_option.OIDs[i].action == OIDAction.Get) {
-                                result = v2cV3Get(network_agent_option, network_agent_option.OIDs[i]);
+                                result = ActionGet(network_agent_option, network_agent_option.OIDs[i]);
                             }
                             else if (network_agent_option.OIDs[i].action == OIDAction.GetNext) {
-                                result = v2cV3GetNext(network_agent_option, network_agent_option.OIDs[i]);
+                                result = ActionGetNext(network_agent_option, network_agent_option.OIDs[i]);
                             }
                         }
                         if (result != null)
                         {
-                            make_enum_id(result, result_parameter);
+                            SnmpResponseToDevParams(result, result_parameter);
                         }
                     }
                     catch (Exception e)
                     {
-                        make_errors(e, network_agent_option, String.Empty, ResourceStrings.ResolveString(429111796));
+                        SaveError(e, network_agent_option, String.Empty, ResourceStrings.ResolveString(429111796));
                         Trace.TraceInformation(e.ToString());
                     }
                 }/// for
@@ -104,7 +104,7 @@ internal sealed partial class SnmpWalker
         {
             // Errors outside the per-oid loop are recorded too. Whatever was collected before them
             // is still returned.
-            make_errors(ee, network_agent_option, String.Empty, ResourceStrings.ResolveString(429111749));
+            SaveError(ee, network_agent_option, String.Empty, ResourceStrings.ResolveString(429111749));
         }
 
         return result_parameter;
@@ -129,7 +129,7 @@ internal sealed partial class SnmpWalker
         // dropped so detection costs one request.
         network_agent_option.OIDs.Clear();
         network_agent_option.OIDs.Add(new NetworkAgentOption.OID(ResourceStrings.ResolveString(429119778), OIDAction.GetNext));
-        Dictionary<string, NetworkDeviceParameter> agent_in_dic = ReadDeviceParameters();
+        ReadDeviceParameters();
         string logs = string.Empty;
         // The outcome is decided only by whether any error message exists, not by the values
         // returned. Nothing in this method clears errorMessages, so messages recorded earlier on
@@ -186,7 +186,7 @@ internal sealed partial class SnmpWalker
     /// <param name="network_agent_option">origianl agent</param>
     /// <param name="oidinfo">oid to be </param>
     /// <returns>result</returns>
-    private List<Variable> v2cV3Get(NetworkAgentOption network_agent_option, NetworkAgentOption.OID oidinfo)
+    private List<Variable> ActionGet(NetworkAgentOption network_agent_option, NetworkAgentOption.OID oidinfo)
     {
         VersionCode code = default(VersionCode);
         ISnmpMessage riquestresult = null;
@@ -226,7 +226,7 @@ internal sealed partial class SnmpWalker
                 ProviderPair pair; string user; ReportMessage report;
                 // Version 3 needs a discovery report and provider pair before the request can be
                 // built. This can throw, and the catch below records it.
-                make_v3_has_report(network_agent_option, out pair, out report, out user);
+                GetSecurityOptions(network_agent_option, out pair, out report, out user);
                 GetRequestMessage readrequest = new GetRequestMessage(code,
                     Messenger.NextMessageId, Messenger.NextRequestId, 
                     new OctetString(user), vars, pair, report);
@@ -234,7 +234,7 @@ internal sealed partial class SnmpWalker
             }
         }
         catch (Exception exception) {
-            make_errors(exception, network_agent_option, 
+            SaveError(exception, network_agent_option, 
                 ResourceStrings.ResolveString(429111671) + oidinfo.oid, ResourceStrings.ResolveString(429111674));
             Trace.TraceError(exception.ToString());
         }
@@ -256,7 +256,7 @@ internal sealed partial class SnmpWalker
     /// <param name="network_agent_option">origianl agent</param>
     /// <param name="oidinfo">oid to be </param>
     /// <returns>result</returns>
-    private List<Variable> v2cV3GetNext(NetworkAgentOption network_agent_option, NetworkAgentOption.OID oidinfo)
+    private List<Variable> ActionGetNext(NetworkAgentOption network_agent_option, NetworkAgentOption.OID oidinfo)
     {
         VersionCode code = default(VersionCode);
         /// return value return by the request
@@ -293,7 +293,7 @@ internal sealed partial class SnmpWalker
                 ProviderPair pair; string user; ReportMessage report;
                 // The user name used on the wire comes from the v3 settings through the out
                 // parameter.
-                make_v3_has_report(network_agent_option, out pair, out report, out user);
+                GetSecurityOptions(network_agent_option, out pair, out report, out user);
                 GetNextRequestMessage getnextrequestmessage = new GetNextRequestMessage(code,
                     Messenger.NextMessageId, Messenger.NextRequestId, 
                     new OctetString(user), vars, pair, report);
@@ -302,7 +302,7 @@ internal sealed partial class SnmpWalker
         }
         catch (Exception e)
         {
-            make_errors(e, network_agent_option,
+            SaveError(e, network_agent_option,
                 ResourceStrings.ResolveString(429111671) + oidinfo.oid, ResourceStrings.ResolveString(429111627));
             Trace.TraceError(e.ToString());
         }
@@ -325,7 +325,7 @@ internal sealed partial class SnmpWalker
     /// <param name="oid">what do i want to ask this device</param>
     /// <param name="type">how does this oid should be asked</param>
     /// <returns>return any variable</returns>
-    private IList<Variable> Asksnmptoenum(NetworkAgentOption network_agent_option, string oid, OIDAction type)
+    private IList<Variable> ActionWalk(NetworkAgentOption network_agent_option, string oid, OIDAction type)
     {
         IList<Variable> result_var = new List<Variable>();
         WalkMode mode = WalkMode.Default;
@@ -342,15 +342,15 @@ internal sealed partial class SnmpWalker
         /// Version Discrimination
         if (network_agent_option.version == SNMPVersion.V1)
         {
-            // Version 1 has no GetBulk. A bulk size of 0 sends GetV1 down the plain Walk path.
-            GetV1(network_agent_option, oid, 0, mode, result_var);
+            // Version 1 has no GetBulk. A bulk size of 0 sends BulkAccum down the plain Walk path.
+            BulkAccum(network_agent_option, oid, 0, mode, result_var);
         }
         else if (network_agent_option.version == SNMPVersion.V2
               || network_agent_option.version == SNMPVersion.V3) /// v2 v3
         {
-            // Versions 2 and 3 start the bulk walk with the configured maxRepetitions. GetV1 may
+            // Versions 2 and 3 start the bulk walk with the configured maxRepetitions. BulkAccum may
             // lower it on failure.
-            GetV1(network_agent_option, oid, network_agent_option.maxRepetitions, mode, result_var);
+            BulkAccum(network_agent_option, oid, network_agent_option.maxRepetitions, mode, result_var);
         }
         // Versions other than V1, V2 and V3 send nothing and return an empty list.
         Trace.TraceInformation(ResourceStrings.ResolveString(429111588) + result_var.Count);
@@ -365,7 +365,7 @@ internal sealed partial class SnmpWalker
     /// <param name="maxRepetitions">0 for version 1</param>
     /// <param name="mode">how to be asked</param>
     /// <param name="varresult">the variables location to store</param>
-    private void GetV1(NetworkAgentOption network_agent_option, string oid,
+    private void BulkAccum(NetworkAgentOption network_agent_option, string oid,
         int maxRepetitions, WalkMode mode, IList<Variable> varresult)
     {
         Trace.TraceInformation(ResourceStrings.ResolveString(429111615) + network_agent_option.ToString()
@@ -382,23 +382,22 @@ internal sealed partial class SnmpWalker
         {
             VersionCode version = ToVersionCode(network_agent_option.version);
             IPEndPoint point = new IPEndPoint(IPAddress.Parse(network_agent_option.ip), network_agent_option.port);
-            int nonRepeaters = network_agent_option.nonRepeaters;
             ObjectIdentifier start = new ObjectIdentifier(oid);
             List<Variable> result = new List<Variable>();
-            string memoryReadPassword = null;
+            string user = null;
 
             if (network_agent_option.version == SNMPVersion.V1)
             {
-                memoryReadPassword = network_agent_option.communityRead;
+                user = network_agent_option.communityRead;
                 try
                 {
                     // The version 1 walk is not retried. A failure keeps the rows read so far and
                     // records an error.
-                    Messenger.Walk(version, point, new OctetString(memoryReadPassword), start, result, network_agent_option.timeout, mode);
+                    Messenger.Walk(version, point, new OctetString(user), start, result, network_agent_option.timeout, mode);
                 }
                 catch (Exception e)
                 {
-                    make_errors(e, network_agent_option, string.Empty, ResourceStrings.ResolveString(429111495));
+                    SaveError(e, network_agent_option, string.Empty, ResourceStrings.ResolveString(429111495));
                     log_this_walk(e, network_agent_option, oid, 0, result.Count);
                 }
                 // Rows are copied even after an exception, so a partial version 1 walk still
@@ -415,20 +414,20 @@ internal sealed partial class SnmpWalker
 
                 if (network_agent_option.version == SNMPVersion.V2)
                 {
-                    memoryReadPassword = network_agent_option.communityRead;
+                    user = network_agent_option.communityRead;
                 }
                 else if (network_agent_option.version == SNMPVersion.V3)
                 {
-                    memoryReadPassword = network_agent_option.securityV3.userName;
-                    // For v3 the credential sent is the user name that make_v3_has_report returns,
+                    user = network_agent_option.securityV3.userName;
+                    // For v3 the credential sent is the user name that GetSecurityOptions returns,
                     // together with its provider pair and discovery report.
-                    make_v3_has_report(network_agent_option, out result_pair, out report, out memoryReadPassword);
+                    GetSecurityOptions(network_agent_option, out result_pair, out report, out user);
                 }
                 try
                 {
                     // The report and provider pair are null for version 2, which uses the
                     // community string only.
-                    Messenger.BulkWalk(version, point, new OctetString(memoryReadPassword), start, result, network_agent_option.timeout, maxRepetitions, mode, result_pair, report);
+                    Messenger.BulkWalk(version, point, new OctetString(user), start, result, network_agent_option.timeout, maxRepetitions, mode, result_pair, report);
                     foreach (Variable variable in result)
                         varresult.Add(variable);
                 }
@@ -482,13 +481,13 @@ internal sealed partial class SnmpWalker
                         }
                         // The recursive call appends straight into varresult. That is why the
                         // partial rows of this attempt were copied there first.
-                        GetV1(network_agent_option, oid, maxRepetitions, mode, varresult);
+                        BulkAccum(network_agent_option, oid, maxRepetitions, mode, varresult);
                     }
                     else
                     {
                         // An error is recorded only once the bulk size is exhausted. Failures that
                         // a retry recovers from are traced but leave no message.
-                        make_errors(e, network_agent_option, string.Empty, ResourceStrings.ResolveString(429111473) + maxRepetitions + ResourceStrings.ResolveString(429111442));
+                        SaveError(e, network_agent_option, string.Empty, ResourceStrings.ResolveString(429111473) + maxRepetitions + ResourceStrings.ResolveString(429111442));
                         Trace.TraceError(ResourceStrings.ResolveString(429111451));
                         Trace.TraceError(e.ToString());
                     }
@@ -504,7 +503,7 @@ internal sealed partial class SnmpWalker
     /// <param name="nao">network agent option</param>
     /// <param name="oid">oid</param>
     /// <param name="log">log message</param>
-    private void make_errors(Exception e, NetworkAgentOption nao, string oid, string log)
+    private void SaveError(Exception e, NetworkAgentOption nao, string oid, string log)
     {
         String result = string.Empty;
         if (e is ErrorException)
@@ -547,40 +546,40 @@ internal sealed partial class SnmpWalker
     /// make version 3 requests
     /// </summary>
     /// <param name="agent">device</param>
-    /// <param name="jginfo">v3 provider pair</param>
+    /// <param name="pair">v3 provider pair</param>
     /// <param name="version3_report">the report create status</param>
     /// <param name="userName">user name</param>
-    private static void make_v3_has_report(NetworkAgentOption agent,
-        out ProviderPair jginfo, out ReportMessage version3_report, out string userName)
+    private static void GetSecurityOptions(NetworkAgentOption agent,
+        out ProviderPair pair, out ReportMessage version3_report, out string userName)
     {
         userName = agent.securityV3.userName;
         bool flag = string.IsNullOrEmpty(userName);
         // A missing v3 user name fails before any network traffic. The exception type is turned
-        // into its plain message by make_errors.
+        // into its plain message by SaveError.
         if (flag) throw new SnmpV3SettingException(AppResources.ResourceText100());
         IPEndPoint receiver = new IPEndPoint(IPAddress.Parse(agent.ip), agent.port);
         int timeout = agent.timeout;
-        Levels security_level = convert_V3Authority(agent);
+        Levels security_level = GetSecurityLevel(agent);
         IAuthenticationProvider auth_provider = DefaultAuthenticationProvider.Instance;
         flag = ((security_level & Levels.Authentication) == Levels.Authentication);
         if (flag)
         {
             /// create an auth provider
-            auth_provider = convert_V3AuthenticationAlgorithm
+            auth_provider = GetAuthenticationProvider
                 (agent.securityV3.authAlgorithm, agent.securityV3.authPassword);
         }
         IPrivacyProvider priv_provider = DefaultPrivacyProvider.Instance;
         flag = ((security_level & Levels.Authentication) == Levels.Authentication);
         if (flag)
         {
-            priv_provider = convert_V3PrivacyProvider(agent.securityV3.privAlgorithm,
+            priv_provider = GetPrivacyProvider(agent.securityV3.privAlgorithm,
                 agent.securityV3.privPassword, auth_provider);
         }
-        Discovery _dc = new Discovery(Messenger.NextMessageId, Messenger.NextRequestId);
+        Discovery discovery = new Discovery(Messenger.NextMessageId, Messenger.NextRequestId);
 
         /// get report with this
-        version3_report = _dc.GetResponse(timeout, receiver);
-        jginfo = new ProviderPair(auth_provider, priv_provider);
+        version3_report = discovery.GetResponse(timeout, receiver);
+        pair = new ProviderPair(auth_provider, priv_provider);
     }
 
     /// <summary>
@@ -588,10 +587,10 @@ internal sealed partial class SnmpWalker
     /// </summary>
     /// <param name="agent"></param>
     /// <returns></returns>
-    private static Levels convert_V3Authority(NetworkAgentOption agent)
+    private static Levels GetSecurityLevel(NetworkAgentOption agent)
     {
         // No algorithms at all means Reportable only, i.e. no authentication and no privacy.
-        Levels flag = Levels.Reportable;
+        Levels level = Levels.Reportable;
 
         // Any auth or privacy algorithm selects at least Authentication. Privacy is added only
         // when a privacy algorithm is set, even if the auth algorithm is None.
@@ -602,61 +601,61 @@ internal sealed partial class SnmpWalker
             /// require auth
             if (agent.securityV3.privAlgorithm == V3PrivacyAlgorithm.None)
             {
-                flag = Levels.Authentication | Levels.Reportable;
+                level = Levels.Authentication | Levels.Reportable;
             }
             else
             {
-                flag = Levels.Authentication | Levels.Privacy | Levels.Reportable;
+                level = Levels.Authentication | Levels.Privacy | Levels.Reportable;
             }
         }
         else /// V3 not required auth
         {
-            flag = Levels.Reportable;
+            level = Levels.Reportable;
         }
-        return flag;
+        return level;
     }
 
     /// <summary>
     /// match structure SNMPAgentSingleSetting.V3PrivacyAlgorithm and PrivacyProvider
     /// </summary>
-    /// <param name="asasv3ps"></param>
+    /// <param name="privacyAlgorithm"></param>
     /// <returns></returns>
-    private static IPrivacyProvider convert_V3PrivacyProvider(V3PrivacyAlgorithm asasv3ps, string passwordpriv, IAuthenticationProvider AuthProvider)
+    private static IPrivacyProvider GetPrivacyProvider(V3PrivacyAlgorithm privacyAlgorithm, string passwordpriv, IAuthenticationProvider authProvider)
     {
         /// match priv provider 
-        IPrivacyProvider iaaper = DefaultPrivacyProvider.Instance;
+        IPrivacyProvider privacyProvider = DefaultPrivacyProvider.Instance;
         /// determine pravicy
-        if (asasv3ps == V3PrivacyAlgorithm.DES)
-            iaaper = new DESPrivacyProvider(new OctetString(passwordpriv), AuthProvider);
-        else if (asasv3ps == V3PrivacyAlgorithm.AES)
-            iaaper = new AESPrivacyProvider(new OctetString(passwordpriv), AuthProvider);
-        else if (asasv3ps == V3PrivacyAlgorithm.None)
+        if (privacyAlgorithm == V3PrivacyAlgorithm.DES)
+            privacyProvider = new DESPrivacyProvider(new OctetString(passwordpriv), authProvider);
+        else if (privacyAlgorithm == V3PrivacyAlgorithm.AES)
+            privacyProvider = new AESPrivacyProvider(new OctetString(passwordpriv), authProvider);
+        else if (privacyAlgorithm == V3PrivacyAlgorithm.None)
             /// default privacy provider
             ;
         /// after totally norlmal a result 
-        return iaaper;
+        return privacyProvider;
     }
 
     /// <summary>
     /// // match the auth provider
     /// </summary>
-    /// <param name="asasv3as">algorithm that required from the device </param>
+    /// <param name="authAlgorithm">algorithm that required from the device </param>
     /// <param name="passwordauth">password that by the normalor</param>
     /// <returns>auth provider</returns>
-    private static IAuthenticationProvider convert_V3AuthenticationAlgorithm(V3AuthAlgorithm asasv3as, string passwordauth)
+    private static IAuthenticationProvider GetAuthenticationProvider(V3AuthAlgorithm authAlgorithm, string passwordauth)
     {
         /// match the auth provider
         IAuthenticationProvider result_auth_provider = DefaultAuthenticationProvider.Instance;
 
-        if (asasv3as == V3AuthAlgorithm.MD5)
+        if (authAlgorithm == V3AuthAlgorithm.MD5)
         {
             result_auth_provider = new MD5AuthenticationProvider(new OctetString(passwordauth));
         }
-        else if (asasv3as == V3AuthAlgorithm.SHA)
+        else if (authAlgorithm == V3AuthAlgorithm.SHA)
         {
             result_auth_provider = new SHA1AuthenticationProvider(new OctetString(passwordauth));
         }
-        else if (asasv3as == V3AuthAlgorithm.None)
+        else if (authAlgorithm == V3AuthAlgorithm.None)
         {
             /// default auth provider
             ;
@@ -669,32 +668,32 @@ internal sealed partial class SnmpWalker
     /// </summary>
     /// <param name="result"></param>
     /// <param name="result_parameter"></param>
-    private static void make_enum_id(IList<Variable> result, 
+    private static void SnmpResponseToDevParams(IList<Variable> result, 
         Dictionary<string, NetworkDeviceParameter> result_parameter)
     {
         foreach (Variable var in result)
         {
-            NetworkDeviceParameter nap = new NetworkDeviceParameter(var.Id.ToString());
+            NetworkDeviceParameter parameter = new NetworkDeviceParameter(var.Id.ToString());
             ISnmpData data = var.Data;
             // oidValue always holds the raw bytes, whatever the type. oidValueString is only a
             // readable form of them.
-            nap.oidValue = data.ToBytesOnly();
+            parameter.oidValue = data.ToBytesOnly();
             /// deal with string byte value
             if (data.TypeCode == SnmpType.OctetString || data.TypeCode == SnmpType.Opaque)
             {
                 /// put bytearray in
-                nap.oidValueString = ResourceStrings.ResolveString(429120027) + data.TypeCode.ToString() + ResourceStrings.ResolveString(429107381) 
-                                      + Convert.ToBase64String(nap.oidValue);
+                parameter.oidValueString = ResourceStrings.ResolveString(429120027) + data.TypeCode.ToString() + ResourceStrings.ResolveString(429107381) 
+                                      + Convert.ToBase64String(parameter.oidValue);
             }
             else
             {
-                nap.oidValueString = data.ToString();
+                parameter.oidValueString = data.ToString();
             }
-            nap.oidType = data.TypeCode;
+            parameter.oidType = data.TypeCode;
             // The oid string is the key, so a later variable with the same id replaces an earlier
             // one. Rows fetched twice, for example the resume point of a retried walk, end up as
             // one entry.
-            result_parameter[nap.oid] = nap;
+            result_parameter[parameter.oid] = parameter;
         }
     }
 }

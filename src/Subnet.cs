@@ -69,9 +69,7 @@ internal sealed class Subnet
     /// <param name="strIpMask">mask as a string</param>
     internal Subnet(string address, string strIpMask)
     {
-        bool b = NetworkValidator.IsIpAddress(strIpMask);
-        bool ipSecondStateVariable = b;
-        if (!ipSecondStateVariable)
+        if (!NetworkValidator.IsIpAddress(strIpMask))
         {
             throw new System.ArgumentException(ResourceStrings.ResolveString(429099711) + strIpMask);
         }
@@ -90,59 +88,49 @@ internal sealed class Subnet
 
     internal string GetAddressText()
     {
-        string r = this.strIpAddress;
-        return r;
+        return this.strIpAddress;
     }
 
     internal int GetPrefixLength()
     {
-        int r = this.ibitsIpMask;
-        return r;
+        return this.ibitsIpMask;
     }
 
     internal string GetNetmask()
     {
-        string r = this.strIpMask;
-        return r;
+        return this.strIpMask;
     }
 
     internal string GetFirstAddressText()
     {
-        string r = this.strFirstAddress;
-        return r;
+        return this.strFirstAddress;
     }
 
     internal string GetLastAddressText()
     {
-        string r = this.strLastAddress;
-        return r;
+        return this.strLastAddress;
     }
 
     internal int GetHostCount()
     {
-        int r = this.ihostsNum;
-        return r;
+        return this.ihostsNum;
     }
 
     internal UInt32 GetFirstAddressValue()
     {
-        UInt32 r = this.iFirstAddr;
-        return r;
+        return this.iFirstAddr;
     }
 
     internal UInt32 GetLastAddressValue()
     {
-        UInt32 r = this.iLastAddr;
-        return r;
+        return this.iLastAddr;
     }
     #endregion internal Get methods
 
     private void SetIpAddressBits(int iBits)
     {
         // Only prefixes from 8 to 32 are accepted.
-        bool b = iBits >= 8 && iBits <= 32;
-        bool ipSecondStateVariable = b;
-        if (!ipSecondStateVariable)
+        if (!(iBits >= 8 && iBits <= 32))
         {
             throw new System.ArgumentException(ResourceStrings.ResolveString(429099711) + iBits + ResourceStrings.ResolveString(429099667));//error has been found
         }
@@ -156,9 +144,7 @@ internal sealed class Subnet
     private void SetIpAddress(string address)
     {
         this.ipAddress = null;
-        bool b = NetworkValidator.TryParseIpAddress(address, out ipAddress);
-        bool ipSecondStateVariable = b;
-        if (!ipSecondStateVariable)
+        if (!NetworkValidator.TryParseIpAddress(address, out ipAddress))
         {
             throw new System.ArgumentException(ResourceStrings.ResolveString(429099635) + address);
         }
@@ -202,16 +188,12 @@ internal sealed class Subnet
 
     public override string ToString()
     {
-        string str;
-        str = this.GetAddressText() + ResourceStrings.ResolveString(429120720) + this.GetPrefixLength() + ResourceStrings.ResolveString(429120097) + this.GetNetmask() + ResourceStrings.ResolveString(429120106);
-        return str;
+        return this.GetAddressText() + ResourceStrings.ResolveString(429120720) + this.GetPrefixLength() + ResourceStrings.ResolveString(429120097) + this.GetNetmask() + ResourceStrings.ResolveString(429120106);
     }
 
     internal string ToShortString()
     {
-        string str;
-        str = this.GetAddressText() + ResourceStrings.ResolveString(429120720) + this.GetPrefixLength();
-        return str;
+        return this.GetAddressText() + ResourceStrings.ResolveString(429120720) + this.GetPrefixLength();
     }
 
     /******************static methods ************************/
@@ -224,13 +206,10 @@ internal sealed class Subnet
     {
         string strIpMask;
         UInt32 iMask;
-        string str;
 
         // The range check also keeps the shift count below 32; C# would treat a shift by 32 as a
         // shift by 0. For example, 24 gives 0xFFFFFF00, which is 255.255.255.0.
-        bool b = ibitsIpMask <= 32 && ibitsIpMask >= 8;
-        bool ipSecondStateVariable = b;
-        if (!ipSecondStateVariable)
+        if (!(ibitsIpMask <= 32 && ibitsIpMask >= 8))
         {
             throw new System.ArgumentOutOfRangeException(ResourceStrings.ResolveString(429099598) + ibitsIpMask);
         }
@@ -241,8 +220,7 @@ internal sealed class Subnet
         // convert as decimal format
         strIpMask = ToDottedString(iMask);
 
-        str = strIpMask;
-        return str;
+        return strIpMask;
     }
 
     /// <summary>
@@ -260,8 +238,7 @@ internal sealed class Subnet
         str = str + part.ToString() + ResourceStrings.ResolveString(429122777);
         part = iAddr & 0x000000FFu;
         str += part.ToString();
-        string r = str;
-        return r;
+        return str;
     }
 
     /// <summary>
@@ -275,8 +252,7 @@ internal sealed class Subnet
         charr = new char[] { '.' };
         IPAddress ip = null;
         bool bIpCorrect = false;
-        bool ipSecondStateVariable = IPAddress.TryParse(address, out ip);
-        if (ipSecondStateVariable)
+        if (IPAddress.TryParse(address, out ip))
         {
             // Exactly four dotted parts are required, so short forms such as "255.255", which
             // IPAddress.TryParse accepts, are rejected.
@@ -329,17 +305,12 @@ internal sealed class Subnet
             + ((UInt32)aByteAdr[2] << 8)
             + (UInt32)aByteAdr[3]);
 
-        UInt32 r = address;
-        return r;
+        return address;
     }
 
     internal string GetNetworkAddressText()
     {
-        string num = string.Empty;
-        UInt32 numResult = GetNetworkValue();
-        num = ToDottedString(numResult);
-        string s = num;
-        return s;
+        return ToDottedString(GetNetworkValue());
     }
 
     //Gets the network address as a number
@@ -350,18 +321,13 @@ internal sealed class Subnet
         {
             address = address >> (32 - GetPrefixLength()) << (32 - GetPrefixLength());
         }
-        UInt32 r = address;
-        return r;
+        return address;
     }
 
     //Gets broadcast address
     internal string GetBroadcastAddressText()
     {
-        string num = string.Empty;
-        UInt32 numResult = GetBroadcastValue();
-        num = ToDottedString(numResult);
-        string s = num;
-        return s;
+        return ToDottedString(GetBroadcastValue());
     }
 
     //Gets the broadcast address as a number
@@ -373,8 +339,7 @@ internal sealed class Subnet
             address = (((address >> (32 - GetPrefixLength())) + 1) << (32 - GetPrefixLength()))
                 - 1;
         }
-        UInt32 r = address;
-        return r;
+        return address;
     }
 
     //Gets the host address at the given offset from the first host address
@@ -384,10 +349,7 @@ internal sealed class Subnet
         // does an offset past the last host. Both throw.
         UInt32 numResult = iFirstAddr + (UInt32)iAddr_Offset;
         string num = GetFirstAddressText();
-        string s;
-        bool b = numResult >= iFirstAddr && numResult <= iLastAddr;
-        bool ipSecondStateVariable = b;
-        if (ipSecondStateVariable)
+        if (numResult >= iFirstAddr && numResult <= iLastAddr)
         {
             num = ToDottedString(numResult);
         }
@@ -395,7 +357,6 @@ internal sealed class Subnet
         {
             throw new System.Exception(ResourceStrings.ResolveString(429099568) + iAddr_Offset); //if out of range
         }
-        s = num;
-        return s;
+        return num;
     }
 }
