@@ -80,13 +80,13 @@ public sealed partial class AgentEditorForm : Form
                 // A stored range is split on dashes and spaces; the start goes to txtIP and only
                 // the last octet of the end goes to txtToIpPart.
                 var parts = ipHost.Split(new[] { '-', ' ' }, StringSplitOptions.RemoveEmptyEntries);
-                var ipFirstSegment = parts[1];
-                var ipSegments = ipFirstSegment.Split(new[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
+                var rangeEnd = parts[1];
+                var endOctets = rangeEnd.Split(new[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
 
                 txtIP.Text = parts[0];
-                if (ipSegments.Length == 4)
+                if (endOctets.Length == 4)
                 {
-                    txtToIpPart.Text = ipSegments[3];
+                    txtToIpPart.Text = endOctets[3];
                 }
             }
 
@@ -158,7 +158,7 @@ public sealed partial class AgentEditorForm : Form
                 // Sub-item 1 holds the port and 2 the version; AddConnectionToList must add them
                 // in this same order.
                 item.SubItems[1].Text = newOption.port.ToString();
-                item.SubItems[2].Text = ((SNMPVersion)newOption.version).ToString();
+                item.SubItems[2].Text = newOption.version.ToString();
             }
         }
 
@@ -183,7 +183,7 @@ public sealed partial class AgentEditorForm : Form
             listViewConnections.Items.Add(newOption.ip);
             listViewConnections.Items[listViewConnections.Items.Count - 1].SubItems.Add(newOption.port.ToString());
             listViewConnections.Items[listViewConnections.Items.Count - 1].SubItems.Add(
-                ((SNMPVersion)newOption.version).ToString());
+                newOption.version.ToString());
             listViewConnections.Items[listViewConnections.Items.Count - 1].Tag = newOption;
 
             listViewConnections.LabelEdit = false;
@@ -258,17 +258,17 @@ public sealed partial class AgentEditorForm : Form
             string ipRange = option.ip;
 
             Trace.TraceInformation("Analyzing range " + ipRange);
-            IpRangeSet bAnalyzer = new IpRangeSet(ipRange);
+            IpRangeSet rangeSet = new IpRangeSet(ipRange);
 
             txtValidatedIpList.Text +=
-                string.Format(AppResources.ResourceText048(), bAnalyzer.TotalCount) + Environment.NewLine;
+                string.Format(AppResources.ResourceText048(), rangeSet.TotalCount) + Environment.NewLine;
 
             txtValidatedIpList.Update();
 
             ChangeTracker ipValidator = new ChangeTracker();
 
             Thread t = new Thread(ipValidator.LoadChanges);
-            t.Start(bAnalyzer);
+            t.Start(rangeSet);
             // Join blocks until LoadChanges has finished, so the counts read below are complete;
             // the UI thread waits meanwhile.
             t.Join();
@@ -298,31 +298,29 @@ public sealed partial class AgentEditorForm : Form
             }
             else
             {
-                NetworkScanner ipAnalyzer = new NetworkScanner(ellavanAgents);
-                var ipResult = ipAnalyzer.DiscoverDevices();
+                NetworkScanner scanner = new NetworkScanner(ellavanAgents);
 
-                ipAnalyzer.Devices = ipResult;
+                scanner.Devices = scanner.DiscoverDevices();
                 allOk = true;
                 txtValidatedIpList.Text += string.Format(AppResources.ResourceText006(),
-                                               ipAnalyzer.Devices.Keys.Count) + Environment.NewLine;
+                                               scanner.Devices.Keys.Count) + Environment.NewLine;
 
                 txtValidatedIpList.Update();
 
-                foreach (var kp in ipAnalyzer.Devices.Values)
+                foreach (var device in scanner.Devices.Values)
                 {
-                    txtValidatedIpList.Text += kp.ipaddress + ", protocol " + kp.version + ", style " +
-                                               kp.InstalledStyle + Environment.NewLine;
+                    txtValidatedIpList.Text += device.ipaddress + ", protocol " + device.version + ", style " +
+                                               device.InstalledStyle + Environment.NewLine;
                     txtValidatedIpList.Update();
 
                     // A device whose version stays Unknown fails the whole test.
-                    if (kp.version == SNMPVersion.Unknown)
+                    if (device.version == SNMPVersion.Unknown)
                     {
                         allOk = false;
                     }
                 }
 
-                var detailedResults = ipAnalyzer.Messages;
-                foreach (var statusMessage in detailedResults)
+                foreach (var statusMessage in scanner.Messages)
                 {
                     txtValidatedIpList.Text += statusMessage + Environment.NewLine;
                     // Any status message from the scanner also fails the test.
@@ -337,7 +335,7 @@ public sealed partial class AgentEditorForm : Form
                 else
                 {
                     // Passing every check with zero devices found still counts as a failure.
-                    if (ipAnalyzer.Devices.Values.Count == 0)
+                    if (scanner.Devices.Values.Count == 0)
                     {
                         AgentStore.ShowMessage(AppResources.ResourceText002());
                         txtValidatedIpList.Text += AppResources.ResourceText002() + Environment.NewLine;

@@ -56,8 +56,7 @@ public sealed class MibImportForm : Form
 
     protected override void Dispose(bool disposing)
     {
-        bool skip = !disposing || components == null;
-        if (!skip)
+        if (disposing && components != null)
         {
             components.Dispose();
         }
@@ -128,23 +127,22 @@ public sealed class MibImportForm : Form
             tbLogs.Text = DateTime.Now.ToString() + AppConfig.LineEnding;
             tbLogs.Update();
             MibLoader.ClearStaticCaches();
-            Dictionary<string, string> retData = new Dictionary<string, string>();
-            CheckMibFolders(retData);
-            string ret = string.Empty;
-            foreach (string str in retData.Values)
+            Dictionary<string, string> results = new Dictionary<string, string>();
+            CheckMibFolders(results);
+            string report = string.Empty;
+            foreach (string status in results.Values)
             {
-                if (str.Length > 0)
+                if (status.Length > 0)
                 {
-                    ret = ret + str + AppConfig.LineEnding + AppConfig.LineEnding;
+                    report = report + status + AppConfig.LineEnding + AppConfig.LineEnding;
                 }
             }
-            if (ret.Length == 0)
+            if (report.Length == 0)
             {
-                ret = "No updated MIB.zip files found." + AppConfig.LineEnding;
+                report = "No updated MIB.zip files found." + AppConfig.LineEnding;
             }
-            tbLogs.Text += ret;
-            TextBox textBox = tbLogs;
-            textBox.Text = textBox.Text + DateTime.Now.ToString() + AppConfig.LineEnding;
+            tbLogs.Text += report;
+            tbLogs.Text += DateTime.Now.ToString() + AppConfig.LineEnding;
             Cursor = Cursors.Default;
             Trace.TraceInformation("btScan_Click() finish.");
         };
@@ -238,8 +236,7 @@ public sealed class MibImportForm : Form
             tbLogs.Update();
             Cursor = Cursors.WaitCursor;
             string[] files = SelectFolderFiles();
-            bool isEmpty = files.Length <= 0;
-            if (!isEmpty)
+            if (files.Length > 0)
             {
                 CopyFiles(files);
             }
@@ -261,8 +258,7 @@ public sealed class MibImportForm : Form
         FolderBrowserDialog folderBrowserDialog = new FolderBrowserDialog();
         folderBrowserDialog.ShowNewFolderButton = false;
         // An empty lastFolder means no earlier choice, so the dialog starts in the user folder.
-        bool noLastFolder = lastFolder.Length == 0;
-        if (noLastFolder)
+        if (lastFolder.Length == 0)
         {
             folderBrowserDialog.SelectedPath = AppConfig.UserFolder;
         }
@@ -272,12 +268,10 @@ public sealed class MibImportForm : Form
         }
         string selectedPath = string.Empty;
         folderBrowserDialog.Description = AppResources.ResourceText092();
-        bool accepted = folderBrowserDialog.ShowDialog() == DialogResult.OK;
-        if (accepted)
+        if (folderBrowserDialog.ShowDialog() == DialogResult.OK)
         {
             selectedPath = folderBrowserDialog.SelectedPath;
-            bool hasPath = selectedPath.Length > 0;
-            if (hasPath)
+            if (selectedPath.Length > 0)
             {
                 // The search is recursive, and the pattern also matches size-suffixed copies such
                 // as MIB.zip-2048.
@@ -299,8 +293,7 @@ public sealed class MibImportForm : Form
             tbLogs.Update();
             Cursor = Cursors.WaitCursor;
             string[] loadFiles = SelectFiles();
-            bool isEmpty = loadFiles.Length <= 0;
-            if (!isEmpty)
+            if (loadFiles.Length > 0)
             {
                 CopyFiles(loadFiles);
             }
@@ -326,8 +319,7 @@ public sealed class MibImportForm : Form
         // over.
         foreach (string folder in AppLauncher.TaskInfo.lstMibFolders)
         {
-            bool folderExists = Directory.Exists(folder);
-            if (folderExists)
+            if (Directory.Exists(folder))
             {
                 existingFiles.AddRange(Directory.GetFiles(folder));
             }
@@ -341,19 +333,15 @@ public sealed class MibImportForm : Form
             knownFiles[fileInfo.Name.ToLower() + "-" + fileInfo.Length.ToString()] = 0;
             fileInfo = null;
         }
-        string[] array = sourceFiles;
-        for (int i = 0; i < array.Length; i++)
+        foreach (string sourceFile in sourceFiles)
         {
-            string sourceFile = array[i];
             try
             {
                 // Excluded files are counted neither as success nor as failure.
-                bool included = !FolderScanner.IsExcluded(sourceFile);
-                if (included)
+                if (!FolderScanner.IsExcluded(sourceFile))
                 {
                     FileInfo sourceInfo = new FileInfo(sourceFile);
-                    bool alreadyKnown = knownFiles.Contains(sourceInfo.Name.ToLower() + "-" + sourceInfo.Length.ToString());
-                    if (alreadyKnown)
+                    if (knownFiles.Contains(sourceInfo.Name.ToLower() + "-" + sourceInfo.Length.ToString()))
                     {
                         // Duplicates count as successes, so the final figures do not separate
                         // copied from skipped files.
@@ -363,22 +351,17 @@ public sealed class MibImportForm : Form
                     else
                     {
                         string targetFile = AppConfig.UserCacheFolder + "\\" + Path.GetFileName(sourceFile);
-                        bool cacheExists = Directory.Exists(AppConfig.UserCacheFolder);
-                        if (!cacheExists)
+                        if (!Directory.Exists(AppConfig.UserCacheFolder))
                         {
                             Directory.CreateDirectory(AppConfig.UserCacheFolder);
                         }
-                        bool targetExists = File.Exists(targetFile);
-                        if (targetExists)
+                        if (File.Exists(targetFile))
                         {
-                            string str = targetFile;
-                            long length = sourceInfo.Length;
                             // A taken target name gets the source size appended, e.g. MIB.zip of
                             // 2048 bytes becomes MIB.zip-2048; if that name exists too, the file
                             // is counted as done and not copied.
-                            targetFile = str + "-" + length.ToString();
-                            bool sizedTargetExists = File.Exists(targetFile);
-                            if (sizedTargetExists)
+                            targetFile += "-" + sourceInfo.Length.ToString();
+                            if (File.Exists(targetFile))
                             {
                                 successCount++;
                                 ShowProgress(successCount, failedCount, 100);
@@ -397,10 +380,9 @@ public sealed class MibImportForm : Form
             catch (Exception ex)
             {
                 failedCount++;
-                TextBox textBox = tbLogs;
-                textBox.Text = string.Concat(new string[]
+                tbLogs.Text = string.Concat(new string[]
                 {
-                    textBox.Text,
+                    tbLogs.Text,
                     sourceFile,
                     " is not file:",
                     ex.Message,
@@ -411,8 +393,7 @@ public sealed class MibImportForm : Form
             }
         }
         ShowProgress(successCount, failedCount, 1);
-        TextBox textBox2 = tbLogs;
-        textBox2.Text = textBox2.Text + Environment.NewLine + "Finish import.";
+        tbLogs.Text += Environment.NewLine + "Finish import.";
         tbLogs.Update();
     }
 
@@ -421,14 +402,12 @@ public sealed class MibImportForm : Form
         // The log is refreshed only when successCount is a multiple of step: every 100 duplicates,
         // every 50 copies, and always on the final call with step 1. Failures alone never trigger
         // a refresh.
-        bool skip = successCount % step != 0;
-        if (!skip)
+        if (successCount % step == 0)
         {
             // This assignment replaces the whole log, so error lines appended by CopyFiles stay
             // visible only until the next refresh.
             tbLogs.Text = "Success copy:" + successCount.ToString();
-            TextBox textBox = tbLogs;
-            textBox.Text = textBox.Text + Environment.NewLine + "Failed copy:" + failedCount.ToString();
+            tbLogs.Text += Environment.NewLine + "Failed copy:" + failedCount.ToString();
             tbLogs.Update();
         }
     }
@@ -437,8 +416,7 @@ public sealed class MibImportForm : Form
     {
         OpenFileDialog openFileDialog = new OpenFileDialog();
         openFileDialog.Multiselect = true;
-        bool noLastFolder = lastFolder.Length == 0;
-        if (noLastFolder)
+        if (lastFolder.Length == 0)
         {
             openFileDialog.InitialDirectory = AppConfig.UserFolder;
         }
@@ -448,12 +426,10 @@ public sealed class MibImportForm : Form
         }
         string[] files = new string[0];
         openFileDialog.Title = AppResources.ResourceText092();
-        bool accepted = openFileDialog.ShowDialog() == DialogResult.OK;
-        if (accepted)
+        if (openFileDialog.ShowDialog() == DialogResult.OK)
         {
             files = openFileDialog.FileNames;
-            bool hasFiles = files.Length > 0;
-            if (hasFiles)
+            if (files.Length > 0)
             {
                 // The folder of the first chosen file becomes the start folder for both pickers.
                 lastFolder = Path.GetDirectoryName(files[0]);
@@ -469,8 +445,7 @@ public sealed class MibImportForm : Form
         List<string> folderFiles = new List<string>();
         foreach (string folder in AppLauncher.TaskInfo.lstMibFolders)
         {
-            bool folderExists = Directory.Exists(folder);
-            if (folderExists)
+            if (Directory.Exists(folder))
             {
                 folderFiles.AddRange(Directory.GetFiles(folder));
             }
@@ -487,11 +462,9 @@ public sealed class MibImportForm : Form
         {
             List<string> targets = new List<string>(files);
             MibLoader loader = new MibLoader(targets);
-            TextBox textBox = tbLogs;
-            textBox.Text = textBox.Text + "Find targets: " + targets.Count.ToString() + Environment.NewLine;
+            tbLogs.Text += "Find targets: " + targets.Count.ToString() + Environment.NewLine;
             tbLogs.Update();
-            string value = string.Join(AppConfig.LineEnding + AppConfig.LineEnding, loader.GetAllMessages().ToArray());
-            results["MIB.ZIP Status:"] = value;
+            results["MIB.ZIP Status:"] = string.Join(AppConfig.LineEnding + AppConfig.LineEnding, loader.GetAllMessages().ToArray());
         }
         catch (Exception ex)
         {
@@ -505,19 +478,16 @@ public sealed class MibImportForm : Form
     {
         // The full path is the key, so one folder spelled two ways is checked only once.
         folder = Path.GetFullPath(folder);
-        bool alreadyChecked = results.ContainsKey(folder);
-        if (!alreadyChecked)
+        if (!results.ContainsKey(folder))
         {
             try
             {
                 string[] files = Directory.GetFiles(folder);
                 List<string> targets = new List<string>(files);
                 MibLoader loader = new MibLoader(targets);
-                TextBox textBox = tbLogs;
-                textBox.Text = textBox.Text + "Find targets: " + targets.Count.ToString() + Environment.NewLine;
+                tbLogs.Text += "Find targets: " + targets.Count.ToString() + Environment.NewLine;
                 tbLogs.Update();
-                string value = string.Join(AppConfig.LineEnding + AppConfig.LineEnding, loader.GetAllMessages().ToArray());
-                results[folder] = value;
+                results[folder] = string.Join(AppConfig.LineEnding + AppConfig.LineEnding, loader.GetAllMessages().ToArray());
             }
             catch (Exception ex)
             {

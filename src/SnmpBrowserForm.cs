@@ -86,16 +86,16 @@ internal sealed class SnmpBrowserForm : System.Windows.Forms.Form
 
 	internal void RunGetBulkRequest()
 	{
-		NetworkAgentOption componentProperty = new NetworkAgentOption(ResourceStrings.ResolveString(429124853), SNMPVersion.V2);
+		NetworkAgentOption agentOption = new NetworkAgentOption(ResourceStrings.ResolveString(429124853), SNMPVersion.V2);
 
 		string baseTestArea = ResourceStrings.ResolveString(429124807);
-		componentProperty.OIDs.Add(new NetworkAgentOption.OID(baseTestArea, OIDAction.GetSubtree));
+		agentOption.OIDs.Add(new NetworkAgentOption.OID(baseTestArea, OIDAction.GetSubtree));
 
-		componentProperty.securityV3.userName = ResourceStrings.ResolveString(429124770);
-		componentProperty.securityV3.authAlgorithm = V3AuthAlgorithm.MD5;
-		componentProperty.securityV3.authPassword = ResourceStrings.ResolveString(429124779);
-		componentProperty.securityV3.privAlgorithm = V3PrivacyAlgorithm.DES;
-		componentProperty.securityV3.privPassword = ResourceStrings.ResolveString(429124779);
+		agentOption.securityV3.userName = ResourceStrings.ResolveString(429124770);
+		agentOption.securityV3.authAlgorithm = V3AuthAlgorithm.MD5;
+		agentOption.securityV3.authPassword = ResourceStrings.ResolveString(429124779);
+		agentOption.securityV3.privAlgorithm = V3PrivacyAlgorithm.DES;
+		agentOption.securityV3.privPassword = ResourceStrings.ResolveString(429124779);
 
 		string mibFolder = ResourceStrings.ResolveString(429124794);
 		List<string> mibFiles = new List<string>();
@@ -104,7 +104,7 @@ internal sealed class SnmpBrowserForm : System.Windows.Forms.Form
 
 		// IncludeNames is static, so it stays set for every NetworkScanner built after this one.
 		NetworkScanner.IncludeNames = new MibLoader(mibFiles).TableColumnFlags;
-		NetworkScanner scanner = new NetworkScanner(componentProperty);
+		NetworkScanner scanner = new NetworkScanner(agentOption);
 		scanner.RefreshDevices();
 
 		listBoxStatus.Items.Clear();
@@ -133,17 +133,17 @@ internal sealed class SnmpBrowserForm : System.Windows.Forms.Form
 	internal void PerformGet()
 	{
 		List<NetworkAgentOption> agents = new List<NetworkAgentOption>();
-		NetworkAgentOption componentProperty = new NetworkAgentOption(ResourceStrings.ResolveString(429124618), SNMPVersion.V2);
-		componentProperty.OIDs.Add(new NetworkAgentOption.OID(ResourceStrings.ResolveString(429124635), OIDAction.Get));
-		agents.Add(componentProperty);
+		NetworkAgentOption agentOption = new NetworkAgentOption(ResourceStrings.ResolveString(429124618), SNMPVersion.V2);
+		agentOption.OIDs.Add(new NetworkAgentOption.OID(ResourceStrings.ResolveString(429124635), OIDAction.Get));
+		agents.Add(agentOption);
 
-		SnmpWalker walker = new SnmpWalker(componentProperty);
-		Dictionary<string, NetworkDeviceParameter> rr2 = walker.ReadDeviceParameters();
+		SnmpWalker walker = new SnmpWalker(agentOption);
+		Dictionary<string, NetworkDeviceParameter> parameters = walker.ReadDeviceParameters();
 
 		listBoxStatus.Sorted = false;
 		listBoxStatus.Items.Clear();
 
-		foreach (NetworkDeviceParameter ndp in rr2.Values)
+		foreach (NetworkDeviceParameter ndp in parameters.Values)
 		{
 			listBoxStatus.Items.Add(ResourceStrings.ResolveString(429122507) + ndp.ToString());
 			listBoxStatus.Items.Add(ResourceStrings.ResolveString(429122467) + ndp.TestString());
@@ -152,17 +152,17 @@ internal sealed class SnmpBrowserForm : System.Windows.Forms.Form
 
 	internal void PerformGetNext()
 	{
-		NetworkAgentOption componentProperty = new NetworkAgentOption(ResourceStrings.ResolveString(429124618), SNMPVersion.V2);
-		componentProperty.OIDs.Add(new NetworkAgentOption.OID(ResourceStrings.ResolveString(429122437), OIDAction.GetNext));
+		NetworkAgentOption agentOption = new NetworkAgentOption(ResourceStrings.ResolveString(429124618), SNMPVersion.V2);
+		agentOption.OIDs.Add(new NetworkAgentOption.OID(ResourceStrings.ResolveString(429122437), OIDAction.GetNext));
 
-		SnmpWalker walker = new SnmpWalker(componentProperty);
-		Dictionary<string, NetworkDeviceParameter> rr2 = walker.ReadDeviceParameters();
+		SnmpWalker walker = new SnmpWalker(agentOption);
+		Dictionary<string, NetworkDeviceParameter> parameters = walker.ReadDeviceParameters();
 
 		// Unlike Get and Walk, results are appended to the existing lines without clearing them
 		// first.
 		listBoxStatus.Sorted = false;
 
-		foreach (NetworkDeviceParameter ndp in rr2.Values)
+		foreach (NetworkDeviceParameter ndp in parameters.Values)
 		{
 			listBoxStatus.Items.Add(ResourceStrings.ResolveString(429122467) + ndp.TestString());
 		}
@@ -170,25 +170,25 @@ internal sealed class SnmpBrowserForm : System.Windows.Forms.Form
 
 	internal void PerformWalk()
 	{
-		NetworkAgentOption componentProperty = new NetworkAgentOption(ResourceStrings.ResolveString(429122411), SNMPVersion.V3);
-		componentProperty.communityRead = ResourceStrings.ResolveString(429122373);
+		NetworkAgentOption agentOption = new NetworkAgentOption(ResourceStrings.ResolveString(429122411), SNMPVersion.V3);
+		agentOption.communityRead = ResourceStrings.ResolveString(429122373);
 
 		string baseTestArea = ResourceStrings.ResolveString(429124807);
-		componentProperty.OIDs.Add(new NetworkAgentOption.OID(baseTestArea, OIDAction.Walk));
+		agentOption.OIDs.Add(new NetworkAgentOption.OID(baseTestArea, OIDAction.Walk));
 
-		componentProperty.securityV3.userName = ResourceStrings.ResolveString(429124770);
-		componentProperty.securityV3.authAlgorithm = V3AuthAlgorithm.MD5;
-		componentProperty.securityV3.authPassword = ResourceStrings.ResolveString(429124779);
-		componentProperty.securityV3.privAlgorithm = V3PrivacyAlgorithm.DES;
-		componentProperty.securityV3.privPassword = ResourceStrings.ResolveString(429124779);
+		agentOption.securityV3.userName = ResourceStrings.ResolveString(429124770);
+		agentOption.securityV3.authAlgorithm = V3AuthAlgorithm.MD5;
+		agentOption.securityV3.authPassword = ResourceStrings.ResolveString(429124779);
+		agentOption.securityV3.privAlgorithm = V3PrivacyAlgorithm.DES;
+		agentOption.securityV3.privPassword = ResourceStrings.ResolveString(429124779);
 
-		SnmpWalker walker = new SnmpWalker(componentProperty);
-		Dictionary<string, NetworkDeviceParameter> rr2 = walker.ReadDeviceParameters();
+		SnmpWalker walker = new SnmpWalker(agentOption);
+		Dictionary<string, NetworkDeviceParameter> parameters = walker.ReadDeviceParameters();
 
 		listBoxStatus.Sorted = false;
 		listBoxStatus.Items.Clear();
 
-		foreach (NetworkDeviceParameter ndp in rr2.Values)
+		foreach (NetworkDeviceParameter ndp in parameters.Values)
 		{
 			listBoxStatus.Items.Add(ResourceStrings.ResolveString(429122467) + ndp.TestString());
 		}
@@ -206,10 +206,10 @@ internal sealed class SnmpBrowserForm : System.Windows.Forms.Form
 		listBoxStatus.Update();
 	}
 
-	internal void LogMessage(string stringFormat)
+	internal void LogMessage(string message)
 	{
-		listBoxStatus.Items.Add(stringFormat);
-		Trace.TraceInformation(stringFormat);
+		listBoxStatus.Items.Add(message);
+		Trace.TraceInformation(message);
 		listBoxStatus.Update();
 	}
 
@@ -518,29 +518,29 @@ internal sealed class SnmpBrowserForm : System.Windows.Forms.Form
 	{
 		Trace.TraceInformation(Environment.NewLine + ResourceStrings.ResolveString(429121537) + Environment.NewLine);
 
-		string[] doMibs = Directory.GetFiles(ResourceStrings.ResolveString(429123527));
-		List<string> mibDirectoryList = new List<string>(doMibs);
-		MibLoader mcache = new MibLoader(mibDirectoryList, true);
+		string[] defaultMibFiles = Directory.GetFiles(ResourceStrings.ResolveString(429123527));
+		List<string> defaultFileList = new List<string>(defaultMibFiles);
+		MibLoader defaultLoader = new MibLoader(defaultFileList, true);
 
-		Dictionary<string, List<string>> doModulesHash = new Dictionary<string, List<string>>(MibLoader.ModuleDependencies);
+		Dictionary<string, List<string>> defaultFileModules = new Dictionary<string, List<string>>(MibLoader.ModuleDependencies);
 
-		var cles = Directory.GetFiles(ResourceStrings.ResolveString(429123548), ResourceStrings.ResolveString(429123486), SearchOption.AllDirectories);
+		var foundFiles = Directory.GetFiles(ResourceStrings.ResolveString(429123548), ResourceStrings.ResolveString(429123486), SearchOption.AllDirectories);
 		string destFolder = ResourceStrings.ResolveString(429123424);
 
 		// CreateDirectory does nothing if the folder already exists.
 		Directory.CreateDirectory(destFolder);
 
-		var mibDirectoryList2 = new List<string>(cles);
-		MibLoader mcache2 = new MibLoader(mibDirectoryList2, true);
+		var foundFileList = new List<string>(foundFiles);
+		MibLoader foundLoader = new MibLoader(foundFileList, true);
 
 		// Read after the second load, so these describe the recursively found files, not the first
 		// folder.
-		var doModulesHash2 = MibLoader.ModuleDependencies;
-		var loadedMibs2 = MibLoader.GlobalModules;
+		var foundFileModules = MibLoader.ModuleDependencies;
+		var foundModules = MibLoader.GlobalModules;
 
 		listBoxStatus.Items.Clear();
 
-		foreach (KeyValuePair<string, List<string>> module in doModulesHash)
+		foreach (KeyValuePair<string, List<string>> module in defaultFileModules)
 		{
 			// Modules without dependencies are only reported. The later branches index Value[0],
 			// so they need a non-empty list.
@@ -548,7 +548,7 @@ internal sealed class SnmpBrowserForm : System.Windows.Forms.Form
 			{
 				listBoxStatus.Items.Add(ResourceStrings.ResolveString(429123363) + module.Key + ResourceStrings.ResolveString(429123381));
 			}
-			else if (!loadedMibs2.ContainsKey(module.Value[0]))
+			else if (!foundModules.ContainsKey(module.Value[0]))
 			{
 				listBoxStatus.Items.Add(ResourceStrings.ResolveString(429123350) + module.Key + ResourceStrings.ResolveString(429123352) + module.Value[0]);
 			}
@@ -557,7 +557,7 @@ internal sealed class SnmpBrowserForm : System.Windows.Forms.Form
 				bool found = false;
 				// Every entry whose list contains the first dependency is handled, so one module
 				// can be reported or copied from several matches.
-				foreach (KeyValuePair<string, List<string>> other in doModulesHash2)
+				foreach (KeyValuePair<string, List<string>> other in foundFileModules)
 				{
 					if (other.Value.Contains(module.Value[0]))
 					{
@@ -618,11 +618,11 @@ internal sealed class SnmpBrowserForm : System.Windows.Forms.Form
 	{
 	}
 
-	void listBoxMibFilesSelectedIndexChanged(object sender, EventArgs e)
+	void listBoxStatusSelectedIndexChanged(object sender, EventArgs e)
 	{
 	}
 
-	void listBoxStatusSelectedIndexChanged(object sender, EventArgs e)
+	void listBoxMibFilesSelectedIndexChanged(object sender, EventArgs e)
 	{
 		try
 		{
@@ -634,14 +634,14 @@ internal sealed class SnmpBrowserForm : System.Windows.Forms.Form
 
 	void btn_loadnia2path(object sender, EventArgs e)
 	{
-		string[] niaFilesToLoad = mySelectFiles(true);
-		listBoxMibFiles.Items.AddRange(niaFilesToLoad);
+		string[] mibFiles = SelectMibFiles(true);
+		listBoxMibFiles.Items.AddRange(mibFiles);
 	}
 
-	string[] mySelectFiles(bool doMultiSelect)
+	string[] SelectMibFiles(bool doMultiSelect)
 	{
 		// An empty result on cancel makes the caller's AddRange add nothing.
-		string[] niaFilesToLoad = new string[0];
+		string[] mibFiles = new string[0];
 
 		OpenFileDialog openFileDialog1 = new OpenFileDialog();
 
@@ -662,31 +662,31 @@ internal sealed class SnmpBrowserForm : System.Windows.Forms.Form
 		if (openFileDialog1.ShowDialog() == DialogResult.OK)
 		{
 			// Read the files
-			niaFilesToLoad = openFileDialog1.FileNames;
+			mibFiles = openFileDialog1.FileNames;
 
 			// Only the first file's folder is remembered, and only after OK.
-			iniDirectory = Path.GetDirectoryName(niaFilesToLoad[0]);
+			iniDirectory = Path.GetDirectoryName(mibFiles[0]);
 		}
 		openFileDialog1.Dispose();
-		return niaFilesToLoad;
+		return mibFiles;
 	}
 
 	void btn_parseclick1(object sender, EventArgs e)
 	{
-		List<string> mibFilesToLoad3 = new List<string>(1);
+		List<string> mibFiles = new List<string>(1);
 		foreach (string file in listBoxMibFiles.Items)
 		{
 			// Paths that do not exist are dropped here.
 			if (File.Exists(file))
 			{
-				mibFilesToLoad3.Add(file);
+				mibFiles.Add(file);
 			}
 		}
 
 		Lextm.SharpSnmpLib.Mib.Parser parser = new Lextm.SharpSnmpLib.Mib.Parser();
 
-		IEnumerable<MibException> allParsingErrors3;
-		IEnumerable<IModule> modules = parser.ParseToModules(mibFilesToLoad3, out allParsingErrors3);
+		IEnumerable<MibException> parsingErrors;
+		IEnumerable<IModule> modules = parser.ParseToModules(mibFiles, out parsingErrors);
 
 		listBoxStatus.Items.Clear();
 		listBoxStatus.Sorted = false;
@@ -929,7 +929,7 @@ internal sealed class SnmpBrowserForm : System.Windows.Forms.Form
 		this.listBoxMibFiles.Name = ResourceStrings.ResolveString(429128588);
 		this.listBoxMibFiles.Size = new Size(539, 589);
 		this.listBoxMibFiles.TabIndex = 7;
-		this.listBoxMibFiles.SelectedIndexChanged += new EventHandler(this.listBoxStatusSelectedIndexChanged);
+		this.listBoxMibFiles.SelectedIndexChanged += new EventHandler(this.listBoxMibFilesSelectedIndexChanged);
 		// 
 		// textBoxInput
 		// 
