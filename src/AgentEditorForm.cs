@@ -58,7 +58,7 @@ public sealed partial class AgentEditorForm : Form
 
         if (_selectedIndex == -1)
         {
-            AgentStore.ShowMessage(AppResources.ResourceText084());
+            AgentStore.UserShowInfo(AppResources.ResourceText084());
             Close();
         }
         else
@@ -208,7 +208,7 @@ public sealed partial class AgentEditorForm : Form
         }
         else if (!NetworkValidator.IsValidPortText(txtPort.Text))
         {
-            AgentStore.ShowWarning(string.Format(AppResources.ResourceText046(), txtPort.Text));
+            AgentStore.UserShowError(string.Format(AppResources.ResourceText046(), txtPort.Text));
             ret = false;
         }
         else
@@ -267,23 +267,23 @@ public sealed partial class AgentEditorForm : Form
 
             ChangeTracker ipValidator = new ChangeTracker();
 
-            Thread t = new Thread(ipValidator.LoadChanges);
+            Thread t = new Thread(ipValidator.AsyncPing);
             t.Start(rangeSet);
-            // Join blocks until LoadChanges has finished, so the counts read below are complete;
+            // Join blocks until AsyncPing has finished, so the counts read below are complete;
             // the UI thread waits meanwhile.
             t.Join();
             t = null;
 
             txtValidatedIpList.Text +=
-                string.Format(AppResources.ResourceText001(), ipValidator.ResultsByName.Keys.Count) + Environment.NewLine;
+                string.Format(AppResources.ResourceText001(), ipValidator.aliveIPs.Keys.Count) + Environment.NewLine;
 
             txtValidatedIpList.Update();
 
-            Trace.TraceInformation("Validation result is " + ipValidator.ResultsByName.Keys.Count);
+            Trace.TraceInformation("Validation result is " + ipValidator.aliveIPs.Keys.Count);
 
             // create a list of all concerned lanlania agents
             List<NetworkAgentOption> ellavanAgents = new List<NetworkAgentOption>();
-            foreach (string ip in ipValidator.ResultsByName.Keys)
+            foreach (string ip in ipValidator.aliveIPs.Keys)
             {
                 ellavanAgents.Add(new NetworkAgentOption(option, ip));
             }
@@ -292,7 +292,7 @@ public sealed partial class AgentEditorForm : Form
             allOk = ellavanAgents.Count > 0;
             if (!allOk)
             {
-                AgentStore.ShowWarning(AppResources.ResourceText005());
+                AgentStore.UserShowError(AppResources.ResourceText005());
                 txtValidatedIpList.Text += AppResources.ResourceText005() + Environment.NewLine;
                 txtValidatedIpList.Update();
             }
@@ -309,12 +309,12 @@ public sealed partial class AgentEditorForm : Form
 
                 foreach (var device in scanner.Devices.Values)
                 {
-                    txtValidatedIpList.Text += device.ipaddress + ", protocol " + device.version + ", style " +
-                                               device.InstalledStyle + Environment.NewLine;
+                    txtValidatedIpList.Text += device.representingIP + ", protocol " + device.supportedSnmp + ", style " +
+                                               device.sysName + Environment.NewLine;
                     txtValidatedIpList.Update();
 
                     // A device whose version stays Unknown fails the whole test.
-                    if (device.version == SNMPVersion.Unknown)
+                    if (device.supportedSnmp == SNMPVersion.Unknown)
                     {
                         allOk = false;
                     }
@@ -329,7 +329,7 @@ public sealed partial class AgentEditorForm : Form
 
                 if (!allOk)
                 {
-                    AgentStore.ShowMessage(AppResources.ResourceText008());
+                    AgentStore.UserShowInfo(AppResources.ResourceText008());
                     txtValidatedIpList.Text += AppResources.ResourceText008() + Environment.NewLine;
                 }
                 else
@@ -337,13 +337,13 @@ public sealed partial class AgentEditorForm : Form
                     // Passing every check with zero devices found still counts as a failure.
                     if (scanner.Devices.Values.Count == 0)
                     {
-                        AgentStore.ShowMessage(AppResources.ResourceText002());
+                        AgentStore.UserShowInfo(AppResources.ResourceText002());
                         txtValidatedIpList.Text += AppResources.ResourceText002() + Environment.NewLine;
                         allOk = false;
                     }
                     else
                     {
-                        AgentStore.ShowMessage(AppResources.ResourceText007());
+                        AgentStore.UserShowInfo(AppResources.ResourceText007());
                         txtValidatedIpList.Text += AppResources.ResourceText007() + Environment.NewLine;
                     }
                 }
@@ -430,17 +430,17 @@ public sealed partial class AgentEditorForm : Form
             ipHost = ipHost + " - " + ipHost.Remove(ipHost.LastIndexOf('.')) + "." + txtToIpPart.Text;
         }
 
-        var ipType = NetworkValidator.ValidateVersionRange(ipHost);
-        if (ipType == NetworkValidator.ValidationResult.NonRoutable)
+        var ipType = NetworkValidator.ValidIP_Range(ipHost);
+        if (ipType == NetworkValidator.ValidationResult.InvalidIP)
         {
-            // not supporting multicast
-            AgentStore.ShowWarning(string.Format(AppResources.ResourceText020(), ipHost));
+            // an invalid address or subnet
+            AgentStore.UserShowError(string.Format(AppResources.ResourceText020(), ipHost));
             ip = string.Empty;
         }
-        else if (ipType == NetworkValidator.ValidationResult.BroadCast)
+        else if (ipType == NetworkValidator.ValidationResult.InvalidRange)
         {
-            // not supporting broadcast
-            AgentStore.ShowWarning(string.Format(AppResources.ResourceText021(), ipHost));
+            // an invalid range
+            AgentStore.UserShowError(string.Format(AppResources.ResourceText021(), ipHost));
             ip = string.Empty;
         }
         else if (ipType != NetworkValidator.ValidationResult.Valid)

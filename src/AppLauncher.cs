@@ -83,8 +83,8 @@ static class AppLauncher
             Trace.TraceInformation(ResourceStrings.ResolveString(429105420) + interactiveMode);
             if (interactiveMode)
             {
-                if (TaskInfo.anr.Count > 0)
-                    AgentStore.wf(TaskInfo.ant());
+                if (TaskInfo.lstErrors.Count > 0)
+                    AgentStore.UserShowWarning(TaskInfo.GetErrors());
                 if (IsAgentLimitExceeded())
                     Trace.TraceError(LicenseError);
 
@@ -99,9 +99,9 @@ static class AppLauncher
                 if (args.Length > 0 && args[0].CompareTo(ResourceStrings.ResolveString(429105377)) == 0)
                 {
                     MainWindow frmMainForm = new MainWindow(TaskInfo);
-                    // The main window is run only when its jq member is not null. Otherwise the
+                    // The main window is run only when its m_ti member is not null. Otherwise the
                     // process ends quietly.
-                    if (frmMainForm != null && frmMainForm.jq != null) Application.Run(frmMainForm);
+                    if (frmMainForm != null && frmMainForm.m_ti != null) Application.Run(frmMainForm);
                 }
                 else if (!IsFullVersion || args.Length <= 0 || args[0].CompareTo(ResourceStrings.ResolveString(429105399)) != 0)
                 {
@@ -121,7 +121,7 @@ static class AppLauncher
                         else
                         {
                             // An unrecognised first argument only shows a message.
-                            AgentStore.wd(AppResources.ResourceText073());
+                            AgentStore.UserShowError(AppResources.ResourceText073());
                         }
                     }
                 }
@@ -139,7 +139,7 @@ static class AppLauncher
             // mode.
             string str_message = AppResources.ResourceText024() + AppConfig.LineEnding + ex.Message;
             Trace.TraceInformation(str_message + ex.StackTrace);
-            if (interactiveMode) AgentStore.wd(str_message);
+            if (interactiveMode) AgentStore.UserShowError(str_message);
         }
     }
 

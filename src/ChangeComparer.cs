@@ -89,7 +89,7 @@ internal sealed class ChangeComparer {
             }
             if ( newLine == null ) {
                singleSpec = new ObjectSpec( oldLine );
-               change.ctChangeType = NetWrixLib.DataBase.ChangeType.Removed;
+               change.ctChangeType = NetWrixLib.DataBase.ChangeType.Deleted;
             }
             // Once one file is exhausted its reader keeps returning null and no seek can follow,
             // so offsets are no longer advanced on this path.
@@ -245,7 +245,7 @@ internal sealed class ChangeComparer {
                   }
                   foreach ( ObjectSpec spec in removedSpecs ) {
                      LANLANIA.LANLANIAChangeElem removedChange = new LANLANIA.LANLANIAChangeElem();
-                     removedChange.ctChangeType = NetWrixLib.DataBase.ChangeType.Removed;
+                     removedChange.ctChangeType = NetWrixLib.DataBase.ChangeType.Deleted;
                      removedChange.strObjectPath = spec.ObjectPath;
                      removedChange.strObjectType = spec.ObjectType;
                      removedChange.WhenChanged = spec.GetWhenChanged();
@@ -526,13 +526,13 @@ internal sealed class ChangeComparer {
                   // additions, the second removals and the third modifications.
                   switch ( change.ctChangeType ) {
                   case NetWrixLib.DataBase.ChangeType.Modified:
-                     statistics.ThirdTally++;
+                     statistics.modified++;
                      break;
                   case NetWrixLib.DataBase.ChangeType.Added:
-                     statistics.FirstTally++;
+                     statistics.added++;
                      break;
-                  case NetWrixLib.DataBase.ChangeType.Removed:
-                     statistics.SecondTally++;
+                  case NetWrixLib.DataBase.ChangeType.Deleted:
+                     statistics.removed++;
                      break;
                   }
                }

@@ -56,7 +56,7 @@ internal sealed class ChangeReportWriter
     private string m_fileNameOld            = string.Empty;
     private string m_fileNameNew            = string.Empty;
 
-    private bool m_bHasBaseline             = false;
+    private bool m_bAttach             = false;
     private bool m_bCancelled               = false;
     /// <summary>
     /// Generate compares exception messages with this field to tell a cancel from a failure.
@@ -68,22 +68,22 @@ internal sealed class ChangeReportWriter
     private Dictionary<string, bool> m_DictionaryExcludePropertyTypes = new Dictionary<string, bool>();
 
     public string GetHeader()           { return sb_Header.ToString(); }
-    public string GetPreamble()         { return sb_Footer.ToString(); }
+    public string GetFooter()         { return sb_Footer.ToString(); }
     public string GetFirstStatus()      { return sb_FirstStatus.ToString(); }
     public string GetSecondStatus()     { return sb_SecondStatus.ToString(); }
-    public string GetErrorLog()         { return sb_BodyFooter.ToString(); }
-    public string GetNotes()            { return sb_ColumnNames.ToString(); }
+    public string GetBodyFooter()         { return sb_BodyFooter.ToString(); }
+    public string GetColumnNames()            { return sb_ColumnNames.ToString(); }
     public string GetChangeDetails()    { return sb_ChangeDetails.ToString(); }
-    public string GetSupportNotice()    { return sb_NoChanges.ToString(); }
+    public string GetNoChangesNotice()    { return sb_NoChanges.ToString(); }
     public string GetTotals()           { return sb_Totals.ToString(); }
     public string GetExpiryNotice()     { return sb_ExpiryNotice.ToString(); }
 
     public List<string> GetErrors()     { return m_lstErrorsList; }
-    public bool IsComplete()            { return m_bNoChanges; }
+    public bool IsNoChanges()            { return m_bNoChanges; }
     public ExecutionStatus GetStatus()  { return m_status; }
 
     public bool IsAccumulatingTotals()          { return m_bAccumulateTotals; }
-    public void SetPerRunCounting(bool value)   { m_bAccumulateTotals = value; }
+    public void SetAccumulatingTotals(bool value)   { m_bAccumulateTotals = value; }
 
     public string GetBaselineFile()     { return m_fileNameOld; }
     public string GetCurrentFile()      { return m_fileNameNew; }
@@ -92,8 +92,8 @@ internal sealed class ChangeReportWriter
     public bool IsPlainMode()                   { return m_bPlainMode; }
     public void SetPlainMode(bool value)        { m_bPlainMode = value; }
 
-    public bool HasBaseline()                   { return m_bHasBaseline; }
-    public void SetHasBaseline(bool value)      { m_bHasBaseline = value; }
+    public bool IsAttach()                   { return m_bAttach; }
+    public void SetAttach(bool value)      { m_bAttach = value; }
 
     public bool IsCancelled()                   { return m_bCancelled; }
     public void SetCancelled(bool value)        { m_bCancelled = value; }
@@ -119,9 +119,9 @@ internal sealed class ChangeReportWriter
             }
             else
             {
-                // If the current snapshot file is missing, the run fails unless HasBaseline is
+                // If the current snapshot file is missing, the run fails unless IsAttach is
                 // set. When it is set, only the status and no-changes text are written.
-                if (!HasBaseline())
+                if (!IsAttach())
                 {
                     throw new Exception(ResourceStrings.ResolveString(429107643) + GetCurrentFile() + ResourceStrings.ResolveString(429107615));
                 }
@@ -187,7 +187,7 @@ internal sealed class ChangeReportWriter
     private bool IsFirstSnapshot(string fileName)
     {
         string folder = Path.GetDirectoryName(fileName);
-        string[] files = Directory.GetFiles(folder, ResourceStrings.ResolveString(429113892) + AppConfig.ResolveModeName() + ResourceStrings.ResolveString(429114301));
+        string[] files = Directory.GetFiles(folder, ResourceStrings.ResolveString(429113892) + AppConfig.DumpFileExt() + ResourceStrings.ResolveString(429114301));
         return files.Length < 2;
     }
 
@@ -361,14 +361,14 @@ internal sealed class ChangeReportWriter
             }
 
             // A Modified element left with no details no longer shows a change, so it is removed
-            // and ThirdTally is lowered with it. Added and Deleted elements stay even when empty.
+            // and the modified count is lowered with it. Added and Deleted elements stay even when empty.
             // j is stepped back so the element moved into slot j is not skipped.
             if (tempElem.arrDetails.Count == 0 && tempElem.ctChangeType == ChangeType.Modified)
             {
                 changes.RemoveAt(j);
                 j--;
                 i_elem = changes.Count;
-                GetSnapshot().ThirdTally--;
+                GetSnapshot().modified--;
             }
         }
         return changes;
@@ -475,15 +475,15 @@ internal sealed class ChangeReportWriter
 
                 if (tempElem.ctChangeType == ChangeType.Added)
                 {
-                    GetSnapshot().FirstTally--;
+                    GetSnapshot().added--;
                 }
                 else if (tempElem.ctChangeType == ChangeType.Deleted)
                 {
-                    GetSnapshot().SecondTally--;
+                    GetSnapshot().removed--;
                 }
                 else if (tempElem.ctChangeType == ChangeType.Modified)
                 {
-                    GetSnapshot().ThirdTally--;
+                    GetSnapshot().modified--;
                 }
             }
         }
@@ -497,7 +497,7 @@ internal sealed class ChangeReportWriter
         {
             LANLANIAChangeElem tempItem = (LANLANIAChangeElem)changes[i];
             // Walked backwards so removals do not shift unvisited details. A detail is removed
-            // when FolderScanner.IsAllowed returns true for its property name against the
+            // when FolderScanner.OmitProp_Report returns true for its property name against the
             // exclusion dictionary.
             for (int k = tempItem.arrDetails.Count - 1; k >= 0; k--)
             {
@@ -505,20 +505,20 @@ internal sealed class ChangeReportWriter
 
                 m_mibLoader.ResolveQualifiedName(tempDet.strPropName);
 
-                if (FolderScanner.IsAllowed(tempDet.strPropName, m_DictionaryExcludePropertyTypes))
+                if (FolderScanner.OmitProp_Report(tempDet.strPropName, m_DictionaryExcludePropertyTypes))
                 {
                     tempItem.arrDetails.RemoveAt(k);
                 }
             }
 
-            // As in DecodeValues, an emptied Modified element is removed and ThirdTally is
+            // As in DecodeValues, an emptied Modified element is removed and the modified count is
             // lowered. i is stepped back so the shifted slot is visited again.
             if (tempItem.arrDetails.Count == 0 && tempItem.ctChangeType == ChangeType.Modified)
             {
                 changes.RemoveAt(i);
                 i--;
                 i_elem = changes.Count;
-                GetSnapshot().ThirdTally--;
+                GetSnapshot().modified--;
             }
         }
         return changes;
@@ -531,12 +531,12 @@ internal sealed class ChangeReportWriter
     }
 
     /// <summary>
-    /// Sets m_status to Warning when the baseline flag is set or errors exist, and to Success
+    /// Sets m_status to Warning when the attach flag is set or errors exist, and to Success
     /// otherwise. AppendSecondStatus applies the same rule, so calling both leaves the same status.
     /// </summary>
     private void AppendFirstStatus()
     {
-        if (HasBaseline())
+        if (IsAttach())
         {
             m_status = ExecutionStatus.Warning;
             sb_FirstStatus.Append(AppResources.ResourceText058());
@@ -556,7 +556,7 @@ internal sealed class ChangeReportWriter
 
     private void AppendSecondStatus()
     {
-        if (HasBaseline())
+        if (IsAttach())
         {
             m_status = ExecutionStatus.Warning;
             sb_SecondStatus.Append(AppResources.ResourceText058());
@@ -576,7 +576,7 @@ internal sealed class ChangeReportWriter
 
     /// <summary>
     /// This runs after all other steps, so a status of None here means no status text was written.
-    /// The header then reflects the baseline flag and the errors gathered during the whole run.
+    /// The header then reflects the attach flag and the errors gathered during the whole run.
     /// </summary>
     private void BuildHeader()
     {
@@ -586,7 +586,7 @@ internal sealed class ChangeReportWriter
 
         if (m_status == ExecutionStatus.None)
         {
-            if (HasBaseline())
+            if (IsAttach())
             {
                 sb_Header.Append(AppResources.ResourceText065() + ResourceStrings.ResolveString(429114428));
             }
@@ -633,15 +633,15 @@ internal sealed class ChangeReportWriter
     {
         if (IsAccumulatingTotals())
         {
-            TotalAdded      += GetSnapshot().FirstTally;
-            TotalModified   += GetSnapshot().ThirdTally;
-            TotalDeleted    += GetSnapshot().SecondTally;
+            TotalAdded      += GetSnapshot().added;
+            TotalModified   += GetSnapshot().modified;
+            TotalDeleted    += GetSnapshot().removed;
         }
         else
         {
-            string added    = GetSnapshot().FirstTally.ToString();
-            string modified = GetSnapshot().ThirdTally.ToString();
-            string deleted  = GetSnapshot().SecondTally.ToString();
+            string added    = GetSnapshot().added.ToString();
+            string modified = GetSnapshot().modified.ToString();
+            string deleted  = GetSnapshot().removed.ToString();
             sb_Totals.Append(string.Concat(new string[] {
                 ResourceStrings.ResolveString(429109211), added,
                 ResourceStrings.ResolveString(429108935), modified,
@@ -1225,15 +1225,15 @@ internal sealed class ChangeReportWriter
         }
 
         text.Append(GetFirstStatus());
-        if (IsComplete())
+        if (IsNoChanges())
         {
-            text.Append(GetSupportNotice());
+            text.Append(GetNoChangesNotice());
         }
-        text.Append(GetNotes());
+        text.Append(GetColumnNames());
         text.Append(GetChangeDetails());
-        text.Append(GetErrorLog());
+        text.Append(GetBodyFooter());
 
-        if (IsComplete())
+        if (IsNoChanges())
         {
             text.Append(ResourceStrings.ResolveString(429113965));
         }
@@ -1242,7 +1242,7 @@ internal sealed class ChangeReportWriter
             text.Append(GetTotals());
         }
 
-        text.Append(GetPreamble());
+        text.Append(GetFooter());
         return text.ToString();
     }
 

@@ -40,12 +40,12 @@ internal sealed class HistoryCleanupTask
         CEventLog.GetInstance().LogEvent(ResourceStrings.ResolveString(429114409), AppResources.ResourceText044());
         Trace.TraceInformation(ResourceStrings.ResolveString(429114371));
 
-        // The purge runs before the report, and both the report and the mail use this same helper.
-        DateHelper snapshot = PurgeExpiredHistory();
+        // Collection runs before the report, and both the report and the mail use this same helper.
+        DateHelper snapshot = CollectData();
         string strDetails = GenerateEmail(snapshot);
         SendMail(snapshot, strDetails);
 
-        // CTaskInfo.strError is shared across the run; any error set during purge or report
+        // CTaskInfo.strError is shared across the run; any error set during collection or report
         // selects the failure entry.
         if (!String.IsNullOrEmpty(CTaskInfo.strError)) {
             CEventLog.GetInstance().LogEvent(ResourceStrings.ResolveString(429120487), String.Format(AppResources.ResourceText016(), CTaskInfo.strError));
@@ -60,22 +60,22 @@ internal sealed class HistoryCleanupTask
     }
 
     /// <summary>
-    /// Collects a new snapshot (ReadDetails), then removes history older than the retention period.
+    /// Collects a new snapshot (SaveSnapshot), then removes history older than the retention period.
     /// </summary>
-    internal DateHelper PurgeExpiredHistory()
+    internal DateHelper CollectData()
     {
         int currentindex      = 0;
         DateHelper snapshot = new DateHelper(_taskinfo);
 
         try {
-            snapshot.ReadDetails();
+            snapshot.SaveSnapshot();
             try {
                 // An exception from one item ends the loop for all remaining items; it is logged,
                 // but CTaskInfo.strError is not set, so Execute still reports success.
-                for (currentindex = 0; currentindex < snapshot.GetUrsList().Count; currentindex++) {
+                for (currentindex = 0; currentindex < snapshot.GetPathDumps().Count; currentindex++) {
                     // Retention in days is months times 31, e.g. 6 months gives 186 days; when
                     // history saving is off, 0 is passed.
-                    DateHelper.CheckForFileUpdate(snapshot.GetUrsList()[currentindex], _taskinfo.bSaveHistory ? _taskinfo.iMonthsToSave * 31 : 0);
+                    DateHelper.ManageOldDumps(snapshot.GetPathDumps()[currentindex], _taskinfo.bSaveHistory ? _taskinfo.iMonthsToSave * 31 : 0);
                 }
             }
             catch (Exception ex)
@@ -86,7 +86,7 @@ internal sealed class HistoryCleanupTask
         }
         catch (Exception ex)
         {
-            // Only a ReadDetails failure marks the run as failed; the partly filled helper is
+            // Only a SaveSnapshot failure marks the run as failed; the partly filled helper is
             // still returned, and the report is built from it.
             CTaskInfo.strError = ResourceStrings.ResolveString(429120461) + ex.Message;
             Trace.TraceError(ResourceStrings.ResolveString(429120445) + ex.Message + ResourceStrings.ResolveString(429120401) + ex.StackTrace);
@@ -116,25 +116,25 @@ internal sealed class HistoryCleanupTask
         string strFirstStatus = String.Empty;
         string strSecondStatus = String.Empty;
 
-        for (int i = 0; i < snapshot.GetUrsList().Count; i++) {                      
-            string strDump = snapshot.GetUrsList()[i];
+        for (int i = 0; i < snapshot.GetPathDumps().Count; i++) {                      
+            string strDump = snapshot.GetPathDumps()[i];
             string strPreviousDump = String.Empty;
             if (strDump.Length > 0)
             {
-                strPreviousDump = DateHelper.GetProductUrl(strDump);
+                strPreviousDump = DateHelper.GetPreviousDump(strDump);
             }
 
             Trace.TraceInformation(ResourceStrings.ResolveString(429120352) + strDump);
             Trace.TraceInformation(ResourceStrings.ResolveString(429120369) + strPreviousDump);
 
             _reportWriter = new ChangeReportWriter(strPreviousDump, strDump);
-            _reportWriter.SetPerRunCounting(true);
+            _reportWriter.SetAccumulatingTotals(true);
 
-            // An item counts as having a baseline when any request's iIndex equals the item's
+            // An item gets the attach flag when any request's iIndex equals the item's
             // position in the list.
-            for (int j = 0; j < snapshot.GetRequests().Count; j++) {
-                if (snapshot.GetRequests()[j].iIndex == i) {
-                    _reportWriter.SetHasBaseline(true);
+            for (int j = 0; j < snapshot.GetSnapErrors().Count; j++) {
+                if (snapshot.GetSnapErrors()[j].iIndex == i) {
+                    _reportWriter.SetAttach(true);
                     break;
                 }
             }
@@ -153,7 +153,7 @@ internal sealed class HistoryCleanupTask
                 // strHeader only when that rank beats headerPriority. For example, an item with
                 // errors (40) does not replace a baseline header (50), and rank 1 only fills an
                 // empty header.
-                if (_reportWriter.HasBaseline() && headerPriority < priorityBaseline) {
+                if (_reportWriter.IsAttach() && headerPriority < priorityBaseline) {
                     strHeader = _reportWriter.GetHeader();
                     headerPriority = priorityBaseline;
                 }
@@ -161,7 +161,7 @@ internal sealed class HistoryCleanupTask
                     strHeader = _reportWriter.GetHeader();
                     headerPriority = priorityErrors;
                 }
-                else if (!_reportWriter.IsComplete() && headerPriority < priorityChanges) {
+                else if (!_reportWriter.IsNoChanges() && headerPriority < priorityChanges) {
                     strHeader = _reportWriter.GetHeader();
                     headerPriority = priorityChanges;
                 }
@@ -187,13 +187,13 @@ internal sealed class HistoryCleanupTask
                     sbNotices.Append(ResourceStrings.ResolveString(429113965));
                 }
 
-                if (!_reportWriter.IsComplete()) {
+                if (!_reportWriter.IsNoChanges()) {
                     changedCount++;
                     // First status and notes are written once, ahead of the first changed item's
                     // details.
                     if (changedCount == 1) {
                         sbEmail.Append(_reportWriter.GetFirstStatus());
-                        sbEmail.Append(_reportWriter.GetNotes());
+                        sbEmail.Append(_reportWriter.GetColumnNames());
                     }
                     sbEmail.Append(_reportWriter.GetChangeDetails());
                 }
@@ -217,18 +217,18 @@ internal sealed class HistoryCleanupTask
                 }
                 else {
                     if (strSupportNotice.Length == 0) {
-                        strSupportNotice = _reportWriter.GetSupportNotice();
+                        strSupportNotice = _reportWriter.GetNoChangesNotice();
                     }
                     Trace.TraceInformation(ResourceStrings.ResolveString(429120306) + strSupportNotice);
                 }
 
                 // Summary parts are added only while handling the last item; if that item throws,
                 // they are not added. An empty list yields an empty report.
-                if (i == snapshot.GetUrsList().Count - 1)
+                if (i == snapshot.GetPathDumps().Count - 1)
                 {
                     if (changedCount > 0)
                     {
-                        sbEmail.Append(_reportWriter.GetErrorLog());
+                        sbEmail.Append(_reportWriter.GetBodyFooter());
                         _reportWriter.AppendTotals();
                         sbEmail.Append(_reportWriter.GetTotals());
                     }
@@ -253,7 +253,7 @@ internal sealed class HistoryCleanupTask
                         }
                     }
 
-                    sbEmail.Append(_reportWriter.GetPreamble());
+                    sbEmail.Append(_reportWriter.GetFooter());
                 }
             }
             catch (Exception ex)
@@ -289,13 +289,13 @@ internal sealed class HistoryCleanupTask
 
         // The attachment exists only when there are pending requests; it goes under the user's
         // Documents folder, and each run overwrites it.
-        if (snapshot.GetRequests().Count > 0) {
+        if (snapshot.GetSnapErrors().Count > 0) {
             string strAttachPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + ResourceStrings.ResolveString(429120206);
             Trace.TraceInformation(ResourceStrings.ResolveString(429120218) + strAttachPath);
 
             StreamWriter streamWrite = new StreamWriter(strAttachPath);
-            for (int i = 0; i < snapshot.GetRequests().Count; i++) {                
-                streamWrite.WriteLine(snapshot.GetRequests()[i].strMessage);
+            for (int i = 0; i < snapshot.GetSnapErrors().Count; i++) {                
+                streamWrite.WriteLine(snapshot.GetSnapErrors()[i].strMessage);
                 streamWrite.Flush();
             }
             streamWrite.Close();

@@ -42,18 +42,18 @@ internal sealed partial class IpRangeSet
                 strAddr = item.Text;
                 // Invalid entries are skipped. Only the incorrect-IP and incorrect-network results
                 // show a message.
-                ipCheck = NetworkValidator.ValidateVersionRange(strAddr);
-                if (ipCheck != NetworkValidator.ValidationResult.Correct)
+                ipCheck = NetworkValidator.ValidIP_Range(strAddr);
+                if (ipCheck != NetworkValidator.ValidationResult.Valid)
                 {
-                    if (ipCheck == NetworkValidator.ValidationResult.IncorrectIP)
+                    if (ipCheck == NetworkValidator.ValidationResult.InvalidIP)
                     {
-                        AgentStore.wd(string.Format(AppResources.ResourceText020(), strAddr));
+                        AgentStore.UserShowError(string.Format(AppResources.ResourceText020(), strAddr));
                     }
                     else
                     {
-                        if (ipCheck == NetworkValidator.ValidationResult.IncorrectNetwork)
+                        if (ipCheck == NetworkValidator.ValidationResult.InvalidRange)
                         {
-                            AgentStore.wd(string.Format(AppResources.ResourceText021(), strAddr));
+                            AgentStore.UserShowError(string.Format(AppResources.ResourceText021(), strAddr));
                         }
                     }
                     continue;
@@ -68,14 +68,14 @@ internal sealed partial class IpRangeSet
                     ipAddr = System.Net.IPAddress.Parse(arr[1]);
                     toIP = Subnet.AddressToUInt32(ipAddr);
 
-                    if (state == RangeKind.Inclusion)
+                    if (state == RangeKind.Include)
                     {
                         arrAddressFrom.Add(fromIP);
                         arrAddressTo.Add(toIP);
                     }
                     else
                     {
-                        if (state == RangeKind.Exception)
+                        if (state == RangeKind.Exclude)
                         {
                             arrExcAddressFrom.Add(fromIP);
                             arrExcAddressTo.Add(toIP);
@@ -87,14 +87,14 @@ internal sealed partial class IpRangeSet
                 // The subnet form stores only host addresses, so for prefixes under 32 the network
                 // and broadcast addresses are left out.
                 ip = new Subnet(strAddr);
-                if (state == RangeKind.Inclusion)
+                if (state == RangeKind.Include)
                 {
                     arrAddressFrom.Add(ip.GetFirstAddressValue());
                     arrAddressTo.Add(ip.GetLastAddressValue());
                 }
                 else
                 {
-                    if (state == RangeKind.Exception)
+                    if (state == RangeKind.Exclude)
                     {
                         arrExcAddressFrom.Add(ip.GetFirstAddressValue());
                         arrExcAddressTo.Add(ip.GetLastAddressValue());

@@ -122,7 +122,7 @@ public sealed class MibImportForm : Form
         {
             Trace.TraceInformation("btScan_Click() !");
             Cursor = Cursors.WaitCursor;
-            FolderScanner.RefreshTasks();
+            FolderScanner.LoadOmits();
             taskInfo.Reload();
             tbLogs.Text = DateTime.Now.ToString() + AppConfig.LineEnding;
             tbLogs.Update();
@@ -246,7 +246,7 @@ public sealed class MibImportForm : Form
         {
             string text = AppResources.ResourceText024() + AppConfig.LineEnding + ex.Message;
             Trace.TraceInformation(text + ex.StackTrace);
-            AgentStore.ShowMessage(text);
+            AgentStore.UserShowInfo(text);
         }
         // Reset after the catch so the cursor is restored on failure too.
         Cursor = Cursors.Default;
@@ -304,7 +304,7 @@ public sealed class MibImportForm : Form
         {
             string text = AppResources.ResourceText024() + AppConfig.LineEnding + ex.Message;
             Trace.TraceInformation(text + ex.StackTrace);
-            AgentStore.ShowMessage(text);
+            AgentStore.UserShowInfo(text);
         }
         Cursor = Cursors.Default;
     }
@@ -525,7 +525,7 @@ public sealed class MibImportForm : Form
         {
             ResumeLayout();
             Trace.TraceInformation(ex.Message);
-            AgentStore.ShowMessage("Warning:not installed " + AppConfig.BackupFolder);
+            AgentStore.UserShowInfo("Warning:not installed " + AppConfig.BackupFolder);
         }
         finally
         {

@@ -47,7 +47,7 @@ internal sealed class NetworkDiscovery
 
         try
         {
-            ranges = FolderScanner.BuildTaskList();
+            ranges = FolderScanner.GetIPs_Gather();
             progress = progress + ResourceStrings.ResolveString(429108065);
             System.Diagnostics.Trace.TraceInformation(ResourceStrings.ResolveString(429108075) + ranges.TotalCount);
             tracker = new ChangeTracker();
@@ -57,7 +57,7 @@ internal sealed class NetworkDiscovery
             {
                 try
                 {
-                    tracker.LoadChanges(state);
+                    tracker.AsyncPing(state);
                 }
                 catch (Exception loadEx)
                 {
@@ -65,8 +65,8 @@ internal sealed class NetworkDiscovery
                 }
             });
             loader.Start(ranges);
-            // Join blocks until LoadChanges returns, so ResultsByName is complete before it is
-            // read below. An exception thrown inside LoadChanges is kept on that thread and raised
+            // Join blocks until AsyncPing returns, so aliveIPs is complete before it is
+            // read below. An exception thrown inside AsyncPing is kept on that thread and raised
             // again here, so the catch block of this method turns it into a DiscoveryException.
             loader.Join();
             loader = null;
@@ -75,7 +75,7 @@ internal sealed class NetworkDiscovery
                 throw loadError;
             }
             progress = progress + ResourceStrings.ResolveString(429108058);
-            System.Diagnostics.Trace.TraceInformation(ResourceStrings.ResolveString(429108012) + tracker.ResultsByName.Count);
+            System.Diagnostics.Trace.TraceInformation(ResourceStrings.ResolveString(429108012) + tracker.aliveIPs.Count);
             agentsByEndpoint = new Dictionary<string, NetworkAgentOption>();
             rangeCounts = new Dictionary<string, int>();
             rangesByAgent = new Dictionary<string, IpRangeSet>();
@@ -92,7 +92,7 @@ internal sealed class NetworkDiscovery
 
             // Every changed address is tried against every agent. An address that no agent's range
             // contains gets no option and is left out of the list given to NetworkScanner.
-            foreach (string address in tracker.ResultsByName.Keys)
+            foreach (string address in tracker.aliveIPs.Keys)
             {
                 foreach (NetworkAgentOption agent in taskInfo.lstAgentOption)
                 {
@@ -102,9 +102,9 @@ internal sealed class NetworkDiscovery
                     }
                     option = new NetworkAgentOption(agent, address);
                     // The list is cleared so that only the OIDs added here are requested for this
-                    // address: every key of anl, one single value and three subtrees.
+                    // address: every key of paramOidLabels, one single value and three subtrees.
                     option.OIDs.Clear();
-                    foreach (object oid in taskInfo.anl.Keys)
+                    foreach (object oid in taskInfo.paramOidLabels.Keys)
                     {
                         option.OIDs.Add(new NetworkAgentOption.OID(oid.ToString(), OIDAction.Get));
                     }
@@ -200,13 +200,13 @@ internal sealed class NetworkDiscovery
     }
 
     /// <summary>
-    /// Keys of device.jj without the two excluded names. Array.Sort uses the default string
+    /// Keys of device.IPs without the two excluded names. Array.Sort uses the default string
     /// comparer, which is culture-sensitive, so the order can differ between cultures.
     /// </summary>
     private static string[] GetSortedNames(Device device)
     {
         List<string> names = new List<string>();
-        foreach (string name in device.jj.Keys)
+        foreach (string name in device.IPs.Keys)
         {
             if (name != ResourceStrings.ResolveString(429128384) && name != ResourceStrings.ResolveString(429118544))
             {
@@ -229,14 +229,14 @@ internal sealed class NetworkDiscovery
         string value = string.Empty;
         try
         {
-            if (!device.jm().ContainsKey(oid))
+            if (!device.GetParameters().ContainsKey(oid))
             {
                 System.Diagnostics.Trace.TraceWarning(objectType.ToString() + ResourceStrings.ResolveString(429107764), parameterName, oid);
                 value = ResourceStrings.ResolveString(429107722);
             }
             else
             {
-                value = ChangeReportWriter.ExtractValue(device.jm()[oid].oidValueString);
+                value = ChangeReportWriter.ExtractValue(device.GetParameters()[oid].oidValueString);
             }
         }
         catch (Exception)
@@ -307,7 +307,8 @@ internal sealed class NetworkDiscovery
     }
 
     /// <summary>
-    /// Builds one row per device and per anl key found in that device's jm() dictionary. Keys the
+    /// Builds one row per device and per paramOidLabels key found in that device's
+    /// GetParameters() dictionary. Keys the
     /// device lacks are skipped silently.
     /// </summary>
     internal sealed class ParameterCollector
@@ -336,20 +337,20 @@ internal sealed class NetworkDiscovery
                 string header = progress;
                 foreach (Device device in owner.networkScanner.Devices.Values)
                 {
-                    foreach (string oid in owner.taskInfo.anl.Keys)
+                    foreach (string oid in owner.taskInfo.paramOidLabels.Keys)
                     {
-                        if (!device.jm().ContainsKey(oid))
+                        if (!device.GetParameters().ContainsKey(oid))
                         {
                             continue;
                         }
                         row = new ParameterCollector.ParameterRow();
                         progress = progress + device.ToString() + ResourceStrings.ResolveString(429123269);
-                        row.Label = owner.taskInfo.anl[oid].ToString();
-                        row.OidValue = device.jm()[oid].oidValueString;
-                        row.Identifier = device.jg + ResourceStrings.ResolveString(429116398) + owner.taskInfo.anl[oid];
-                        // Value joins je, Kind and the OID, so two rows of one device differ by
+                        row.Label = owner.taskInfo.paramOidLabels[oid].ToString();
+                        row.OidValue = device.GetParameters()[oid].oidValueString;
+                        row.Identifier = device.sysName + ResourceStrings.ResolveString(429116398) + owner.taskInfo.paramOidLabels[oid];
+                        // Title joins deviceID, Kind and the OID, so two rows of one device differ by
                         // their OID.
-                        row.Value = device.je + ResourceStrings.ResolveString(429116390) + row.Kind + ResourceStrings.ResolveString(429116390) + oid;
+                        row.Title = device.deviceID + ResourceStrings.ResolveString(429116390) + row.Kind + ResourceStrings.ResolveString(429116390) + oid;
                         rows.Add(row);
                         // progress is reset to the header plus the row count, and the next row
                         // appends its device. On failure it therefore shows the rows done and the
@@ -375,7 +376,7 @@ internal sealed class NetworkDiscovery
         internal sealed class ParameterRow
         {
             public ObjectTypes Kind = ObjectTypes.NetworkParameter;
-            public string Value = String.Empty;
+            public string Title = String.Empty;
             public string Identifier = String.Empty;
             public string Label = String.Empty;
             public string OidValue = String.Empty;
@@ -419,7 +420,7 @@ internal sealed class NetworkDiscovery
                     Dictionary<string, Dictionary<string, NetworkDeviceParameter>> routes = new Dictionary<string, Dictionary<string, NetworkDeviceParameter>>();
                     // Groups route-table keys by their last four parts, so all columns of one
                     // route are collected under one destination.
-                    foreach (string oid in device.jm().Keys)
+                    foreach (string oid in device.GetParameters().Keys)
                     {
                         if (!oid.StartsWith(routeTable))
                         {
@@ -430,7 +431,7 @@ internal sealed class NetworkDiscovery
                         {
                             routes[destination] = new Dictionary<string, NetworkDeviceParameter>();
                         }
-                        routes[destination][oid] = device.jm()[oid];
+                        routes[destination][oid] = device.GetParameters()[oid];
                     }
 
                     // The device's sorted names plus one fixed name. A next hop equal to any of
@@ -470,8 +471,8 @@ internal sealed class NetworkDiscovery
                     {
                         row.Entries.Add(hop);
                     }
-                    row.Description = device.jg + ResourceStrings.ResolveString(429119331);
-                    row.Title = device.je + ResourceStrings.ResolveString(429116390) + row.Kind;
+                    row.Description = device.sysName + ResourceStrings.ResolveString(429119331);
+                    row.Title = device.deviceID + ResourceStrings.ResolveString(429116390) + row.Kind;
                     rows.Add(row);
                     progress = header + ResourceStrings.ResolveString(429117726) + (++count).ToString() + ResourceStrings.ResolveString(429123269);
                 }
@@ -543,7 +544,7 @@ internal sealed class NetworkDiscovery
                     // Groups interface-table keys by their last part, the index. One row is built
                     // per index.
                     Dictionary<string, Dictionary<string, NetworkDeviceParameter>> interfaces = new Dictionary<string, Dictionary<string, NetworkDeviceParameter>>();
-                    foreach (string oid in device.jm().Keys)
+                    foreach (string oid in device.GetParameters().Keys)
                     {
                         if (!oid.StartsWith(interfaceTable))
                         {
@@ -554,7 +555,7 @@ internal sealed class NetworkDiscovery
                         {
                             interfaces[index] = new Dictionary<string, NetworkDeviceParameter>();
                         }
-                        interfaces[index][oid] = device.jm()[oid];
+                        interfaces[index][oid] = device.GetParameters()[oid];
                     }
 
                     Dictionary<string, int> seenAddresses = new Dictionary<string, int>();
@@ -562,7 +563,7 @@ internal sealed class NetworkDiscovery
                     // Second pass over the address table. Each address, taken as the last four
                     // parts, is read once and filed under the index value stored for it. Several
                     // addresses under one index are joined by the separator.
-                    foreach (string oid in device.jm().Keys)
+                    foreach (string oid in device.GetParameters().Keys)
                     {
                         if (!oid.StartsWith(addressTable))
                         {
@@ -608,10 +609,10 @@ internal sealed class NetworkDiscovery
                         }
                         // The mask part and the alias part are added only when non-blank after
                         // trimming, so a missing value adds nothing to Detail.
-                        row.Detail = device.jg + ResourceStrings.ResolveString(429117758) + row.IpAddress + ResourceStrings.ResolveString(429115665) + (row.NetMask.Trim().Length > 0 ? ResourceStrings.ResolveString(429120097) + row.NetMask + ResourceStrings.ResolveString(429120106) : string.Empty) + (row.Alias.Trim().Length > 0 ? ResourceStrings.ResolveString(429117706) + row.Alias + ResourceStrings.ResolveString(429115665) : string.Empty);
+                        row.Detail = device.sysName + ResourceStrings.ResolveString(429117758) + row.IpAddress + ResourceStrings.ResolveString(429115665) + (row.NetMask.Trim().Length > 0 ? ResourceStrings.ResolveString(429120097) + row.NetMask + ResourceStrings.ResolveString(429120106) : string.Empty) + (row.Alias.Trim().Length > 0 ? ResourceStrings.ResolveString(429117706) + row.Alias + ResourceStrings.ResolveString(429115665) : string.Empty);
                         // Title ends with the index, so each interface of one device gets its own
                         // title.
-                        row.Title = device.je + ResourceStrings.ResolveString(429116390) + row.Kind + ResourceStrings.ResolveString(429116390) + index;
+                        row.Title = device.deviceID + ResourceStrings.ResolveString(429116390) + row.Kind + ResourceStrings.ResolveString(429116390) + index;
                         rows.Add(row);
                         // Counts interfaces here, not devices.
                         progress = header + ResourceStrings.ResolveString(429117726) + (++count).ToString() + ResourceStrings.ResolveString(429123269);
@@ -678,29 +679,29 @@ internal sealed class NetworkDiscovery
                 {
                     row = new DeviceCollector.DeviceRow();
                     progress = progress + device.ToString() + ResourceStrings.ResolveString(429123269);
-                    row.IsSupported = device.jd;
-                    row.Version = device.jc.ToString();
-                    row.Address = device.je;
-                    row.Hostname = device.jg;
-                    row.Location = device.jh;
+                    row.IsPing = device.isPing;
+                    row.Version = device.supportedSnmp.ToString();
+                    row.DeviceID = device.deviceID;
+                    row.Hostname = device.sysName;
+                    row.Status = device.Status;
                     row.SortedKeys = GetSortedNames(device);
                     // SysName has no default, so it stays null when the key is absent.
-                    if (device.jm().ContainsKey(ResourceStrings.ResolveString(429119083)))
+                    if (device.GetParameters().ContainsKey(ResourceStrings.ResolveString(429119083)))
                     {
-                        row.SysName = device.jm()[ResourceStrings.ResolveString(429119083)].oidValueString;
+                        row.SysName = device.GetParameters()[ResourceStrings.ResolveString(429119083)].oidValueString;
                     }
-                    row.Display = device.jg + ResourceStrings.ResolveString(429116398);
+                    row.Display = device.sysName + ResourceStrings.ResolveString(429116398);
                     // Only devices whose version is neither UnsupportedDevice nor Unknown get the
-                    // joined key names. For those two, Display carries device.jf alone.
-                    if (device.jc != SNMPVersion.UnsupportedDevice && device.jc != SNMPVersion.Unknown)
+                    // joined key names. For those two, Display carries device.representingIP alone.
+                    if (device.supportedSnmp != SNMPVersion.UnsupportedDevice && device.supportedSnmp != SNMPVersion.Unknown)
                     {
-                        row.Display = row.Display + JoinNames(row.SortedKeys, device.jf);
+                        row.Display = row.Display + JoinNames(row.SortedKeys, device.representingIP);
                     }
                     else
                     {
-                        row.Display = row.Display + device.jf;
+                        row.Display = row.Display + device.representingIP;
                     }
-                    row.Title = device.je + ResourceStrings.ResolveString(429124701) + row.Kind;
+                    row.Title = device.deviceID + ResourceStrings.ResolveString(429124701) + row.Kind;
                     rows.Add(row);
                     progress = header + ResourceStrings.ResolveString(429117726) + (++count).ToString() + ResourceStrings.ResolveString(429123269);
                 }
@@ -727,11 +728,11 @@ internal sealed class NetworkDiscovery
             public string Title = String.Empty;
             public string Display = String.Empty;
             public string[] SortedKeys;
-            public string Location;
+            public string Status;
             public string SysName;
             internal string Version = SNMPVersion.Unknown.ToString();
-            internal bool IsSupported = true;
-            public string Address = String.Empty;
+            internal bool IsPing = true;
+            public string DeviceID = String.Empty;
             public string Hostname = String.Empty;
         }
     }
@@ -772,7 +773,7 @@ internal sealed class NetworkDiscovery
                     Dictionary<string, int> seenAddresses = new Dictionary<string, int>();
                     Dictionary<string, int> subnets = new Dictionary<string, int>();
 
-                    foreach (string oid in device.jm().Keys)
+                    foreach (string oid in device.GetParameters().Keys)
                     {
                         if (!oid.StartsWith(addressTable))
                         {
@@ -806,8 +807,8 @@ internal sealed class NetworkDiscovery
                     {
                         row.Members.Add(subnetText);
                     }
-                    row.Description = device.jg + ResourceStrings.ResolveString(429117567);
-                    row.Title = device.je + ResourceStrings.ResolveString(429116390) + row.Kind;
+                    row.Description = device.sysName + ResourceStrings.ResolveString(429117567);
+                    row.Title = device.deviceID + ResourceStrings.ResolveString(429116390) + row.Kind;
                     rows.Add(row);
                 }
                 progress = progress + ResourceStrings.ResolveString(429117679);
@@ -862,24 +863,24 @@ internal sealed class NetworkDiscovery
                 {
                     row = new SnmpDataCollector.SnmpDataRow();
                     progress = progress + device.ToString() + ResourceStrings.ResolveString(429123269);
-                    row.IsSupported = device.jd;
-                    row.Version = device.jc.ToString();
-                    row.Address = device.je;
-                    row.Hostname = device.jg;
+                    row.IsPing = device.isPing;
+                    row.Version = device.supportedSnmp.ToString();
+                    row.DeviceID = device.deviceID;
+                    row.Hostname = device.sysName;
                     row.SortedKeys = GetSortedNames(device);
-                    row.Parameters = device.jm();
-                    row.Display = device.jg + ResourceStrings.ResolveString(429116398);
+                    row.Parameters = device.GetParameters();
+                    row.Display = device.sysName + ResourceStrings.ResolveString(429116398);
                     // Same Display rule as CollectDevices: joined key names only for a known,
                     // supported version.
-                    if (device.jc != SNMPVersion.UnsupportedDevice && device.jc != SNMPVersion.Unknown)
+                    if (device.supportedSnmp != SNMPVersion.UnsupportedDevice && device.supportedSnmp != SNMPVersion.Unknown)
                     {
-                        row.Display = row.Display + JoinNames(row.SortedKeys, device.jf);
+                        row.Display = row.Display + JoinNames(row.SortedKeys, device.representingIP);
                     }
                     else
                     {
-                        row.Display = row.Display + device.jf;
+                        row.Display = row.Display + device.representingIP;
                     }
-                    row.Title = ResourceStrings.ResolveString(429118912) + device.je + ResourceStrings.ResolveString(429116390) + row.Kind;
+                    row.Title = ResourceStrings.ResolveString(429118912) + device.deviceID + ResourceStrings.ResolveString(429116390) + row.Kind;
                     rows.Add(row);
                     progress = header + ResourceStrings.ResolveString(429117726) + (++count).ToString() + ResourceStrings.ResolveString(429123269);
                 }
@@ -905,8 +906,8 @@ internal sealed class NetworkDiscovery
             public string Title = String.Empty;
             public string Display = String.Empty;
             internal string Version = SNMPVersion.Unknown.ToString();
-            internal bool IsSupported = true;
-            public string Address = String.Empty;
+            internal bool IsPing = true;
+            public string DeviceID = String.Empty;
             public string Hostname = String.Empty;
             public Dictionary<string, NetworkDeviceParameter> Parameters = new Dictionary<string, NetworkDeviceParameter>();
         }
@@ -956,7 +957,7 @@ internal sealed class NetworkDiscovery
                 {
                     progress = progress + device.ToString() + ResourceStrings.ResolveString(429123269);
                     Dictionary<string, Dictionary<string, NetworkDeviceParameter>> routes = new Dictionary<string, Dictionary<string, NetworkDeviceParameter>>();
-                    foreach (string oid in device.jm().Keys)
+                    foreach (string oid in device.GetParameters().Keys)
                     {
                         if (!oid.StartsWith(routeTable))
                         {
@@ -967,7 +968,7 @@ internal sealed class NetworkDiscovery
                         {
                             routes[destination] = new Dictionary<string, NetworkDeviceParameter>();
                         }
-                        routes[destination][oid] = device.jm()[oid];
+                        routes[destination][oid] = device.GetParameters()[oid];
                     }
 
                     // Rows are keyed by device, mask, subnet text and gateway. A later route with
@@ -1024,8 +1025,8 @@ internal sealed class NetworkDiscovery
                             }
                         }
 
-                        row.Key = device.jg + ResourceStrings.ResolveString(429118502) + row.Mask + ResourceStrings.ResolveString(429118517) + subnetText + ResourceStrings.ResolveString(429118522) + row.Gateway + ResourceStrings.ResolveString(429115665);
-                        row.Title = device.je + ResourceStrings.ResolveString(429116390) + subnetText + ResourceStrings.ResolveString(429116390) + row.Kind;
+                        row.Key = device.sysName + ResourceStrings.ResolveString(429118502) + row.Mask + ResourceStrings.ResolveString(429118517) + subnetText + ResourceStrings.ResolveString(429118522) + row.Gateway + ResourceStrings.ResolveString(429115665);
+                        row.Title = device.deviceID + ResourceStrings.ResolveString(429116390) + subnetText + ResourceStrings.ResolveString(429116390) + row.Kind;
                         routesByKey[row.Key] = row;
                     }
 

@@ -85,19 +85,19 @@ internal sealed class NetworkScanner
 
                 // seenNames holds each probed name once. Removing it here lets only the first device
                 // with a given name through, and later ones with the same name are skipped.
-                if (!seenNames.ContainsKey(raw.GetName()))
+                if (!seenNames.ContainsKey(raw.IPsToString()))
                 {
                     continue;
                 }
 
-                seenNames.Remove(raw.GetName());
-                raw.DeviceIPAddr = netopt.ip;
-                raw.MacAddr = ResolveMacAddress(raw, netopt);
-                if (!(raw.MacAddr.Length == 0))
+                seenNames.Remove(raw.IPsToString());
+                raw.representingIP = netopt.ip;
+                raw.deviceID = ResolveMacAddress(raw, netopt);
+                if (!(raw.deviceID.Length == 0))
                 {
                     // Add throws if two devices resolve to the same key. The catch below then
                     // records the message, and the map built so far is returned.
-                    devicesByMac.Add(raw.MacAddr, raw);
+                    devicesByMac.Add(raw.deviceID, raw);
                 }
             }
         }
@@ -143,12 +143,12 @@ internal sealed class NetworkScanner
             {
                 NetworkAgentOption netopt = pair.Key;
                 Device raw = pair.Value;
-                if (!seenNames.ContainsKey(raw.GetName()))
+                if (!seenNames.ContainsKey(raw.IPsToString()))
                 {
                     continue;
                 }
 
-                seenNames.Remove(raw.GetName());
+                seenNames.Remove(raw.IPsToString());
                 threads.Add(new Thread(RequestDevice));
                 threads[threads.Count - 1].Start(new ResolveTask(netopt, raw));
             }
@@ -172,15 +172,15 @@ internal sealed class NetworkScanner
                 {
                     // Unsupported or unknown devices are never queried in RequestDevice, so they
                     // have no values to filter.
-                    if (!(raw.AgentType == SNMPVersion.UnsupportedDevice || raw.AgentType == SNMPVersion.Unknown))
+                    if (!(raw.supportedSnmp == SNMPVersion.UnsupportedDevice || raw.supportedSnmp == SNMPVersion.Unknown))
                     {
                         // Keys are collected first and removed afterwards, because removing from a
                         // Dictionary while enumerating it throws.
-                        List<string> removals = GetKeysToRemove(raw.GetOidValues(), IncludeNames, FilterMode.Include);
+                        List<string> removals = GetKeysToRemove(raw.GetParameters(), IncludeNames, FilterMode.Include);
 
                         foreach (string oidkey in removals)
                         {
-                            raw.GetOidValues().Remove(oidkey);
+                            raw.GetParameters().Remove(oidkey);
                         }
                     }
                 }
@@ -189,13 +189,13 @@ internal sealed class NetworkScanner
                 // name and no exclude name.
                 if (ExcludeNames.Count > 0)
                 {
-                    if (!(raw.AgentType == SNMPVersion.UnsupportedDevice || raw.AgentType == SNMPVersion.Unknown))
+                    if (!(raw.supportedSnmp == SNMPVersion.UnsupportedDevice || raw.supportedSnmp == SNMPVersion.Unknown))
                     {
-                        List<string> removals = GetKeysToRemove(raw.GetOidValues(), ExcludeNames, FilterMode.Exclude);
+                        List<string> removals = GetKeysToRemove(raw.GetParameters(), ExcludeNames, FilterMode.Exclude);
 
                         foreach (string oidkey in removals)
                         {
-                            raw.GetOidValues().Remove(oidkey);
+                            raw.GetParameters().Remove(oidkey);
                         }
                     }
                 }
@@ -238,10 +238,10 @@ internal sealed class NetworkScanner
         string mac = string.Empty;
         foreach (string key in raw.Interfaces.Keys)
         {
-            // Takes the first interface key that does not end with AppConfig.ResourceFolder and
+            // Takes the first interface key that does not end with AppConfig.devIDFictitious and
             // passes IsValidMacAddress. Keys with that ending are the placeholders made in ProbeDevice
             // for rows without a hardware address.
-            if (!(key.EndsWith(AppConfig.ResourceFolder) || !IsValidMacAddress(key)))
+            if (!(key.EndsWith(AppConfig.devIDFictitious) || !IsValidMacAddress(key)))
             {
                 mac = key.ToUpper();
                 break;
@@ -410,16 +410,16 @@ internal sealed class NetworkScanner
         NetworkAgentOption netopt = task.Option;
         Device raw = task.Device;
 
-        raw.DeviceIPAddr = netopt.ip;
-        raw.MacAddr = ResolveMacAddress(raw, netopt);
+        raw.representingIP = netopt.ip;
+        raw.deviceID = ResolveMacAddress(raw, netopt);
         // Devices without a hardware address never reach Devices.
-        if (raw.MacAddr.Length == 0)
+        if (raw.deviceID.Length == 0)
         {
             Trace.TraceWarning(ResourceStrings.ResolveString(429112267) + netopt.ip);
             return;
         }
 
-        if (!(raw.AgentType == SNMPVersion.UnsupportedDevice || raw.AgentType == SNMPVersion.Unknown))
+        if (!(raw.supportedSnmp == SNMPVersion.UnsupportedDevice || raw.supportedSnmp == SNMPVersion.Unknown))
         {
             QueryDevice(netopt, raw);
         }
@@ -427,7 +427,7 @@ internal sealed class NetworkScanner
         lock (locker)
         {
             // A later thread with the same key overwrites the entry.
-            Devices[raw.MacAddr] = raw;
+            Devices[raw.deviceID] = raw;
         }
     }
 
@@ -442,7 +442,7 @@ internal sealed class NetworkScanner
         {
             if (raw != null)
             {
-                task.SeenNames[raw.GetName()] = 0;
+                task.SeenNames[raw.IPsToString()] = 0;
                 task.Devices[task.Option] = raw;
             }
             else if (task.Option.ip != null)
@@ -456,7 +456,7 @@ internal sealed class NetworkScanner
     {
         Trace.TraceInformation(ResourceStrings.ResolveString(429112244) + netopt.ip + ResourceStrings.ResolveString(429121651) + netopt.port);
         // This changes the caller's option object. ResolveTask later sets maxRepetitions again, to
-        // AppConfig.BufferSize, for the query phase.
+        // AppConfig.maxRepetitionsCollect, for the query phase.
         netopt.maxRepetitions = 64;
 
         string ipaddr = netopt.ip;
@@ -468,7 +468,7 @@ internal sealed class NetworkScanner
         if (connection.errorMessages.Count > 0)
         {
             Trace.TraceInformation(ResourceStrings.ResolveString(429112222) + version + ResourceStrings.ResolveString(429112173) + ipaddr);
-            raw.ErrorMessage = netopt.ip + ResourceStrings.ResolveString(429121651) + netopt.port + ResourceStrings.ResolveString(429116398) + AppResources.ResourceText003();
+            raw.Status = netopt.ip + ResourceStrings.ResolveString(429121651) + netopt.port + ResourceStrings.ResolveString(429116398) + AppResources.ResourceText003();
 
             string details = string.Empty;
             foreach (string msg in connection.errorMessages)
@@ -478,7 +478,7 @@ internal sealed class NetworkScanner
 
             lock (locker)
             {
-                Messages.Add(raw.ErrorMessage + details);
+                Messages.Add(raw.Status + details);
             }
             // A device whose version detection reported errors is dropped. DiagnoseDevice then
             // records only its IP.
@@ -489,15 +489,15 @@ internal sealed class NetworkScanner
             if (version == SNMPVersion.Unknown || version == SNMPVersion.UnsupportedDevice)
             {
                 Trace.TraceInformation(ResourceStrings.ResolveString(429112177) + version + ResourceStrings.ResolveString(429112173) + ipaddr);
-                raw.AgentType = version;
+                raw.supportedSnmp = version;
                 // Unknown or unsupported devices get a placeholder subnet keyed by their own IP,
                 // with index -1.
-                raw.Subnets[ipaddr] = new SubnetEntry(-1, ipaddr, ResourceStrings.ResolveString(429112141));
-                raw.Description = ResourceStrings.ResolveString(429129602) + version.ToString() + ResourceStrings.ResolveString(429120106) + ipaddr;
+                raw.IPs[ipaddr] = new SubnetEntry(-1, ipaddr, ResourceStrings.ResolveString(429112141));
+                raw.sysName = ResourceStrings.ResolveString(429129602) + version.ToString() + ResourceStrings.ResolveString(429120106) + ipaddr;
             }
             else
             {
-                raw.AgentType = version;
+                raw.supportedSnmp = version;
             }
 
             int interfaceCount = 0;
@@ -553,7 +553,7 @@ internal sealed class NetworkScanner
                         // An interface row without a hardware address still gets a unique key, so
                         // such rows do not overwrite each other. ResolveMacAddress never picks
                         // these keys.
-                        entry.MAC = Guid.NewGuid().ToString() + AppConfig.ResourceFolder;
+                        entry.MAC = Guid.NewGuid().ToString() + AppConfig.devIDFictitious;
                     }
 
                     raw.Interfaces[entry.MAC] = entry;
@@ -591,7 +591,7 @@ internal sealed class NetworkScanner
                         // repeated address keeps the last row.
                         if (address.Length > 0)
                         {
-                            raw.Subnets[address] = new SubnetEntry(index, address, mask);
+                            raw.IPs[address] = new SubnetEntry(index, address, mask);
                         }
                         else
                         {
@@ -606,9 +606,9 @@ internal sealed class NetworkScanner
 
                 // Fallback: a device whose address table gave nothing is still listed under its
                 // own IP.
-                if (raw.Subnets.Count == 0)
+                if (raw.IPs.Count == 0)
                 {
-                    raw.Subnets[ipaddr] = new SubnetEntry(-1, ipaddr, ResourceStrings.ResolveString(429112141));
+                    raw.IPs[ipaddr] = new SubnetEntry(-1, ipaddr, ResourceStrings.ResolveString(429112141));
                 }
             }
         }
@@ -739,7 +739,7 @@ internal sealed class NetworkScanner
         if (ndp.ContainsKey(descriptionOid))
         {
             // The description value is decoded from base 64.
-            raw.Description = ndp[descriptionOid].ToStringFromBase64();
+            raw.sysName = ndp[descriptionOid].ToStringFromBase64();
         }
 
         if (ndp.ContainsKey(interfaceCountOid))
@@ -765,7 +765,7 @@ internal sealed class NetworkScanner
         // Values are keyed by OID, so a repeated OID keeps the last value.
         foreach (NetworkDeviceParameter parameter in parameters.Values)
         {
-            raw.GetOidValues()[parameter.oid] = parameter;
+            raw.GetParameters()[parameter.oid] = parameter;
         }
     }
 
@@ -778,8 +778,8 @@ internal sealed class NetworkScanner
         {
             Option = option;
             // This changes the shared option object, so any later use of this option sees
-            // AppConfig.BufferSize.
-            Option.maxRepetitions = AppConfig.BufferSize;
+            // AppConfig.maxRepetitionsCollect.
+            Option.maxRepetitions = AppConfig.maxRepetitionsCollect;
             Device = device;
         }
     }

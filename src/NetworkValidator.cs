@@ -20,18 +20,18 @@ internal static partial class NetworkValidator
         return IPAddress.TryParse(s, out address) && (s.Length > 0) && (s.Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries).Length == 4);
     }
 
-    internal static ValidationResult ValidateVersionRange(string value)
+    internal static ValidationResult ValidIP_Range(string value)
     {
         string[] strArray = value.Split(new char[] { '-', ' ' }, StringSplitOptions.RemoveEmptyEntries);
         if (strArray.Length != 1)
         {
             if (strArray.Length != 2)
             {
-                return ValidationResult.IpRangeFormat;
+                return ValidationResult.InvalidIP;
             }
             else if (!(NetworkValidator.IsIpAddress(strArray[0]) && NetworkValidator.IsIpAddress(strArray[1])))
             {
-                return ValidationResult.WrongRange;
+                return ValidationResult.InvalidRange;
             }
             else
             {
@@ -39,10 +39,10 @@ internal static partial class NetworkValidator
                 string[] strArray3 = strArray[1].Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
                 if (((strArray2[0] != strArray3[0]) || (strArray2[1] != strArray3[1])) || (strArray2[2] != strArray3[2]))
                 {
-                    return ValidationResult.WrongRange;
+                    return ValidationResult.InvalidRange;
                 }
             }
-            return ValidationResult.Success;
+            return ValidationResult.Valid;
         }
         try
         {
@@ -50,9 +50,9 @@ internal static partial class NetworkValidator
         }
         catch (Exception)
         {
-            return ValidationResult.IpRangeFormat;
+            return ValidationResult.InvalidIP;
         }
-        return ValidationResult.Success;
+        return ValidationResult.Valid;
     }
 
     internal static ValidationResult ValidateEndpoint(string value)
@@ -60,14 +60,14 @@ internal static partial class NetworkValidator
         // The text before the first ':' is the address part and the next piece is the port. Any
         // further pieces are ignored, and an empty value is checked as an empty address.
         string[] strArray = value.Split(new char[] { ':' }, StringSplitOptions.RemoveEmptyEntries);
-        ValidationResult result = NetworkValidator.ValidateVersionRange(strArray.Length > 0 ? strArray[0] : string.Empty);
+        ValidationResult result = NetworkValidator.ValidIP_Range(strArray.Length > 0 ? strArray[0] : string.Empty);
         // The port is checked only once the address part has passed, so an address error takes
         // precedence over a port error.
-        if ((result == ValidationResult.Success) && (strArray.Length > 1))
+        if ((result == ValidationResult.Valid) && (strArray.Length > 1))
         {
             if (!NetworkValidator.IsValidPortText(strArray[1]))
             {
-                return ValidationResult.PortFormat;
+                return ValidationResult.InvalidPort;
             }
         }
         return result;
@@ -93,9 +93,9 @@ internal static partial class NetworkValidator
 public sealed class ScanStatistics
 {
     public ArrayList Items;
-    public long FirstTally = 0L;
-    public long SecondTally = 0L;
-    public long ThirdTally = 0L;
+    public long added = 0L;
+    public long removed = 0L;
+    public long modified = 0L;
 
     public ScanStatistics()
     {

@@ -84,7 +84,7 @@ internal sealed class ObjectSpec
 		string result = string.Empty;
 		if (Attributes.Contains(ResourceStrings.ResolveString(429115710)))
 		{
-			result = ((AttributeEntry)Attributes[ResourceStrings.ResolveString(429115710)]).kq;
+			result = ((AttributeEntry)Attributes[ResourceStrings.ResolveString(429115710)]).m_value;
 		}
 		return result;
 	}
@@ -99,7 +99,7 @@ internal sealed class ObjectSpec
 	}
 
 	/// <summary>
-	/// Removes from entry.kr the keys whose composed "type, name, key" text matches a pattern
+	/// Removes from entry.m_vals the keys whose composed "type, name, key" text matches a pattern
 	/// containing the resolved separator. Attribute names and keys are trimmed at their resolved
 	/// markers first.
 	/// </summary>
@@ -112,7 +112,7 @@ internal sealed class ObjectSpec
 			{
 				continue;
 			}
-			IDictionaryEnumerator enumerator = entry.kr.GetEnumerator();
+			IDictionaryEnumerator enumerator = entry.m_vals.GetEnumerator();
 			try
 			{
 				while (enumerator.MoveNext())
@@ -122,13 +122,13 @@ internal sealed class ObjectSpec
 					try
 					{
 						string composedKey = objectType.Trim() + ResourceStrings.ResolveString(429122777);
-						if (entry.kp.IndexOf(ResourceStrings.ResolveString(429115665)) != -1)
+						if (entry.m_name.IndexOf(ResourceStrings.ResolveString(429115665)) != -1)
 						{
-							composedKey = composedKey + entry.kp.Remove(entry.kp.IndexOf(ResourceStrings.ResolveString(429115665))).Trim() + ResourceStrings.ResolveString(429122777);
+							composedKey = composedKey + entry.m_name.Remove(entry.m_name.IndexOf(ResourceStrings.ResolveString(429115665))).Trim() + ResourceStrings.ResolveString(429122777);
 						}
 						else
 						{
-							composedKey = composedKey + entry.kp.Trim() + ResourceStrings.ResolveString(429122777);
+							composedKey = composedKey + entry.m_name.Trim() + ResourceStrings.ResolveString(429122777);
 						}
 						if (value.Key.ToString().IndexOf(ResourceStrings.ResolveString(429123098)) != -1)
 						{
@@ -165,7 +165,7 @@ internal sealed class ObjectSpec
 		// being enumerated.
 		for (int i = 0; i < keysToRemove.Count; i++)
 		{
-			entry.kr.Remove(keysToRemove[i]);
+			entry.m_vals.Remove(keysToRemove[i]);
 		}
 	}
 
@@ -177,7 +177,7 @@ internal sealed class ObjectSpec
 	{
 		try
 		{
-			string qualifiedName = objectType + ResourceStrings.ResolveString(429122777) + entry.kp;
+			string qualifiedName = objectType + ResourceStrings.ResolveString(429122777) + entry.m_name;
 			foreach (DictionaryEntry pattern in WildcardPatterns)
 			{
 				if (AD_Utils.IsInWildcards(qualifiedName, pattern.Key.ToString()))
@@ -200,7 +200,7 @@ internal sealed class ObjectSpec
 	{
 		try
 		{
-			string qualifiedName = objectType + ResourceStrings.ResolveString(429122777) + entry.kp;
+			string qualifiedName = objectType + ResourceStrings.ResolveString(429122777) + entry.m_name;
 			foreach (DictionaryEntry pattern in WildcardPatterns)
 			{
 				if (AD_Utils.IsInWildcards(qualifiedName, pattern.Key.ToString()))
@@ -254,8 +254,8 @@ internal sealed class ObjectSpec
 			{
 				AttributeEntry entry = new AttributeEntry(pair[0], pair[1]);
 				// A repeated attribute name keeps its last value.
-				Attributes[entry.kp] = entry;
-				if (entry.kp.CompareTo(ResourceStrings.ResolveString(429115673)) == 0)
+				Attributes[entry.m_name] = entry;
+				if (entry.m_name.CompareTo(ResourceStrings.ResolveString(429115673)) == 0)
 				{
 					// The type is the last ';'-separated piece of the value: "a;b;c" gives "c".
 					ObjectType = pair[1].Split(';')[pair[1].Split(';').Length - 1];
@@ -266,7 +266,7 @@ internal sealed class ObjectSpec
 		// GetWhenChanged turns null into an empty string.
 		if (Attributes.Contains(ResourceStrings.ResolveString(429115627)))
 		{
-			WhenChangedText = ((AttributeEntry)Attributes[ResourceStrings.ResolveString(429115627)]).kq;
+			WhenChangedText = ((AttributeEntry)Attributes[ResourceStrings.ResolveString(429115627)]).m_value;
 		}
 	}
 
@@ -284,11 +284,11 @@ internal sealed class ObjectSpec
 				continue;
 			}
 			LANLANIA.LANLANIAChangeDetails lanlaNiaChangeDetails = new LANLANIA.LANLANIAChangeDetails();
-			lanlaNiaChangeDetails.strPropName = entry.kp;
+			lanlaNiaChangeDetails.strPropName = entry.m_name;
 			if (changeElem.ctChangeType == ChangeType.CHANGE_DELETE)
 			{
-				lanlaNiaChangeDetails.strOldVal_Full = entry.kq;
-				lanlaNiaChangeDetails.strOldVal = entry.kq;
+				lanlaNiaChangeDetails.strOldVal_Full = entry.m_value;
+				lanlaNiaChangeDetails.strOldVal = entry.m_value;
 				lanlaNiaChangeDetails.strNewVal = ResourceStrings.ResolveString(429115591);
 				lanlaNiaChangeDetails.bNewEmpty = true;
 			}
@@ -297,7 +297,7 @@ internal sealed class ObjectSpec
 				lanlaNiaChangeDetails.strOldVal_Full = ResourceStrings.ResolveString(429115591);
 				lanlaNiaChangeDetails.strOldVal = ResourceStrings.ResolveString(429115591);
 				lanlaNiaChangeDetails.bOldEmpty = true;
-				lanlaNiaChangeDetails.strNewVal = entry.kq;
+				lanlaNiaChangeDetails.strNewVal = entry.m_value;
 			}
 			changeElem.arrDetails.Add(lanlaNiaChangeDetails);
 		}
@@ -305,8 +305,8 @@ internal sealed class ObjectSpec
 
 	/// <summary>
 	/// Identical raw specs produce nothing. Otherwise it reports attributes removed, compared as
-	/// unequal by kt, or added. One element with every detail goes to statistics only if at least
-	/// one detail exists.
+	/// unequal by IsValueEqualTo, or added. One element with every detail goes to statistics only if
+	/// at least one detail exists.
 	/// </summary>
 	public void DiffAgainst(ObjectSpec other, ScanStatistics statistics)
 	{
@@ -322,7 +322,7 @@ internal sealed class ObjectSpec
 			{
 				continue;
 			}
-			if (!other.Attributes.Contains(entry.kp))
+			if (!other.Attributes.Contains(entry.m_name))
 			{
 				lanlaNiaChangeElem.ctChangeType = ChangeType.CHANGE_MODIFY;
 				// The path and type come from this snapshot, while the change time, descriptor and
@@ -333,23 +333,24 @@ internal sealed class ObjectSpec
 				lanlaNiaChangeElem.SecurityDescriptor = other.GetSecurityDescriptor();
 				lanlaNiaChangeElem.strObjectGuid = other.ObjectGuid;
 				LANLANIA.LANLANIAChangeDetails lanlaNiaChangeDetails = new LANLANIA.LANLANIAChangeDetails();
-				lanlaNiaChangeDetails.strPropName = entry.kp;
-				lanlaNiaChangeDetails.strOldVal_Full = entry.kq;
-				lanlaNiaChangeDetails.strOldVal = entry.kq;
+				lanlaNiaChangeDetails.strPropName = entry.m_name;
+				lanlaNiaChangeDetails.strOldVal_Full = entry.m_value;
+				lanlaNiaChangeDetails.strOldVal = entry.m_value;
 				lanlaNiaChangeDetails.strNewVal = ResourceStrings.ResolveString(429115591);
 				lanlaNiaChangeDetails.bNewEmpty = true;
 				lanlaNiaChangeDetails.WhenChanged = other.GetWhenChanged();
 				lanlaNiaChangeElem.arrDetails.Add(lanlaNiaChangeDetails);
 				continue;
 			}
-			AttributeEntry otherEntry = (AttributeEntry)other.Attributes[entry.kp];
-			// This mutates both entries, so differences only in excluded keys do not reach kt.
+			AttributeEntry otherEntry = (AttributeEntry)other.Attributes[entry.m_name];
+			// This mutates both entries, so differences only in excluded keys do not reach
+			// IsValueEqualTo.
 			RemoveExcludedEntries(ref entry, ObjectType);
 			RemoveExcludedEntries(ref otherEntry, ObjectType);
 			bool isMulti = false;
 			string oldText = string.Empty;
 			string newText = string.Empty;
-			if (!entry.kt(otherEntry, ref oldText, ref newText, ref isMulti))
+			if (!entry.IsValueEqualTo(otherEntry, ref oldText, ref newText, ref isMulti))
 			{
 				lanlaNiaChangeElem.ctChangeType = ChangeType.CHANGE_MODIFY;
 				lanlaNiaChangeElem.strObjectPath = ObjectPath;
@@ -358,16 +359,16 @@ internal sealed class ObjectSpec
 				lanlaNiaChangeElem.SecurityDescriptor = other.GetSecurityDescriptor();
 				lanlaNiaChangeElem.strObjectGuid = other.ObjectGuid;
 				LANLANIA.LANLANIAChangeDetails lanlaNiaChangeDetails = new LANLANIA.LANLANIAChangeDetails();
-				lanlaNiaChangeDetails.strPropName = entry.kp;
-				lanlaNiaChangeDetails.strOldVal_Full = entry.kq;
+				lanlaNiaChangeDetails.strPropName = entry.m_name;
+				lanlaNiaChangeDetails.strOldVal_Full = entry.m_value;
 				lanlaNiaChangeDetails.strOldVal = oldText;
 				lanlaNiaChangeDetails.strNewVal = newText;
 				lanlaNiaChangeDetails.bMulti = isMulti;
 				lanlaNiaChangeDetails.WhenChanged = other.GetWhenChanged();
 				lanlaNiaChangeElem.arrDetails.Add(lanlaNiaChangeDetails);
 			}
-			// Setting ks here keeps the next loop from reporting this attribute as added.
-			otherEntry.ks = true;
+			// Setting bCounted here keeps the next loop from reporting this attribute as added.
+			otherEntry.bCounted = true;
 		}
 		IDictionaryEnumerator enumerator = other.Attributes.GetEnumerator();
 		try
@@ -381,7 +382,7 @@ internal sealed class ObjectSpec
 				{
 					continue;
 				}
-				if (!otherEntry.ks)
+				if (!otherEntry.bCounted)
 				{
 					lanlaNiaChangeElem.ctChangeType = ChangeType.CHANGE_MODIFY;
 					lanlaNiaChangeElem.strObjectPath = ObjectPath;
@@ -390,11 +391,11 @@ internal sealed class ObjectSpec
 					lanlaNiaChangeElem.SecurityDescriptor = other.GetSecurityDescriptor();
 					lanlaNiaChangeElem.strObjectGuid = other.ObjectGuid;
 					LANLANIA.LANLANIAChangeDetails lanlaNiaChangeDetails = new LANLANIA.LANLANIAChangeDetails();
-					lanlaNiaChangeDetails.strPropName = otherEntry.kp;
+					lanlaNiaChangeDetails.strPropName = otherEntry.m_name;
 					lanlaNiaChangeDetails.strOldVal_Full = ResourceStrings.ResolveString(429115591);
 					lanlaNiaChangeDetails.strOldVal = ResourceStrings.ResolveString(429115591);
 					lanlaNiaChangeDetails.bOldEmpty = true;
-					lanlaNiaChangeDetails.strNewVal = otherEntry.kq;
+					lanlaNiaChangeDetails.strNewVal = otherEntry.m_value;
 					lanlaNiaChangeDetails.WhenChanged = other.GetWhenChanged();
 					lanlaNiaChangeElem.arrDetails.Add(lanlaNiaChangeDetails);
 				}
@@ -432,7 +433,7 @@ internal sealed class ObjectSpec
 			{
 				continue;
 			}
-			if (!other.Attributes.Contains(entry.kp))
+			if (!other.Attributes.Contains(entry.m_name))
 			{
 				lanlaNiaChangeElem.ctChangeType = ChangeType.CHANGE_MODIFY;
 				lanlaNiaChangeElem.strObjectPath = ObjectPath;
@@ -441,21 +442,21 @@ internal sealed class ObjectSpec
 				lanlaNiaChangeElem.SecurityDescriptor = other.GetSecurityDescriptor();
 				lanlaNiaChangeElem.strObjectGuid = other.ObjectGuid;
 				LANLANIA.LANLANIAChangeDetails lanlaNiaChangeDetails = new LANLANIA.LANLANIAChangeDetails();
-				lanlaNiaChangeDetails.strPropName = entry.kp;
-				lanlaNiaChangeDetails.strOldVal_Full = entry.kq;
-				lanlaNiaChangeDetails.strOldVal = entry.kq;
+				lanlaNiaChangeDetails.strPropName = entry.m_name;
+				lanlaNiaChangeDetails.strOldVal_Full = entry.m_value;
+				lanlaNiaChangeDetails.strOldVal = entry.m_value;
 				lanlaNiaChangeDetails.strNewVal = ResourceStrings.ResolveString(429115591);
 				lanlaNiaChangeDetails.bNewEmpty = true;
 				lanlaNiaChangeDetails.WhenChanged = other.GetWhenChanged();
 				lanlaNiaChangeElem.arrDetails.Add(lanlaNiaChangeDetails);
 				continue;
 			}
-			AttributeEntry otherEntry = (AttributeEntry)other.Attributes[entry.kp];
+			AttributeEntry otherEntry = (AttributeEntry)other.Attributes[entry.m_name];
 			RemoveExcludedEntries(ref otherEntry, ObjectType);
 			bool isMulti = false;
 			string oldText = string.Empty;
 			string newText = string.Empty;
-			if (!entry.kt(otherEntry, ref oldText, ref newText, ref isMulti))
+			if (!entry.IsValueEqualTo(otherEntry, ref oldText, ref newText, ref isMulti))
 			{
 				lanlaNiaChangeElem.ctChangeType = ChangeType.CHANGE_MODIFY;
 				lanlaNiaChangeElem.strObjectPath = ObjectPath;
@@ -464,15 +465,15 @@ internal sealed class ObjectSpec
 				lanlaNiaChangeElem.SecurityDescriptor = other.GetSecurityDescriptor();
 				lanlaNiaChangeElem.strObjectGuid = other.ObjectGuid;
 				LANLANIA.LANLANIAChangeDetails lanlaNiaChangeDetails = new LANLANIA.LANLANIAChangeDetails();
-				lanlaNiaChangeDetails.strPropName = entry.kp;
-				lanlaNiaChangeDetails.strOldVal_Full = entry.kq;
+				lanlaNiaChangeDetails.strPropName = entry.m_name;
+				lanlaNiaChangeDetails.strOldVal_Full = entry.m_value;
 				lanlaNiaChangeDetails.strOldVal = oldText;
 				lanlaNiaChangeDetails.strNewVal = newText;
 				lanlaNiaChangeDetails.bMulti = isMulti;
 				lanlaNiaChangeDetails.WhenChanged = other.GetWhenChanged();
 				lanlaNiaChangeElem.arrDetails.Add(lanlaNiaChangeDetails);
 			}
-			otherEntry.ks = true;
+			otherEntry.bCounted = true;
 		}
 		IDictionaryEnumerator enumerator = other.Attributes.GetEnumerator();
 		try
@@ -485,7 +486,7 @@ internal sealed class ObjectSpec
 				{
 					continue;
 				}
-				if (!otherEntry.ks)
+				if (!otherEntry.bCounted)
 				{
 					lanlaNiaChangeElem.ctChangeType = ChangeType.CHANGE_MODIFY;
 					lanlaNiaChangeElem.strObjectPath = ObjectPath;
@@ -494,11 +495,11 @@ internal sealed class ObjectSpec
 					lanlaNiaChangeElem.SecurityDescriptor = other.GetSecurityDescriptor();
 					lanlaNiaChangeElem.strObjectGuid = other.ObjectGuid;
 					LANLANIA.LANLANIAChangeDetails lanlaNiaChangeDetails = new LANLANIA.LANLANIAChangeDetails();
-					lanlaNiaChangeDetails.strPropName = otherEntry.kp;
+					lanlaNiaChangeDetails.strPropName = otherEntry.m_name;
 					lanlaNiaChangeDetails.strOldVal_Full = ResourceStrings.ResolveString(429115591);
 					lanlaNiaChangeDetails.strOldVal = ResourceStrings.ResolveString(429115591);
 					lanlaNiaChangeDetails.bOldEmpty = true;
-					lanlaNiaChangeDetails.strNewVal = otherEntry.kq;
+					lanlaNiaChangeDetails.strNewVal = otherEntry.m_value;
 					lanlaNiaChangeDetails.WhenChanged = other.GetWhenChanged();
 					lanlaNiaChangeElem.arrDetails.Add(lanlaNiaChangeDetails);
 				}

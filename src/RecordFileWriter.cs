@@ -21,8 +21,8 @@ internal sealed class RecordFileWriter
         this.outputPath = basePath;
         this.tempDataPath = basePath + ResourceStrings.ResolveString(429114056);
         this.logFilePath = basePath + ResourceStrings.ResolveString(429114301);
-        this.dataWriter = new StreamWriter(this.tempDataPath, false, AppConfig.ReportEncoding);
-        this.logWriter = new StreamWriter(this.logFilePath, false, AppConfig.FileEncoding);
+        this.dataWriter = new StreamWriter(this.tempDataPath, false, AppConfig.EncodingDumpFileNosrt);
+        this.logWriter = new StreamWriter(this.logFilePath, false, AppConfig.EncodingDumpErrorFile);
         // AutoFlush keeps BaseStream.Position current after every WriteLine, which
         // RecordLineOffset depends on.
         this.dataWriter.AutoFlush = true;
@@ -40,9 +40,9 @@ internal sealed class RecordFileWriter
         // default.
         length += 2;
         // Bytes are taken as one per character, or two for UTF-16 (Encoding.Unicode). Characters
-        // that encode to more bytes in another ReportEncoding would shift the offset. Example: 10
+        // that encode to more bytes in another EncodingDumpFileNosrt would shift the offset. Example: 10
         // characters give 12 bytes, or 24 in UTF-16; a position of 100 gives offset 88, or 76.
-        if (AppConfig.ReportEncoding == Encoding.Unicode)
+        if (AppConfig.EncodingDumpFileNosrt == Encoding.Unicode)
         {
             length *= 2;
         }
@@ -59,11 +59,11 @@ internal sealed class RecordFileWriter
         // afterwards.
         this.dataWriter.Flush();
         this.dataWriter.Close();
-        StreamReader reader = new StreamReader(this.tempDataPath, AppConfig.ReportEncoding);
+        StreamReader reader = new StreamReader(this.tempDataPath, AppConfig.EncodingDumpFileNosrt);
         string sortedPath = this.outputPath + ResourceStrings.ResolveString(429114076);
-        // The sorted file is written in DefaultEncoding, which can differ from the ReportEncoding
+        // The sorted file is written in EncodingDumpFile, which can differ from the EncodingDumpFileNosrt
         // of the temp file.
-        StreamWriter writer = new StreamWriter(sortedPath, false, AppConfig.DefaultEncoding);
+        StreamWriter writer = new StreamWriter(sortedPath, false, AppConfig.EncodingDumpFile);
         try
         {
             Trace.TraceInformation(ResourceStrings.ResolveString(429113831) + DateTime.Now.ToLongTimeString());
@@ -132,7 +132,7 @@ internal sealed class RecordFileWriter
         try
         {
             string path = basePath + ResourceStrings.ResolveString(429114301);
-            using (StreamWriter writer = new StreamWriter(path, false, AppConfig.FileEncoding))
+            using (StreamWriter writer = new StreamWriter(path, false, AppConfig.EncodingDumpErrorFile))
             {
                 writer.AutoFlush = true;
                 writer.WriteLine(DateTime.Now + ResourceStrings.ResolveString(429116398) + message + Environment.NewLine);
@@ -368,25 +368,25 @@ internal sealed class RecordFileWriter
     {
         // For this row type, Value is both the first header field and the sort key, and Identifier
         // is the second header field.
-        if (!string.IsNullOrEmpty(row.Value) && !string.IsNullOrEmpty(row.Identifier))
+        if (!string.IsNullOrEmpty(row.Title) && !string.IsNullOrEmpty(row.Identifier))
         {
             StringBuilder builder = new StringBuilder();
-            AppendHeader(builder, row.Value, row.Identifier);
+            AppendHeader(builder, row.Title, row.Identifier);
             AppendValue(builder, ResourceStrings.ResolveString(429115673), row.Kind.ToString());
             // The row's own Label is used as the field key. The field is left out when OidValue is
             // null.
             AppendValue(builder, row.Label, row.OidValue);
             string line = builder.ToString();
             this.dataWriter.WriteLine(line);
-            this.RecordLineOffset(line.Length, row.Value);
+            this.RecordLineOffset(line.Length, row.Title);
         }
-        else if (string.IsNullOrEmpty(row.Value))
+        else if (string.IsNullOrEmpty(row.Title))
         {
             Trace.TraceWarning(ResourceStrings.ResolveString(429113597) + row.Kind);
         }
         else
         {
-            Trace.TraceWarning(ResourceStrings.ResolveString(429113553) + row.Value);
+            Trace.TraceWarning(ResourceStrings.ResolveString(429113553) + row.Title);
         }
     }
 
@@ -408,12 +408,12 @@ internal sealed class RecordFileWriter
             StringBuilder builder = new StringBuilder();
             AppendHeader(builder, row.Title, row.Display);
             AppendValue(builder, ResourceStrings.ResolveString(429115673), row.Kind.ToString());
-            AppendValue(builder, ResourceStrings.ResolveString(429113371), row.Address);
+            AppendValue(builder, ResourceStrings.ResolveString(429113371), row.DeviceID);
             AppendValue(builder, ResourceStrings.ResolveString(429115370), row.Hostname);
-            AppendValue(builder, ResourceStrings.ResolveString(429115389), row.IsSupported.ToString());
+            AppendValue(builder, ResourceStrings.ResolveString(429115389), row.IsPing.ToString());
             AppendValue(builder, ResourceStrings.ResolveString(429115330), row.Version);
             AppendArray(builder, ResourceStrings.ResolveString(429113485), row.SortedKeys);
-            AppendValue(builder, ResourceStrings.ResolveString(429115301), row.Location);
+            AppendValue(builder, ResourceStrings.ResolveString(429115301), row.Status);
             AppendValue(builder, ResourceStrings.ResolveString(429115306), row.SysName);
             string line = builder.ToString();
             this.dataWriter.WriteLine(line);
@@ -447,9 +447,9 @@ internal sealed class RecordFileWriter
             StringBuilder builder = new StringBuilder();
             AppendHeader(builder, row.Title, row.Display);
             AppendValue(builder, ResourceStrings.ResolveString(429115673), row.Kind.ToString());
-            AppendValue(builder, ResourceStrings.ResolveString(429115269), row.Address);
+            AppendValue(builder, ResourceStrings.ResolveString(429115269), row.DeviceID);
             AppendValue(builder, ResourceStrings.ResolveString(429115285), row.Hostname);
-            AppendValue(builder, ResourceStrings.ResolveString(429115289), row.IsSupported.ToString());
+            AppendValue(builder, ResourceStrings.ResolveString(429115289), row.IsPing.ToString());
             AppendValue(builder, ResourceStrings.ResolveString(429115247), row.Version);
             AppendArray(builder, ResourceStrings.ResolveString(429115203), row.SortedKeys);
             // Parameters are appended in the enumeration order of the Values collection, each

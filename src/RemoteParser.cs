@@ -381,7 +381,7 @@ internal sealed class FolderScanner
             Trace.TraceInformation(ResourceStrings.ResolveString(429106861));
             var lstMibFilesPath = new List<string>();
             var astrExtends = new List<string>();
-            foreach (string item in AppLauncher.TaskInfo.hsExtends.Keys)
+            foreach (string item in AppLauncher.TaskInfo.omitOidsReport.Keys)
             {
                 astrExtends.Add(item);
             }
@@ -496,8 +496,8 @@ internal sealed class FolderScanner
         
         foreach (string item in lstAllFiles)
         {
-            // Files are selected by full path against the wildcard keys of hSignOIDs.
-            if (MatchesWildcard(item, AppLauncher.TaskInfo.hSignOIDs))
+            // Files are selected by full path against the wildcard keys of omitMibFilesReport.
+            if (MatchesWildcard(item, AppLauncher.TaskInfo.omitMibFilesReport))
             {
                 lstSignFiles.Add(item);
             }
@@ -520,7 +520,7 @@ internal sealed class FolderScanner
 
     internal static bool IsExcluded(string strFile)
     {
-        return MatchesWildcard(strFile, AppLauncher.TaskInfo.hSignDeps);
+        return MatchesWildcard(strFile, AppLauncher.TaskInfo.omitMibFilesLoad);
     }
 
     internal static void ReadConfigFile(string strFile, Hashtable hashTable, List<string> lstStrFiles)
@@ -623,7 +623,7 @@ internal sealed class FolderScanner
         return key1 != key2;
     }
 
-    internal static bool IsAllowed(string key1, Dictionary<string, bool> dicFileNames)
+    internal static bool OmitProp_Report(string key1, Dictionary<string, bool> dicFileNames)
     {
         // An exact key wins; otherwise parent keys with the true suffix are checked.
         bool bFound = dicFileNames.ContainsKey(key1);
@@ -656,8 +656,8 @@ internal sealed class FolderScanner
                 while (filterEnumerator.MoveNext())
                 {
                     strItem = filterEnumerator.Current;
-                    if (infoCurTask.hsMibNames.Contains(strItem)
-                        || infoCurTask.hsAlias.Contains(strItem))
+                    if (infoCurTask.omitIpGather.Contains(strItem)
+                        || infoCurTask.omitIpReport.Contains(strItem))
                     {
                         bFilter = true;
                     }
@@ -676,13 +676,13 @@ internal sealed class FolderScanner
         
         // MIB names and aliases are each treated as a single address.
         var lstPrefix = new List<IpRangeSet.RangeItem>();
-        foreach (string item in infoCurTask.hsMibNames.Keys)
+        foreach (string item in infoCurTask.omitIpGather.Keys)
         {
-            lstPrefix.Add(new IpRangeSet.RangeItem(item, IpRangeSet.RangeKind.Address));
+            lstPrefix.Add(new IpRangeSet.RangeItem(item, IpRangeSet.RangeKind.Include));
         }
-        foreach (string item in infoCurTask.hsAlias.Keys)
+        foreach (string item in infoCurTask.omitIpReport.Keys)
         {
-            lstPrefix.Add(new IpRangeSet.RangeItem(item, IpRangeSet.RangeKind.Address));
+            lstPrefix.Add(new IpRangeSet.RangeItem(item, IpRangeSet.RangeKind.Include));
         }
         IpRangeSet netPrefix = new IpRangeSet(lstPrefix);
         if (strfilters.Count > 0)
@@ -714,7 +714,7 @@ internal sealed class FolderScanner
         return bFilters;
     }
 
-    internal static IpRangeSet BuildTaskList()
+    internal static IpRangeSet GetIPs_Gather()
     {
         CTaskInfo infoCurTask = AppLauncher.TaskInfo;
         var lstOidInfo = new List<IpRangeSet.RangeItem>();
@@ -725,12 +725,12 @@ internal sealed class FolderScanner
             {
                 option = enumOption.Current;
                 // Agent OIDs count as single addresses, while MIB names below count as subnets.
-                lstOidInfo.Add(new IpRangeSet.RangeItem(option.strOID, IpRangeSet.RangeKind.Address));
+                lstOidInfo.Add(new IpRangeSet.RangeItem(option.ip, IpRangeSet.RangeKind.Include));
             }
         }
-        foreach (string item in infoCurTask.hsMibNames.Keys)
+        foreach (string item in infoCurTask.omitIpGather.Keys)
         {
-            lstOidInfo.Add(new IpRangeSet.RangeItem(item, IpRangeSet.RangeKind.Subnet));
+            lstOidInfo.Add(new IpRangeSet.RangeItem(item, IpRangeSet.RangeKind.Exclude));
         }
 
         return new IpRangeSet(lstOidInfo);
@@ -754,8 +754,8 @@ internal sealed class FolderScanner
         return bFound;
     }
 
-    internal static void RefreshTasks()
+    internal static void LoadOmits()
     {
-        AppLauncher.TaskInfo.MibFilesReload();
+        AppLauncher.TaskInfo.LoadOmits();
     }
 }

@@ -14,15 +14,15 @@ internal static class AppConfig
 
 	internal static string StartupPath = Application.StartupPath;
 
-	internal static string DataFolder = ResourceStrings.ResolveString (429124807);
+	internal static string oidStartBulkCollect = ResourceStrings.ResolveString (429124807);
 
-	internal static string ResourceFolder = ResourceStrings.ResolveString (429113978);
+	internal static string devIDFictitious = ResourceStrings.ResolveString (429113978);
 
 	internal static int ConnectTimeout = 3000;
 
 	internal static int ReadTimeout = 3000;
 
-	internal static int BufferSize = 1024;
+	internal static int maxRepetitionsCollect = 1024;
 
 	internal static string LogFilePath = ResourceStrings.ResolveString (429114721);
 
@@ -61,13 +61,13 @@ internal static class AppConfig
 	/// <summary>
 	/// Encoding.Unicode is UTF-16 little-endian.
 	/// </summary>
-	public static Encoding DefaultEncoding = Encoding.Unicode;
+	public static Encoding EncodingDumpFile = Encoding.Unicode;
 
-	public static Encoding ReportEncoding = Encoding.Unicode;
+	public static Encoding EncodingDumpFileNosrt = Encoding.Unicode;
 
-	public static Encoding FileEncoding = Encoding.Unicode;
+	public static Encoding EncodingDumpErrorFile = Encoding.Unicode;
 
-	public static string ResolveModeName ()
+	public static string DumpFileExt ()
 	{
 	    string result;
 		if (AppLauncher.IsFullVersion)
@@ -83,7 +83,7 @@ internal static class AppConfig
 }
 internal sealed class ChangeTracker
 {
-	internal Dictionary<string, int> ResultsByName = new Dictionary<string, int> ();
+	internal Dictionary<string, int> aliveIPs = new Dictionary<string, int> ();
 
 	internal ChangeTracker ()
 	{
@@ -93,10 +93,10 @@ internal sealed class ChangeTracker
 	/// The object parameter matches ParameterizedThreadStart; it must hold an IpRangeSet. The whole
 	/// dictionary is replaced, not merged.
 	/// </summary>
-	internal void LoadChanges (object ranges)
+	internal void AsyncPing (object ranges)
 	{
 		HostScanner scanner = new HostScanner ();
-		this.ResultsByName = scanner.ScanHosts ((IpRangeSet)ranges);
+		this.aliveIPs = scanner.ScanHosts ((IpRangeSet)ranges);
 		Thread.Sleep (1000);
 	}
 }

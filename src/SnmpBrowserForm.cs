@@ -763,13 +763,13 @@ internal sealed class SnmpBrowserForm : System.Windows.Forms.Form
 
 	void btn_purgehistoryClick(object sender, EventArgs e)
 	{
-		// The purge runs on the UI thread, so the window stays unresponsive until it returns.
+		// The collection runs on the UI thread, so the window stays unresponsive until it returns.
 		this.Cursor = Cursors.WaitCursor;
 
 		HistoryCleanupTask cleanupTask = new HistoryCleanupTask();
 
 		Trace.TraceInformation(ResourceStrings.ResolveString(429122699));
-		DateHelper result = cleanupTask.PurgeExpiredHistory();
+		DateHelper result = cleanupTask.CollectData();
 		Trace.TraceInformation(ResourceStrings.ResolveString(429122683));
 
 		this.Cursor = Cursors.Default;

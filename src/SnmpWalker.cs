@@ -57,9 +57,9 @@ internal sealed partial class SnmpWalker
                 /// walk when no oid is given
                 if (network_agent_option.OIDs.Count == 0)
                 {
-                    // With no OIDs configured, one walk starts from AppConfig.DataFolder. The loop
+                    // With no OIDs configured, one walk starts from AppConfig.oidStartBulkCollect. The loop
                     // below then does nothing.
-                    result = ActionWalk(network_agent_option, AppConfig.DataFolder, OIDAction.Walk);
+                    result = ActionWalk(network_agent_option, AppConfig.oidStartBulkCollect, OIDAction.Walk);
                     if (result != null)
                     {
                         SnmpResponseToDevParams(result, result_parameter);
