@@ -283,23 +283,23 @@ internal sealed class ObjectSpec
 			{
 				continue;
 			}
-			LANLANIA.LANLANIAChangeDetails lanlaNiaChangeDetails = new LANLANIA.LANLANIAChangeDetails();
-			lanlaNiaChangeDetails.strPropName = entry.m_name;
+			LANLANIA.LANLANIAChangeDetails chDetails = new LANLANIA.LANLANIAChangeDetails();
+			chDetails.strPropName = entry.m_name;
 			if (changeElem.ctChangeType == ChangeType.CHANGE_DELETE)
 			{
-				lanlaNiaChangeDetails.strOldVal_Full = entry.m_value;
-				lanlaNiaChangeDetails.strOldVal = entry.m_value;
-				lanlaNiaChangeDetails.strNewVal = ResourceStrings.ResolveString(429115591);
-				lanlaNiaChangeDetails.bNewEmpty = true;
+				chDetails.strOldVal_Full = entry.m_value;
+				chDetails.strOldVal = entry.m_value;
+				chDetails.strNewVal = ResourceStrings.ResolveString(429115591);
+				chDetails.bNewEmpty = true;
 			}
 			else
 			{
-				lanlaNiaChangeDetails.strOldVal_Full = ResourceStrings.ResolveString(429115591);
-				lanlaNiaChangeDetails.strOldVal = ResourceStrings.ResolveString(429115591);
-				lanlaNiaChangeDetails.bOldEmpty = true;
-				lanlaNiaChangeDetails.strNewVal = entry.m_value;
+				chDetails.strOldVal_Full = ResourceStrings.ResolveString(429115591);
+				chDetails.strOldVal = ResourceStrings.ResolveString(429115591);
+				chDetails.bOldEmpty = true;
+				chDetails.strNewVal = entry.m_value;
 			}
-			changeElem.arrDetails.Add(lanlaNiaChangeDetails);
+			changeElem.arrDetails.Add(chDetails);
 		}
 	}
 
@@ -314,7 +314,7 @@ internal sealed class ObjectSpec
 		{
 			return;
 		}
-		LANLANIA.LANLANIAChangeElem lanlaNiaChangeElem = new LANLANIA.LANLANIAChangeElem();
+		LANLANIA.LANLANIAChangeElem change = new LANLANIA.LANLANIAChangeElem();
 		foreach (DictionaryEntry item in Attributes)
 		{
 			AttributeEntry entry = (AttributeEntry)item.Value;
@@ -324,22 +324,22 @@ internal sealed class ObjectSpec
 			}
 			if (!other.Attributes.Contains(entry.m_name))
 			{
-				lanlaNiaChangeElem.ctChangeType = ChangeType.CHANGE_MODIFY;
+				change.ctChangeType = ChangeType.CHANGE_MODIFY;
 				// The path and type come from this snapshot, while the change time, descriptor and
 				// identifier come from other.
-				lanlaNiaChangeElem.strObjectPath = ObjectPath;
-				lanlaNiaChangeElem.strObjectType = ObjectType;
-				lanlaNiaChangeElem.WhenChanged = other.GetWhenChanged();
-				lanlaNiaChangeElem.SecurityDescriptor = other.GetSecurityDescriptor();
-				lanlaNiaChangeElem.strObjectGuid = other.ObjectGuid;
-				LANLANIA.LANLANIAChangeDetails lanlaNiaChangeDetails = new LANLANIA.LANLANIAChangeDetails();
-				lanlaNiaChangeDetails.strPropName = entry.m_name;
-				lanlaNiaChangeDetails.strOldVal_Full = entry.m_value;
-				lanlaNiaChangeDetails.strOldVal = entry.m_value;
-				lanlaNiaChangeDetails.strNewVal = ResourceStrings.ResolveString(429115591);
-				lanlaNiaChangeDetails.bNewEmpty = true;
-				lanlaNiaChangeDetails.WhenChanged = other.GetWhenChanged();
-				lanlaNiaChangeElem.arrDetails.Add(lanlaNiaChangeDetails);
+				change.strObjectPath = ObjectPath;
+				change.strObjectType = ObjectType;
+				change.WhenChanged = other.GetWhenChanged();
+				change.SecurityDescriptor = other.GetSecurityDescriptor();
+				change.strObjectGuid = other.ObjectGuid;
+				LANLANIA.LANLANIAChangeDetails chDetails = new LANLANIA.LANLANIAChangeDetails();
+				chDetails.strPropName = entry.m_name;
+				chDetails.strOldVal_Full = entry.m_value;
+				chDetails.strOldVal = entry.m_value;
+				chDetails.strNewVal = ResourceStrings.ResolveString(429115591);
+				chDetails.bNewEmpty = true;
+				chDetails.WhenChanged = other.GetWhenChanged();
+				change.arrDetails.Add(chDetails);
 				continue;
 			}
 			AttributeEntry otherEntry = (AttributeEntry)other.Attributes[entry.m_name];
@@ -352,20 +352,20 @@ internal sealed class ObjectSpec
 			string newText = string.Empty;
 			if (!entry.IsValueEqualTo(otherEntry, ref oldText, ref newText, ref isMulti))
 			{
-				lanlaNiaChangeElem.ctChangeType = ChangeType.CHANGE_MODIFY;
-				lanlaNiaChangeElem.strObjectPath = ObjectPath;
-				lanlaNiaChangeElem.strObjectType = ObjectType;
-				lanlaNiaChangeElem.WhenChanged = other.GetWhenChanged();
-				lanlaNiaChangeElem.SecurityDescriptor = other.GetSecurityDescriptor();
-				lanlaNiaChangeElem.strObjectGuid = other.ObjectGuid;
-				LANLANIA.LANLANIAChangeDetails lanlaNiaChangeDetails = new LANLANIA.LANLANIAChangeDetails();
-				lanlaNiaChangeDetails.strPropName = entry.m_name;
-				lanlaNiaChangeDetails.strOldVal_Full = entry.m_value;
-				lanlaNiaChangeDetails.strOldVal = oldText;
-				lanlaNiaChangeDetails.strNewVal = newText;
-				lanlaNiaChangeDetails.bMulti = isMulti;
-				lanlaNiaChangeDetails.WhenChanged = other.GetWhenChanged();
-				lanlaNiaChangeElem.arrDetails.Add(lanlaNiaChangeDetails);
+				change.ctChangeType = ChangeType.CHANGE_MODIFY;
+				change.strObjectPath = ObjectPath;
+				change.strObjectType = ObjectType;
+				change.WhenChanged = other.GetWhenChanged();
+				change.SecurityDescriptor = other.GetSecurityDescriptor();
+				change.strObjectGuid = other.ObjectGuid;
+				LANLANIA.LANLANIAChangeDetails chDetails = new LANLANIA.LANLANIAChangeDetails();
+				chDetails.strPropName = entry.m_name;
+				chDetails.strOldVal_Full = entry.m_value;
+				chDetails.strOldVal = oldText;
+				chDetails.strNewVal = newText;
+				chDetails.bMulti = isMulti;
+				chDetails.WhenChanged = other.GetWhenChanged();
+				change.arrDetails.Add(chDetails);
 			}
 			// Setting bCounted here keeps the next loop from reporting this attribute as added.
 			otherEntry.bCounted = true;
@@ -384,20 +384,20 @@ internal sealed class ObjectSpec
 				}
 				if (!otherEntry.bCounted)
 				{
-					lanlaNiaChangeElem.ctChangeType = ChangeType.CHANGE_MODIFY;
-					lanlaNiaChangeElem.strObjectPath = ObjectPath;
-					lanlaNiaChangeElem.strObjectType = ObjectType;
-					lanlaNiaChangeElem.WhenChanged = other.GetWhenChanged();
-					lanlaNiaChangeElem.SecurityDescriptor = other.GetSecurityDescriptor();
-					lanlaNiaChangeElem.strObjectGuid = other.ObjectGuid;
-					LANLANIA.LANLANIAChangeDetails lanlaNiaChangeDetails = new LANLANIA.LANLANIAChangeDetails();
-					lanlaNiaChangeDetails.strPropName = otherEntry.m_name;
-					lanlaNiaChangeDetails.strOldVal_Full = ResourceStrings.ResolveString(429115591);
-					lanlaNiaChangeDetails.strOldVal = ResourceStrings.ResolveString(429115591);
-					lanlaNiaChangeDetails.bOldEmpty = true;
-					lanlaNiaChangeDetails.strNewVal = otherEntry.m_value;
-					lanlaNiaChangeDetails.WhenChanged = other.GetWhenChanged();
-					lanlaNiaChangeElem.arrDetails.Add(lanlaNiaChangeDetails);
+					change.ctChangeType = ChangeType.CHANGE_MODIFY;
+					change.strObjectPath = ObjectPath;
+					change.strObjectType = ObjectType;
+					change.WhenChanged = other.GetWhenChanged();
+					change.SecurityDescriptor = other.GetSecurityDescriptor();
+					change.strObjectGuid = other.ObjectGuid;
+					LANLANIA.LANLANIAChangeDetails chDetails = new LANLANIA.LANLANIAChangeDetails();
+					chDetails.strPropName = otherEntry.m_name;
+					chDetails.strOldVal_Full = ResourceStrings.ResolveString(429115591);
+					chDetails.strOldVal = ResourceStrings.ResolveString(429115591);
+					chDetails.bOldEmpty = true;
+					chDetails.strNewVal = otherEntry.m_value;
+					chDetails.WhenChanged = other.GetWhenChanged();
+					change.arrDetails.Add(chDetails);
 				}
 			}
 		}
@@ -409,9 +409,9 @@ internal sealed class ObjectSpec
 				disposable.Dispose();
 			}
 		}
-		if (lanlaNiaChangeElem.arrDetails.Count > 0)
+		if (change.arrDetails.Count > 0)
 		{
-			statistics.Items.Add(lanlaNiaChangeElem);
+			statistics.Items.Add(change);
 		}
 	}
 
@@ -425,7 +425,7 @@ internal sealed class ObjectSpec
 		{
 			return;
 		}
-		LANLANIA.LANLANIAChangeElem lanlaNiaChangeElem = new LANLANIA.LANLANIAChangeElem();
+		LANLANIA.LANLANIAChangeElem change = new LANLANIA.LANLANIAChangeElem();
 		foreach (DictionaryEntry item in Attributes)
 		{
 			AttributeEntry entry = (AttributeEntry)item.Value;
@@ -435,20 +435,20 @@ internal sealed class ObjectSpec
 			}
 			if (!other.Attributes.Contains(entry.m_name))
 			{
-				lanlaNiaChangeElem.ctChangeType = ChangeType.CHANGE_MODIFY;
-				lanlaNiaChangeElem.strObjectPath = ObjectPath;
-				lanlaNiaChangeElem.strObjectType = ObjectType;
-				lanlaNiaChangeElem.WhenChanged = other.GetWhenChanged();
-				lanlaNiaChangeElem.SecurityDescriptor = other.GetSecurityDescriptor();
-				lanlaNiaChangeElem.strObjectGuid = other.ObjectGuid;
-				LANLANIA.LANLANIAChangeDetails lanlaNiaChangeDetails = new LANLANIA.LANLANIAChangeDetails();
-				lanlaNiaChangeDetails.strPropName = entry.m_name;
-				lanlaNiaChangeDetails.strOldVal_Full = entry.m_value;
-				lanlaNiaChangeDetails.strOldVal = entry.m_value;
-				lanlaNiaChangeDetails.strNewVal = ResourceStrings.ResolveString(429115591);
-				lanlaNiaChangeDetails.bNewEmpty = true;
-				lanlaNiaChangeDetails.WhenChanged = other.GetWhenChanged();
-				lanlaNiaChangeElem.arrDetails.Add(lanlaNiaChangeDetails);
+				change.ctChangeType = ChangeType.CHANGE_MODIFY;
+				change.strObjectPath = ObjectPath;
+				change.strObjectType = ObjectType;
+				change.WhenChanged = other.GetWhenChanged();
+				change.SecurityDescriptor = other.GetSecurityDescriptor();
+				change.strObjectGuid = other.ObjectGuid;
+				LANLANIA.LANLANIAChangeDetails chDetails = new LANLANIA.LANLANIAChangeDetails();
+				chDetails.strPropName = entry.m_name;
+				chDetails.strOldVal_Full = entry.m_value;
+				chDetails.strOldVal = entry.m_value;
+				chDetails.strNewVal = ResourceStrings.ResolveString(429115591);
+				chDetails.bNewEmpty = true;
+				chDetails.WhenChanged = other.GetWhenChanged();
+				change.arrDetails.Add(chDetails);
 				continue;
 			}
 			AttributeEntry otherEntry = (AttributeEntry)other.Attributes[entry.m_name];
@@ -458,20 +458,20 @@ internal sealed class ObjectSpec
 			string newText = string.Empty;
 			if (!entry.IsValueEqualTo(otherEntry, ref oldText, ref newText, ref isMulti))
 			{
-				lanlaNiaChangeElem.ctChangeType = ChangeType.CHANGE_MODIFY;
-				lanlaNiaChangeElem.strObjectPath = ObjectPath;
-				lanlaNiaChangeElem.strObjectType = ObjectType;
-				lanlaNiaChangeElem.WhenChanged = other.GetWhenChanged();
-				lanlaNiaChangeElem.SecurityDescriptor = other.GetSecurityDescriptor();
-				lanlaNiaChangeElem.strObjectGuid = other.ObjectGuid;
-				LANLANIA.LANLANIAChangeDetails lanlaNiaChangeDetails = new LANLANIA.LANLANIAChangeDetails();
-				lanlaNiaChangeDetails.strPropName = entry.m_name;
-				lanlaNiaChangeDetails.strOldVal_Full = entry.m_value;
-				lanlaNiaChangeDetails.strOldVal = oldText;
-				lanlaNiaChangeDetails.strNewVal = newText;
-				lanlaNiaChangeDetails.bMulti = isMulti;
-				lanlaNiaChangeDetails.WhenChanged = other.GetWhenChanged();
-				lanlaNiaChangeElem.arrDetails.Add(lanlaNiaChangeDetails);
+				change.ctChangeType = ChangeType.CHANGE_MODIFY;
+				change.strObjectPath = ObjectPath;
+				change.strObjectType = ObjectType;
+				change.WhenChanged = other.GetWhenChanged();
+				change.SecurityDescriptor = other.GetSecurityDescriptor();
+				change.strObjectGuid = other.ObjectGuid;
+				LANLANIA.LANLANIAChangeDetails chDetails = new LANLANIA.LANLANIAChangeDetails();
+				chDetails.strPropName = entry.m_name;
+				chDetails.strOldVal_Full = entry.m_value;
+				chDetails.strOldVal = oldText;
+				chDetails.strNewVal = newText;
+				chDetails.bMulti = isMulti;
+				chDetails.WhenChanged = other.GetWhenChanged();
+				change.arrDetails.Add(chDetails);
 			}
 			otherEntry.bCounted = true;
 		}
@@ -488,20 +488,20 @@ internal sealed class ObjectSpec
 				}
 				if (!otherEntry.bCounted)
 				{
-					lanlaNiaChangeElem.ctChangeType = ChangeType.CHANGE_MODIFY;
-					lanlaNiaChangeElem.strObjectPath = ObjectPath;
-					lanlaNiaChangeElem.strObjectType = ObjectType;
-					lanlaNiaChangeElem.WhenChanged = other.GetWhenChanged();
-					lanlaNiaChangeElem.SecurityDescriptor = other.GetSecurityDescriptor();
-					lanlaNiaChangeElem.strObjectGuid = other.ObjectGuid;
-					LANLANIA.LANLANIAChangeDetails lanlaNiaChangeDetails = new LANLANIA.LANLANIAChangeDetails();
-					lanlaNiaChangeDetails.strPropName = otherEntry.m_name;
-					lanlaNiaChangeDetails.strOldVal_Full = ResourceStrings.ResolveString(429115591);
-					lanlaNiaChangeDetails.strOldVal = ResourceStrings.ResolveString(429115591);
-					lanlaNiaChangeDetails.bOldEmpty = true;
-					lanlaNiaChangeDetails.strNewVal = otherEntry.m_value;
-					lanlaNiaChangeDetails.WhenChanged = other.GetWhenChanged();
-					lanlaNiaChangeElem.arrDetails.Add(lanlaNiaChangeDetails);
+					change.ctChangeType = ChangeType.CHANGE_MODIFY;
+					change.strObjectPath = ObjectPath;
+					change.strObjectType = ObjectType;
+					change.WhenChanged = other.GetWhenChanged();
+					change.SecurityDescriptor = other.GetSecurityDescriptor();
+					change.strObjectGuid = other.ObjectGuid;
+					LANLANIA.LANLANIAChangeDetails chDetails = new LANLANIA.LANLANIAChangeDetails();
+					chDetails.strPropName = otherEntry.m_name;
+					chDetails.strOldVal_Full = ResourceStrings.ResolveString(429115591);
+					chDetails.strOldVal = ResourceStrings.ResolveString(429115591);
+					chDetails.bOldEmpty = true;
+					chDetails.strNewVal = otherEntry.m_value;
+					chDetails.WhenChanged = other.GetWhenChanged();
+					change.arrDetails.Add(chDetails);
 				}
 			}
 		}
@@ -513,9 +513,9 @@ internal sealed class ObjectSpec
 				disposable.Dispose();
 			}
 		}
-		if (lanlaNiaChangeElem.arrDetails.Count > 0)
+		if (change.arrDetails.Count > 0)
 		{
-			statistics.Items.Add(lanlaNiaChangeElem);
+			statistics.Items.Add(change);
 		}
 	}
 }
