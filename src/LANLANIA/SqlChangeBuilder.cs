@@ -422,28 +422,27 @@ namespace LANLANIA
               }
             }
 
-            // tmplist2 holds objects from the new file, so they are reported as added even though
-            // the loop variable is named obj1.
-            foreach (SQLObject obj1 in tmplist2)
+            // tmplist2 holds objects from the new file, so they are reported as added.
+            foreach (SQLObject objNew in tmplist2)
             {
               SQLChangeElem tmpchange = new SQLChangeElem();
               tmpchange.ctChangeType = ChangeType.Added;
-              tmpchange.strObjectPath = obj1.m_strObjectPath;
-              tmpchange.strObjectType = obj1.m_strObjectType;
-              tmpchange.WhenChanged = obj1.GetWhenChanged();
-              tmpchange.SecurityDescriptor = obj1.GetSD();
-              tmpchange.strObjectGuid = obj1.m_guid;
+              tmpchange.strObjectPath = objNew.m_strObjectPath;
+              tmpchange.strObjectType = objNew.m_strObjectType;
+              tmpchange.WhenChanged = objNew.GetWhenChanged();
+              tmpchange.SecurityDescriptor = objNew.GetSD();
+              tmpchange.strObjectGuid = objNew.m_guid;
               changes.changes.Add(tmpchange);
             }           
-            foreach (SQLObject obj2 in tmplist1)
+            foreach (SQLObject objOld in tmplist1)
             {
               SQLChangeElem tmpchange = new SQLChangeElem();
               tmpchange.ctChangeType = ChangeType.Deleted;
-              tmpchange.strObjectPath = obj2.m_strObjectPath;
-              tmpchange.strObjectType = obj2.m_strObjectType;
-              tmpchange.WhenChanged = obj2.GetWhenChanged();
-              tmpchange.SecurityDescriptor = obj2.GetSD();
-              tmpchange.strObjectGuid = obj2.m_guid;
+              tmpchange.strObjectPath = objOld.m_strObjectPath;
+              tmpchange.strObjectType = objOld.m_strObjectType;
+              tmpchange.WhenChanged = objOld.GetWhenChanged();
+              tmpchange.SecurityDescriptor = objOld.GetSD();
+              tmpchange.strObjectGuid = objOld.m_guid;
               changes.changes.Add(tmpchange);
             }           
           }
