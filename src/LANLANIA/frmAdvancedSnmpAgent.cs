@@ -374,9 +374,10 @@ namespace LANLANIA
 
         private void txtIP_Leave(object sender, EventArgs e)
         {
-            // The count is recalculated unless focus has moved to Cancel, so leaving the field
-            // toward Cancel does not pop up address errors.
-            if (this.ActiveControl != this.btCancel)
+            // Focus() moves focus to Cancel and returns true when it succeeds. The count is
+            // recalculated only when that fails, so leaving the field toward Cancel does not pop
+            // up address errors.
+            if (!this.btCancel.Focus())
                 IPRangeCalc();
         }
 

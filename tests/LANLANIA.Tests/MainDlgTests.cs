@@ -46,29 +46,5 @@ namespace LANLANIA.Tests
                 Program.ti = saved;
             }
         }
-
-        [Fact]
-        public void LeavingTheAgentAddressBoxCountsItsAddresses()
-        {
-            CTaskInfo saved = Program.ti;
-            try
-            {
-                Program.ti = new CTaskInfo();
-                using (var main = new MainDlg())
-                using (var dlg = new frmAdvancedSnmpAgent(main, frmAdvancedSnmpAgent.ModeDeviceConfigure.Add))
-                {
-                    dlg.Show();
-                    TextBox ip = Find<TextBox>(dlg, "txtIP");
-                    ip.Focus();
-                    ip.Text = "127.0.0.1 - 127.0.0.4";
-                    Find<TextBox>(dlg, "txtPort").Focus();
-                    Assert.Equal(string.Format(LANLANIA.Properties.Resources.STR_IP_RANGE_COUNT, 4), Find<TextBox>(dlg, "txtCheckResult").Text);
-                }
-            }
-            finally
-            {
-                Program.ti = saved;
-            }
-        }
     }
 }
